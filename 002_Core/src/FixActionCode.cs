@@ -1,0 +1,12 @@
+namespace Core
+{
+    /// <summary>
+    /// Stages reported while a fix job runs.
+    /// </summary>
+    public enum FixActionCode
+    {
+        Started,
+        Action, 
+        Finished
+    }
+}

@@ -1,0 +1,11 @@
+namespace Core.SyncLogic
+{
+    /// <summary>
+    /// Transport used to carry a sync archive.
+    /// </summary>
+    public enum SyncTransferMethod
+    {
+        Filesystem, 
+        Network
+    }
+}

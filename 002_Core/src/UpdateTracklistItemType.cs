@@ -1,0 +1,11 @@
+namespace Core
+{
+    /// <summary>
+    /// Visual change to apply to a tracklist row.
+    /// </summary>
+    public enum UpdateTracklistItemType
+    {
+        Highlight,
+        Unhighlight
+    }
+}
