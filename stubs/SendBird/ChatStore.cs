@@ -264,6 +264,7 @@ namespace SendBird
         internal static UserMessage AddMessage(string channelUrl, string senderUserId, string text, out SendBirdException error)
         {
             UserMessage message = new UserMessage { ChannelUrl = channelUrl, Message = text, CreatedAt = Now() };
+            bool stoppedTyping;
 
             lock (Lock)
             {
@@ -290,10 +291,14 @@ namespace SendBird
                 message.MessageId = ++_sequence;
                 channel.Messages.Add(message);
                 channel.ReadUpTo[senderUserId] = message.MessageId;
-                channel.Typing.Remove(senderUserId);
+                stoppedTyping = channel.Typing.Remove(senderUserId);
             }
 
             error = null;
+            if (stoppedTyping)
+            {
+                NotifyTyping(channelUrl);
+            }
             NotifyClient(channelUrl, senderUserId, (handler, channel) =>
             {
                 if (handler.OnMessageReceived != null)
@@ -351,13 +356,7 @@ namespace SendBird
                 }
             }
 
-            NotifyClient(channelUrl, null, (handler, channel) =>
-            {
-                if (handler.OnTypingStatusUpdated != null)
-                {
-                    handler.OnTypingStatusUpdated(channel);
-                }
-            });
+            NotifyTyping(channelUrl);
         }
 
         /// <summary>Messages before the given ID, oldest first, at most limit of them.</summary>
@@ -414,6 +413,17 @@ namespace SendBird
             {
                 Dispatch(() => raise(handler, channel));
             }
+        }
+
+        private static void NotifyTyping(string channelUrl)
+        {
+            NotifyClient(channelUrl, null, (handler, channel) =>
+            {
+                if (handler.OnTypingStatusUpdated != null)
+                {
+                    handler.OnTypingStatusUpdated(channel);
+                }
+            });
         }
 
         private static void RunCallbacks()
