@@ -675,7 +675,7 @@ namespace APICommon
         /// <typeparam name="TInput"></typeparam>
         /// <typeparam name="TOutput"></typeparam>
         /// <returns></returns>
-        public static TOutput SendRestRequest<TInput, TOutput>(string endpointUrl, string method, object data, bool compress, bool async)
+        public static TOutput SendRestRequest<TInput, TOutput>(string endpointUrl, string method, object data, bool compress = false, bool async = false)
         {
             LogWriter.Debug(string.Format("Sending RestRequest (no timeout specified) Endpoint[{0}] Method[{1}] Compressed[{2}] DataObject[{3}] Async[{4}]", endpointUrl, method, compress, data.ToString(), async));
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using APICommon.ActionTracking;
+using Action = APICommon.ActionTracking.Action;
 using log4net;
 
 namespace APICommon.AutoSync

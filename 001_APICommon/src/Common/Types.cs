@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using HtmlAgilityPack;
 using System.Xml.Serialization;
 using log4net;
-using XmlHelperLib;
-using APICommon.Web.API.Response;
-using ScrapingCommon.Common;
 
 namespace APICommon.Common
 {    

@@ -688,6 +688,63 @@ namespace APICommon.StoreConfigurations
 		}
 	}
 
+	internal class AmazonMp3 : StoreConfiguration
+	{
+		public override string Key
+		{
+			get { return "AmazonMp3"; }
+			set { }
+		}
+		public override string FriendlyName
+		{
+			get { return "Amazon Mp3"; }
+			set { }
+		}
+		public override bool UseAffiliateTag
+		{
+			get { return true; }
+			set { }
+		}
+		public override string AffiliateTag
+		{
+			get { return "tag"; }
+			set { }
+		}
+		public override string AffiliateId
+		{
+			get { return "YOUR_ASSOCIATE_TAG"; }
+			set { }
+		}
+		protected override string ViewCartURL
+		{
+			get { return "http://www.amazon.com/gp/cart/view.html/ref=gno_flyout_viewcart?ie=UTF8"; }
+			set { }
+		}
+
+		protected override string CartLoginURL
+		{
+			get
+			{
+				return "https://www.amazon.com/ap/signin?"
+					+ "_encoding=UTF8"
+					+ "&openid.assoc_handle=usflex"
+					+ "&openid.claimed_id=http%3A%2F%2Fspecs.openid.net%2Fauth%2F2.0%2Fidentifier_select"
+					+ "&openid.identity=http%3A%2F%2Fspecs.openid.net%2Fauth%2F2.0%2Fidentifier_select"
+					+ "&openid.mode=checkid_setup"
+					+ "&openid.ns=http%3A%2F%2Fspecs.openid.net%2Fauth%2F2.0"
+					+ "&openid.ns.pape=http%3A%2F%2Fspecs.openid.net%2Fextensions%2Fpape%2F1.0"
+					+ "&openid.pape.max_auth_age=0";
+			}
+			set { }
+		}
+
+		public override bool CartRequiresLogin
+		{
+			get { return true; }
+			set { }
+		}
+	}
+
 	internal class DJTunes : StoreConfiguration
 	{
 		public override string Key

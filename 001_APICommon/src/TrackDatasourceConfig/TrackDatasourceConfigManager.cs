@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using APICommon.Common;
-using APICommon.Identifying;
 using log4net;
 using Newtonsoft.Json;
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml;
 using System.Xml.Serialization;
@@ -9,7 +10,7 @@ using APICommon;
 using APICommon.Common;
 using log4net;
 
-namespace Core
+namespace APICommon.Common
 {
     public static class SerializerHelper
     {
@@ -139,7 +140,27 @@ namespace Core
             return null;
         }
 
-        internal static T DeserializeFromXml<T>(string xml)
+        /// <summary>
+        /// The XML serialization of the value, as UTF-8 bytes.
+        /// </summary>
+        public static byte[] SerializeToByteArray<T>(T value)
+        {
+            return Encoding.UTF8.GetBytes(SerializeToXml(value));
+        }
+
+        /// <summary>
+        /// The XML serialization of the object as its own runtime type, as UTF-8 bytes.
+        /// </summary>
+        public static byte[] SerializeObjectToByteArray(object value)
+        {
+            using (var stringWriter = new StringWriter())
+            {
+                new XmlSerializer(value.GetType()).Serialize(stringWriter, value);
+                return Encoding.UTF8.GetBytes(stringWriter.ToString());
+            }
+        }
+
+        public static T DeserializeFromXml<T>(string xml)
         {
             LogWriter.Debug("Deserializing XMLLength[" + xml.Length + "] to object [" + (typeof(T) != null ? typeof(T).ToString() : "Unknown Type") + "]");
 
