@@ -69,7 +69,7 @@ namespace APICommon
         /// <summary>
         /// True for a single address of the form name@domain.tld with nothing around it.
         /// </summary>
-        public static bool IsValidEmail(string emailAddress)
+        public static bool IsValidEmail(this string emailAddress)
         {
             if (string.IsNullOrWhiteSpace(emailAddress))
             {
