@@ -27,11 +27,8 @@ namespace APICommon
 
             for (Exception current = exception; current != null; current = current.InnerException)
             {
-                if (current != exception)
-                {
-                    info.Append(" InnerException");
-                }
-                info.AppendFormat("Exception[{0}] Message[{1}]", current.GetType().FullName, current.Message);
+                info.AppendFormat("{0}[{1}] Message[{2}]", current == exception ? "Exception" : " InnerException",
+                    current.GetType().FullName, current.Message);
             }
 
             if (includeStackTrace)
