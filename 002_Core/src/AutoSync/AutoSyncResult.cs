@@ -1,4 +1,3 @@
-using APICommon.Model;
 using System;
 
 namespace Core.AutoSync

@@ -4,7 +4,6 @@ using System.IO;
 using System.Reflection;
 using System.Xml;
 using APICommon.Common;
-using APICommon.Common.Surroundings;
 using ICSharpCode.SharpZipLib.Zip;
 using log4net;
 

@@ -1,8 +1,6 @@
 using System.IO;
 using APICommon;
 using APICommon.Common;
-using APICommon.Managers;
-using APICommon.Types.Settings;
 using log4net;
 
 namespace Core.SyncLogic

@@ -6,6 +6,6 @@ namespace Core.SyncLogic
     public enum SynchWriteAction
     {
         Overwrite,
-        Merge
+        AppendOrSkip
     }
 }

@@ -4,7 +4,6 @@ using System.IO;
 using log4net;
 using System.Reflection;
 using APICommon.Common;
-using Core.Common;
 
 namespace Core.SyncLogic
 {
