@@ -122,7 +122,7 @@ namespace Core
 		public List<string> GetFollowedArtists()
 		{
 			List<string> followedArtists = new List<string>();
-            foreach (TrackFilter filter in _filterManager.GetIncludeFiltersByKey(FilterKey.ARTIST))
+            foreach (TrackFilter filter in _filterManager.GetIncludeFiltersByKey(FilterKey.Artist))
 			{
 				followedArtists.Add(filter.Value.Trim());
 			}
@@ -135,7 +135,7 @@ namespace Core
 		{
 			if(FollowNameIsValid(artistName))
 			{
-				var added = AddFilter(new TrackFilter(FilterKey.ARTIST,"include",artistName.Trim(),APICommon.Common.FilterType.WORD));
+				var added = AddFilter(new TrackFilter(FilterKey.Artist,"include",artistName.Trim(),APICommon.Common.FilterType.Equals));
 				return added;
 			}
 			return false;
@@ -145,12 +145,12 @@ namespace Core
 		{
 			if(FollowNameIsValid(artistName))
 			{
-                // Following always stores a WORD filter. Both the PART and WORD forms are removed
+                // Following always stores an Equals filter. Both the Contains and Equals forms are removed
                 // so that either kind of include filter for this name is cleared.
                 RemoveFilters(new List<TrackFilter>()
                 {
-                    new TrackFilter(FilterKey.ARTIST,"include",artistName.Trim(),APICommon.Common.FilterType.PART),
-                    new TrackFilter(FilterKey.ARTIST,"include",artistName.Trim(),APICommon.Common.FilterType.WORD)
+                    new TrackFilter(FilterKey.Artist,"include",artistName.Trim(),APICommon.Common.FilterType.Contains),
+                    new TrackFilter(FilterKey.Artist,"include",artistName.Trim(),APICommon.Common.FilterType.Equals)
                 });
 			}
 		}
@@ -158,7 +158,7 @@ namespace Core
 		public List<string> GetFollowedPublishingLabels()
 		{
 			List<string> followedLabels = new List<string>();
-            foreach (TrackFilter filter in _filterManager.GetIncludeFiltersByKey(FilterKey.PUBLISHINGLABEL))
+            foreach (TrackFilter filter in _filterManager.GetIncludeFiltersByKey(FilterKey.Label))
 			{
                 followedLabels.Add(filter.Value.Trim());
 			}
@@ -170,7 +170,7 @@ namespace Core
 		{
 			if(FollowNameIsValid(publishingLabelName))
 			{
-				var added = AddFilter(new TrackFilter(FilterKey.PUBLISHINGLABEL,"include",publishingLabelName.Trim(),APICommon.Common.FilterType.WORD));
+				var added = AddFilter(new TrackFilter(FilterKey.Label,"include",publishingLabelName.Trim(),APICommon.Common.FilterType.Equals));
 				return added;
 			}
 			return false;
@@ -180,12 +180,12 @@ namespace Core
 		{
 			if(FollowNameIsValid(publishingLabelName))
 			{
-                // Both the PART and WORD forms are removed, as with artists, so either kind of
+                // Both the Contains and Equals forms are removed, as with artists, so either kind of
                 // label include filter is cleared.
                 RemoveFilters(new List<TrackFilter>()
                 {
-                    new TrackFilter(FilterKey.PUBLISHINGLABEL,"include",publishingLabelName.Trim(),APICommon.Common.FilterType.PART),
-                    new TrackFilter(FilterKey.PUBLISHINGLABEL,"include",publishingLabelName.Trim(),APICommon.Common.FilterType.WORD)
+                    new TrackFilter(FilterKey.Label,"include",publishingLabelName.Trim(),APICommon.Common.FilterType.Contains),
+                    new TrackFilter(FilterKey.Label,"include",publishingLabelName.Trim(),APICommon.Common.FilterType.Equals)
                 });
 			}
 		}

@@ -715,7 +715,7 @@ namespace Core
             LogWriter.Debug("Requesting TrackPreload job");
             // StartOrQueueJob waits for the current job to end, so this can be called from the end
             // of a fetch job. The overload below gives up instead when the job manager is busy.
-            BackgroundJobManager.StartOrQueueJob(() => BackgroundPreloadTracks(TrackListType.Unknown), "PreloadTracks", "Preloading tracks..", true);
+            BackgroundJobManager.StartOrQueueJob(() => BackgroundPreloadTracks(TrackListType.None), "PreloadTracks", "Preloading tracks..", true);
         }
 
         public void PreloadTracks(TrackListType listType)
@@ -767,7 +767,7 @@ namespace Core
 
             #region Calculate Tracks to preload
 
-            if (listType.Equals(TrackListType.Unknown) || listType.Equals(TrackListType.Playlist))
+            if (listType.Equals(TrackListType.None) || listType.Equals(TrackListType.Playlist))
             {
                 DLL_Track[] nonPreloadedTracks = _playlistManager.GetNonPreloadedTracks().ToArray();
                 // Automatically preload the whole PLAYLIST for preview listening offline
@@ -778,7 +778,7 @@ namespace Core
                 }
             }
 
-            if (listType.Equals(TrackListType.Unknown) || listType.Equals(TrackListType.Shortlist))
+            if (listType.Equals(TrackListType.None) || listType.Equals(TrackListType.Shortlist))
             {
                 DLL_Track[] nonPreloadedTracks = _shortlistManager.GetNonPreloadedTracks().ToArray();
                 //=== Queue shortlist tracks for preload also

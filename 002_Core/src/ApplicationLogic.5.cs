@@ -498,7 +498,7 @@ namespace Core
                 string currentArtist = _playlistManager.GetPlayingTrack().Artist;
                 if (!string.IsNullOrEmpty(currentArtist))
                 {
-                    AddFilter(new TrackFilter(FilterKey.Artist, "exclude", currentArtist, FilterType.Standard));
+                    AddFilter(new TrackFilter(FilterKey.Artist, "exclude", currentArtist, FilterType.Equals));
                 }
             }
 
@@ -550,7 +550,7 @@ namespace Core
                 string currentLabel = _playlistManager.GetPlayingTrack().PublishingLabel;
                 if (!string.IsNullOrEmpty(currentLabel))
                 {
-                    AddFilter(new TrackFilter(FilterKey.Label, "exclude", currentLabel, FilterType.Standard));
+                    AddFilter(new TrackFilter(FilterKey.Label, "exclude", currentLabel, FilterType.Equals));
                 }
             }
 

@@ -44,7 +44,7 @@ namespace Core
         public const int OptimiseAppEveryNoOfDays = 30;
         public const int MaxFilters = 5000;
         public const int FailedApiLoginThrottleThresholdSeconds = 60;
-        public const FilterType FollowIgnoreFilterType = FilterType.Following;
+        public const FilterType FollowIgnoreFilterType = FilterType.Equals;
 
         private const string SupportPageURL = "http://www.musicapp.example/Support";
         private const string PrivacyPolicyPageURL = "http://www.musicapp.example/assets/legal/privacy.txt";

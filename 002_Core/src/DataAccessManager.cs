@@ -1961,8 +1961,8 @@ namespace Core
 
             switch (typesToLoad)
             {
-                case MusicFileTypes.None:
-                    // When the type is None, tracks are limited to those whose Prices mention wav,
+                case MusicFileTypes.Track:
+                    // When the type is Track, tracks are limited to those whose Prices mention wav,
                     // mp3 or aif. Stem keeps those mentioning "stem-". Any other value applies no
                     // filter.
                     whereClause = " where Prices like '%wav%' or Prices like '%mp3%' or Prices like '%aif%' COLLATE NOCASE";

@@ -2466,7 +2466,7 @@ namespace Core
 
                     if (credentials != null && credentials.HasCredentials())
                     {
-                        authenticated = AuthenticationManager.Authenticate(ContentFetcher,
+                        authenticated = Authentication.AuthenticationManager.Authenticate(ContentFetcher,
                             Configuration.AuthenticationURL,
                             Configuration.AuthenticationHeaders,
                             Configuration.AuthenticationParameters,
@@ -2864,27 +2864,27 @@ namespace Core
             {
                 foreach (var format in Configuration.AvailableFormats)
                 {
-                    if (format.Equals(ValidMusicFormat.WAV) ||
-                        format.Equals(ValidMusicFormat.AIFF) ||
-                        format.Equals(ValidMusicFormat.FLAC))
+                    if (format.Equals(ValidMusicFormat.Wav) ||
+                        format.Equals(ValidMusicFormat.Aiff) ||
+                        format.Equals(ValidMusicFormat.Flac))
                     {
                         var newPriceData = new PriceData(rawPriceData.Price, rawPriceData.CurrencyIndicator, rawPriceData.CurrencyCode, Configuration.LossyFormatKey, catNumber);
                         returnFormats.Add(newPriceData);
                     }
 
-                    if (format.Equals(ValidMusicFormat.MP3))
+                    if (format.Equals(ValidMusicFormat.MpThree256))
                     {
                         var newPriceData = new PriceData(AddLosslessWeighting(rawPriceData.Price, rawPriceData.CurrencyCode), rawPriceData.CurrencyIndicator, rawPriceData.CurrencyCode, Configuration.LosslessFormatKey, catNumber);
                         returnFormats.Add(newPriceData);
                     }
 
-                    if (format.Equals(ValidMusicFormat.WAV_Stems))
+                    if (format.Equals(ValidMusicFormat.StemLossless))
                     {
                         var newPriceData = new PriceData(rawPriceData.Price, rawPriceData.CurrencyIndicator, rawPriceData.CurrencyCode, Configuration.LossyStemFormatKey, catNumber);
                         returnFormats.Add(newPriceData);
                     }
 
-                    if (format.Equals(ValidMusicFormat.MP3_Stems))
+                    if (format.Equals(ValidMusicFormat.StemLossy))
                     {
                         var newPriceData = new PriceData(AddLosslessWeighting(rawPriceData.Price, rawPriceData.CurrencyCode), rawPriceData.CurrencyIndicator, rawPriceData.CurrencyCode, Configuration.LosslessStemFormatKey, catNumber);
                         returnFormats.Add(newPriceData);

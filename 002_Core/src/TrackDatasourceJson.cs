@@ -394,16 +394,16 @@ namespace Core
                             foreach (var validMusicFormat in Configuration.AvailableFormats)
                             {
                                 // if the source has a link from a track to an associated ogg or flac file, then this is added from CompareTracks() in TrackComparisonManager
-                                if (validMusicFormat.Equals(ValidMusicFormat.mp3) ||
-                                    validMusicFormat.Equals(ValidMusicFormat.wav) ||
-                                    validMusicFormat.Equals(ValidMusicFormat.aiff))
+                                if (validMusicFormat.Equals(ValidMusicFormat.MpThree256) ||
+                                    validMusicFormat.Equals(ValidMusicFormat.Wav) ||
+                                    validMusicFormat.Equals(ValidMusicFormat.Aiff))
                                 {
                                     var lossyPriceData = new PriceData(priceData.Price, priceData.CurrencyIndicator, priceData.CurrencyCode, Configuration.LossyFormatKey, catNumber);
 
                                     priceDataSet.Add(lossyPriceData);
                                 }
 
-                                if (validMusicFormat.Equals(ValidMusicFormat.flac))
+                                if (validMusicFormat.Equals(ValidMusicFormat.Flac))
                                 {
                                     // Lossless prices are the base price after
                                     // AddLosslessWeighting, using the same currency and catalogue
@@ -413,14 +413,14 @@ namespace Core
                                     priceDataSet.Add(losslessPriceData);
                                 }
 
-                                if (validMusicFormat.Equals(ValidMusicFormat.mp3StemPackage))
+                                if (validMusicFormat.Equals(ValidMusicFormat.StemLossy))
                                 {
                                     var lossyStemPriceData = new PriceData(priceData.Price, priceData.CurrencyIndicator, priceData.CurrencyCode, Configuration.LossyStemFormatKey, catNumber);
 
                                     priceDataSet.Add(lossyStemPriceData);
                                 }
 
-                                if (validMusicFormat.Equals(ValidMusicFormat.flacStemPackage))
+                                if (validMusicFormat.Equals(ValidMusicFormat.StemLossless))
                                 {
                                     var losslessStemPriceData = new PriceData(AddLosslessWeighting(priceData.Price, priceData.CurrencyCode), priceData.CurrencyIndicator, priceData.CurrencyCode, Configuration.LosslessStemFormatKey, catNumber);
 

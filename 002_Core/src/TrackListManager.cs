@@ -1,10 +1,8 @@
 using APICommon.Common;
-using APICommon.Providers;
 using Core.AutoSync;
 using Core.MediaPlayer;
 using Core.WebClientWrapper;
 using log4net;
-using Plugins.Datasources;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

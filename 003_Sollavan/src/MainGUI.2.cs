@@ -130,7 +130,7 @@ namespace Sollavan
                 {
                     // Each Follow entry carries a ready-made include filter as its Tag.
                     // IncludeFilterMenuButtonClick reads that filter instead of the track.
-                    Common.TrackFilter filter = new Common.TrackFilter(Common.FilterKey.Artist, "include", trackItem.Artist, Common.FilterType.Text);
+                    Common.TrackFilter filter = new Common.TrackFilter(Common.FilterKey.Artist, "include", trackItem.Artist, Common.FilterType.Equals);
                     ToolStripButton toolStripIncludeArtistFilterButton = new ToolStripButton()
                     { Text = "Artist \"" + trackItem.Artist + "\"", Tag = filter };
                     toolStripIncludeArtistFilterButton.Click += IncludeFilterMenuButtonClick;
@@ -140,7 +140,7 @@ namespace Sollavan
                 //Remixer
                 if ((trackItem != null) && (!String.IsNullOrEmpty(trackItem.Remixer)))
                 {
-                    Common.TrackFilter filter = new Common.TrackFilter(Common.FilterKey.Remixer, "include", trackItem.Remixer, Common.FilterType.Text);
+                    Common.TrackFilter filter = new Common.TrackFilter(Common.FilterKey.Remixer, "include", trackItem.Remixer, Common.FilterType.Equals);
                     ToolStripButton toolStripIncludeRemixerFilterButton = new ToolStripButton()
                     { Text = "Remixer \"" + trackItem.Remixer + "\"", Tag = filter };
                     toolStripIncludeRemixerFilterButton.Click += IncludeFilterMenuButtonClick;
@@ -153,7 +153,7 @@ namespace Sollavan
                     // Unlike Get more by, Follow by label has no pseudo-label exclusion. Tracks
                     // labelled "Direct from artist" or "Soundcloud" can still be followed by
                     // label.
-                    Common.TrackFilter filter = new Common.TrackFilter(Common.FilterKey.Label, "include", trackItem.PublishingLabel, Common.FilterType.Text);
+                    Common.TrackFilter filter = new Common.TrackFilter(Common.FilterKey.Label, "include", trackItem.PublishingLabel, Common.FilterType.Equals);
                     ToolStripButton toolStripIncludeLabelFilterButton = new ToolStripButton()
                     { Text = "Label \"" + trackItem.PublishingLabel + "\"", Tag = filter };
                     toolStripIncludeLabelFilterButton.Click += IncludeFilterMenuButtonClick;

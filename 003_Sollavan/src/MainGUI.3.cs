@@ -861,10 +861,10 @@ namespace Sollavan
             {
                 // The menu state is updated and both lists are cleared before the view loads, so
                 // no rows from the previous view remain.
-                UpdateShowMenuCheckedState(MusicFileTypes.Tracks);
+                UpdateShowMenuCheckedState(MusicFileTypes.Track);
                 ClearPlaylistGUI();
                 ClearShortlistGUI();
-                _applicationController.LoadViewOfTrackListData(MusicFileTypes.Tracks);
+                _applicationController.LoadViewOfTrackListData(MusicFileTypes.Track);
             }
         }
 
@@ -872,10 +872,10 @@ namespace Sollavan
         {
             if (!BackgroundJobManager.IsProcessing(true))
             {
-                UpdateShowMenuCheckedState(MusicFileTypes.Stems);
+                UpdateShowMenuCheckedState(MusicFileTypes.Stem);
                 ClearPlaylistGUI();
                 ClearShortlistGUI();
-                _applicationController.LoadViewOfTrackListData(MusicFileTypes.Stems);
+                _applicationController.LoadViewOfTrackListData(MusicFileTypes.Stem);
             }
         }
 
@@ -908,10 +908,10 @@ namespace Sollavan
                 case MusicFileTypes.All:
                     allToolStripMenuItem.Checked = true;
                     break;
-                case MusicFileTypes.Tracks:
+                case MusicFileTypes.Track:
                     justTracksToolStripMenuItem.Checked = true;
                     break;
-                case MusicFileTypes.Stems:
+                case MusicFileTypes.Stem:
                     justStemsToolStripMenuItem.Checked = true;
                     break;
                 default:

@@ -81,21 +81,21 @@ namespace Sollavan
 
                     if (!string.IsNullOrEmpty(selectedTrack.Artist))
                     {
-                        var trackFilter = new TrackFilter(FilterKey.Artist, "include", selectedTrack.Artist, FilterType.Custom);
+                        var trackFilter = new TrackFilter(FilterKey.Artist, "include", selectedTrack.Artist, FilterType.Equals);
                         var includeArtistMenuItem = new ToolStripButton { Text = "Artist \"" + selectedTrack.Artist + "\"", Tag = trackFilter };
                         includeArtistMenuItem.Click += new EventHandler(IncludeFilterMenuButtonClick);
                         followMenu.DropDownItems.Add(includeArtistMenuItem);
                     }
                     if (!string.IsNullOrEmpty(selectedTrack.Remixer))
                     {
-                        var trackFilter = new TrackFilter(FilterKey.Remixer, "include", selectedTrack.Remixer, FilterType.Custom);
+                        var trackFilter = new TrackFilter(FilterKey.Remixer, "include", selectedTrack.Remixer, FilterType.Equals);
                         var includeRemixerMenuItem = new ToolStripButton { Text = "Remixer \"" + selectedTrack.Remixer + "\"", Tag = trackFilter };
                         includeRemixerMenuItem.Click += new EventHandler(IncludeFilterMenuButtonClick);
                         followMenu.DropDownItems.Add(includeRemixerMenuItem);
                     }
                     if (!string.IsNullOrEmpty(selectedTrack.PublishingLabel))
                     {
-                        var trackFilter = new TrackFilter(FilterKey.Label, "include", selectedTrack.PublishingLabel, FilterType.Custom);
+                        var trackFilter = new TrackFilter(FilterKey.Label, "include", selectedTrack.PublishingLabel, FilterType.Equals);
                         var includeLabelMenuItem = new ToolStripButton { Text = "Label \"" + selectedTrack.PublishingLabel + "\"", Tag = trackFilter };
                         includeLabelMenuItem.Click += new EventHandler(IncludeFilterMenuButtonClick);
                         followMenu.DropDownItems.Add(includeLabelMenuItem);
@@ -110,7 +110,7 @@ namespace Sollavan
 
                     if (!string.IsNullOrEmpty(selectedTrack.Artist))
                     {
-                        var trackFilter = new TrackFilter(FilterKey.Artist, "exclude", selectedTrack.Artist, FilterType.Custom);
+                        var trackFilter = new TrackFilter(FilterKey.Artist, "exclude", selectedTrack.Artist, FilterType.Equals);
                         // The number in brackets is what FilterManager.TestFilter returns for this
                         // filter against the current playlist, computed while the menu opens. For
                         // example, "Artist "X" (4)" shows 4.
@@ -120,14 +120,14 @@ namespace Sollavan
                     }
                     if (!string.IsNullOrEmpty(selectedTrack.Remixer))
                     {
-                        var trackFilter = new TrackFilter(FilterKey.Remixer, "exclude", selectedTrack.Remixer, FilterType.Custom);
+                        var trackFilter = new TrackFilter(FilterKey.Remixer, "exclude", selectedTrack.Remixer, FilterType.Equals);
                         var excludeRemixerMenuItem = new ToolStripButton { Text = string.Format("Remixer \"{0}\" ({1})", selectedTrack.Remixer, FilterManager.TestFilter(trackFilter, _applicationController.GetPlaylistArray())), Tag = trackFilter };
                         excludeRemixerMenuItem.Click += new EventHandler(ExcludeFilterMenuButtonClick);
                         ignoreMenu.DropDownItems.Add(excludeRemixerMenuItem);
                     }
                     if (!string.IsNullOrEmpty(selectedTrack.PublishingLabel))
                     {
-                        var trackFilter = new TrackFilter(FilterKey.Label, "exclude", selectedTrack.PublishingLabel, FilterType.Custom);
+                        var trackFilter = new TrackFilter(FilterKey.Label, "exclude", selectedTrack.PublishingLabel, FilterType.Equals);
                         var excludeLabelMenuItem = new ToolStripButton { Text = string.Format("Label \"{0}\" ({1})", selectedTrack.PublishingLabel, FilterManager.TestFilter(trackFilter, _applicationController.GetPlaylistArray())), Tag = trackFilter };
                         excludeLabelMenuItem.Click += new EventHandler(ExcludeFilterMenuButtonClick);
                         ignoreMenu.DropDownItems.Add(excludeLabelMenuItem);
@@ -137,7 +137,7 @@ namespace Sollavan
                     if (selectedTrack.Genres.Count > 0)
                         foreach (string genre in selectedTrack.Genres)
                         {
-                            var trackFilter = new TrackFilter(FilterKey.Genre, "exclude", genre, FilterType.Custom);
+                            var trackFilter = new TrackFilter(FilterKey.Genre, "exclude", genre, FilterType.Equals);
                             var excludeGenreMenuItem = new ToolStripButton { Text = string.Format("Genre \"{0}\" ({1})", genre, FilterManager.TestFilter(trackFilter, _applicationController.GetPlaylistArray())), Tag = trackFilter };
                             excludeGenreMenuItem.Click += new EventHandler(ExcludeFilterMenuButtonClick);
                             ignoreMenu.DropDownItems.Add(excludeGenreMenuItem);

@@ -11,6 +11,7 @@ namespace APICommon.TrackDatasourceConfig
         Wav = 3,
         Aiff = 4,
         StemLossy = 5,
-        StemLossless = 6
+        StemLossless = 6,
+        Flac = 7
     }
 }

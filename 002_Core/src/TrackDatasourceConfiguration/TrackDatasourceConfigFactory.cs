@@ -6,7 +6,6 @@ using System.Reflection;
 using APICommon.Common;
 using APICommon.TrackDatasourceConfig;
 using Core.DataAccess;
-using Core.Database;
 
 namespace Core.TrackDatasourceConfiguration
 { 
@@ -772,7 +771,7 @@ namespace Core.TrackDatasourceConfiguration
             retConfig.CanSearch = false;
             retConfig.CanGetCharts = false;
             retConfig.CanRecheckPrices = false;
-            retConfig.AvailableFormats = new List<ValidMusicFormat> { ValidMusicFormat.AAC, ValidMusicFormat.FLAC };
+            retConfig.AvailableFormats = new List<APICommon.TrackDatasourceConfig.ValidMusicFormat> { APICommon.TrackDatasourceConfig.ValidMusicFormat.StemLossy, APICommon.TrackDatasourceConfig.ValidMusicFormat.StemLossless };
             retConfig.LossyStemFormatKey = "stem-lossy";
             retConfig.LosslessStemFormatKey = "stem-lossless";
             // Stems set LosslessWeighting to 0 and use DoubleLossy, unlike the 0.75 per-track
@@ -1056,9 +1055,9 @@ namespace Core.TrackDatasourceConfiguration
                 TaxRate = 0,
                 LosslessWeighting = 0,
                 LosslessChargeType = LosslessChargeType.DoubleLossy,
-                AvailableFormats = new List<ValidMusicFormat>
+                AvailableFormats = new List<APICommon.TrackDatasourceConfig.ValidMusicFormat>
                 {
-                    ValidMusicFormat.FLAC
+                    APICommon.TrackDatasourceConfig.ValidMusicFormat.StemLossless
                 },
                 LossyFormatKey = "mp3",
                 LosslessFormatKey = "wav",
@@ -1300,7 +1299,7 @@ namespace Core.TrackDatasourceConfiguration
             retConfig.CanSearch = false;
             retConfig.CanGetCharts = false;
             retConfig.CanRecheckPrices = false;
-            retConfig.AvailableFormats = new List<ValidMusicFormat> { ValidMusicFormat.AAC, ValidMusicFormat.FLAC };
+            retConfig.AvailableFormats = new List<APICommon.TrackDatasourceConfig.ValidMusicFormat> { APICommon.TrackDatasourceConfig.ValidMusicFormat.StemLossy, APICommon.TrackDatasourceConfig.ValidMusicFormat.StemLossless };
             retConfig.LossyStemFormatKey = "stem-lossy";
             retConfig.LosslessStemFormatKey = "stem-lossless";
             retConfig.LosslessWeighting = 0;
@@ -1463,7 +1462,7 @@ namespace Core.TrackDatasourceConfiguration
                 new PostProcess("get-from-url", "parse-json", "preview_mp3_128_url"),
                 new PostProcess("replace", @"\/", "/")
             };
-            retConfig.AvailableFormats = new List<ValidMusicFormat> { ValidMusicFormat.MP3 };
+            retConfig.AvailableFormats = new List<APICommon.TrackDatasourceConfig.ValidMusicFormat> { APICommon.TrackDatasourceConfig.ValidMusicFormat.MpThree256 };
             retConfig.LossyFormatKey = "mp3";
             retConfig.TimeSensitivePreviews = true;
 			retConfig.RelaxPreviewMediaRestrictions = true;
@@ -1767,7 +1766,7 @@ namespace Core.TrackDatasourceConfiguration
             retConfig.CanSearch = false;
             retConfig.CanRecheckPrices = false;
             retConfig.CanGetCharts = false;
-            retConfig.AvailableFormats = new List<ValidMusicFormat> { ValidMusicFormat.AAC, ValidMusicFormat.FLAC };
+            retConfig.AvailableFormats = new List<APICommon.TrackDatasourceConfig.ValidMusicFormat> { APICommon.TrackDatasourceConfig.ValidMusicFormat.StemLossy, APICommon.TrackDatasourceConfig.ValidMusicFormat.StemLossless };
             retConfig.LossyStemFormatKey = "stem-lossy";
             retConfig.LosslessStemFormatKey = "stem-lossless";
             retConfig.LosslessWeighting = 0;
