@@ -158,7 +158,7 @@ namespace Core
                         LogWriter.Debug(string.Concat("Removing track from shortlist [", track.Title, "]"));
 
                         // remove track from the source
-                        if (_shortlistManager.RemoveTrackFromList(track, recordForAutoSync))
+                        if (_shortlistManager.RemoveTrackFromList(track, recordForAutoSync, false))
                         {
                             LogWriter.Debug(string.Concat("Removing track from shortlist GUI [", track.Title, "]"));
 
@@ -211,7 +211,7 @@ namespace Core
             LogWriter.Debug(string.Concat("Removing track from shortlist [", trackToRemove.Title, "]"));
             
             // remove track from the source
-            if (_shortlistManager.RemoveTrackFromList(trackToRemove, recordForAutoSync))
+            if (_shortlistManager.RemoveTrackFromList(trackToRemove, recordForAutoSync, false))
             {
                 LogWriter.Debug(string.Concat("Removing track from shortlist GUI [", trackToRemove.Title, "]"));
 
