@@ -1522,7 +1522,7 @@ namespace Core
 
         public bool SupportsLosslessFormat()
         {
-            return !LosslessChargeType.Equals(LosslessChargeType.Impossible);
+            return !LosslessChargeType.Equals(LosslessChargeType.Unavailable);
         }
 
         public string GetCurrentGenre()
@@ -2281,7 +2281,7 @@ namespace Core
             // a format is taken as it stands.
             if (lossless && string.IsNullOrEmpty(trackPrice.Format))
             {
-                if (!LosslessChargeType.Equals(LosslessChargeType.Impossible))
+                if (!LosslessChargeType.Equals(LosslessChargeType.Unavailable))
                 {
                     returnValue = AddLosslessWeighting(returnValue, trackPrice.Currency);
                 }
@@ -2318,11 +2318,11 @@ namespace Core
         {
             switch (CurrencyDefinitionType)
             {
-                case CurrencyDefinitionTypes.HardCoded:
+                case CurrencyDefinitionTypes.Fixed:
                     return FixedCurrencyCode;
-                case CurrencyDefinitionTypes.UserSpecified:
+                case CurrencyDefinitionTypes.UserDefined:
                     return UserDefinedCurrencyCode;
-                case CurrencyDefinitionTypes.GeoLocation:
+                case CurrencyDefinitionTypes.Dynamic:
                     return CurrencyCodeFromGeoLocation(GeoLocationCountryCode);
             }
 
@@ -2351,26 +2351,26 @@ namespace Core
         }
 
         /// <summary>
-        /// With the default weighting of 1: ChargeSeperately turns 1.00 into 2.00, and UseAlone
-        /// makes the price 1.00 whatever the base price was. NA leaves the price unchanged.
+        /// With the default weighting of 1: Surcharge turns 1.00 into 2.00, and Absolute
+        /// makes the price 1.00 whatever the base price was. None leaves the price unchanged.
         /// </summary>
         public double AddLosslessWeighting(double price, string currencyCode)
         {
-            if (!LosslessChargeType.Equals(LosslessChargeType.NA))
+            if (!LosslessChargeType.Equals(LosslessChargeType.None))
             {
                 var addPrice = GetLosslessWeighting(currencyCode, price);
 
-                if (LosslessChargeType.Equals(LosslessChargeType.ChargeSeperately))
+                if (LosslessChargeType.Equals(LosslessChargeType.Surcharge))
                 {
                     price = price + addPrice;
                 }
 
-                if (LosslessChargeType.Equals(LosslessChargeType.UseAlone))
+                if (LosslessChargeType.Equals(LosslessChargeType.Absolute))
                 {
                     price = addPrice;
                 }
 
-                if (LosslessChargeType.Equals(LosslessChargeType.Impossible))
+                if (LosslessChargeType.Equals(LosslessChargeType.Unavailable))
                 {
                     price = 999999;
                 }

@@ -76,10 +76,10 @@ namespace Core
 
 			TaxRate = 0;
 			LosslessWeighting = 0;
-			LosslessChargeType = APICommon.Common.LosslessChargeType.LosslessWeightingPrice;
+			LosslessChargeType = APICommon.Common.LosslessChargeType.Absolute;
 
 			CurrencyNeedsSettingOnSession = false;
-			CurrencyDefinitionType = APICommon.Common.CurrencyDefinitionTypes.FixedCurrencyCode;
+			CurrencyDefinitionType = APICommon.Common.CurrencyDefinitionTypes.Fixed;
 			FixedCurrencyCode = "USD";
 		}
 

@@ -50,11 +50,11 @@ namespace Core
             this.TaxRate = 0.0d;
 
             this.LosslessWeighting = 0d;
-            this.LosslessChargeType = LosslessChargeType.NEVER;
+            this.LosslessChargeType = LosslessChargeType.Unavailable;
 
             this.CurrencyNeedsSettingOnSession = false;
 
-            this.CurrencyDefinitionType = CurrencyDefinitionTypes.FIXED;
+            this.CurrencyDefinitionType = CurrencyDefinitionTypes.Fixed;
             this.FixedCurrencyCode = "USD";
 		}
 

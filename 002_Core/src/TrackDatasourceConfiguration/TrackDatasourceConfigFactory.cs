@@ -435,11 +435,11 @@ namespace Core.TrackDatasourceConfiguration
                 DateFormat = "yyyyMMdd",
                 TaxRate = 0,
                 LosslessWeighting = 0.75,
-                LosslessChargeType = LosslessChargeType.PerTrack,
+                LosslessChargeType = LosslessChargeType.Surcharge,
                 LossyFormatKey = "320 MP3",
                 LosslessFormatKey = "WAV",
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Attribute,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Fixed,
                 FixedCurrencyCode = "USD",
                 RelaxPreviewMediaRestrictions = true,
                 CanUseShoppingCart = true
@@ -679,11 +679,11 @@ namespace Core.TrackDatasourceConfiguration
                 TaxRate = 20,                
                 CurrencyCodesForTaxRate = new List<string> { "GBP", "EUR" },
                 LosslessWeighting = 0.75,
-                LosslessChargeType = LosslessChargeType.PerTrack,
+                LosslessChargeType = LosslessChargeType.Surcharge,
                 LossyFormatKey = "320 MP3",
                 LosslessFormatKey = "WAV",
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Parameter,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Dynamic,
                 CartRequiresLogin = true,
                 CartIsMultiItemCapable = true,
                 CartLoginURL = "http://www.beatport.com/cart",
@@ -774,10 +774,10 @@ namespace Core.TrackDatasourceConfiguration
             retConfig.AvailableFormats = new List<APICommon.TrackDatasourceConfig.ValidMusicFormat> { APICommon.TrackDatasourceConfig.ValidMusicFormat.StemLossy, APICommon.TrackDatasourceConfig.ValidMusicFormat.StemLossless };
             retConfig.LossyStemFormatKey = "stem-lossy";
             retConfig.LosslessStemFormatKey = "stem-lossless";
-            // Stems set LosslessWeighting to 0 and use DoubleLossy, unlike the 0.75 per-track
+            // Stems set LosslessWeighting to 0 and use Calculation, unlike the 0.75 per-track
             // weighting they would otherwise inherit.
             retConfig.LosslessWeighting = 0;
-            retConfig.LosslessChargeType = LosslessChargeType.DoubleLossy;
+            retConfig.LosslessChargeType = LosslessChargeType.Calculation;
             // Only the root array changes. Every other scrape item is inherited from the Beatport
             // setup.
             retConfig.HtmlScrapeConfig.RootTracksPath = CreateJsonRootNodeScrapeItem("stems");
@@ -847,11 +847,11 @@ namespace Core.TrackDatasourceConfiguration
                 DateFormat = @"MMMM yyyy",
                 TaxRate = 0,
                 LosslessWeighting = 0.46,
-                LosslessChargeType = LosslessChargeType.PerTrack,
+                LosslessChargeType = LosslessChargeType.Surcharge,
                 LossyFormatKey = "320 MP3",
                 LosslessFormatKey = "WAV",
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Parameter,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Dynamic,
                 CanUseShoppingCart = true,
                 MaxPreviewSeconds = 120,
                 PreviewDomain = "cloudfront.net",
@@ -955,11 +955,11 @@ namespace Core.TrackDatasourceConfiguration
                 DateFormat = @"dd MMMM yyyy",
                 TaxRate = 0,
                 LosslessWeighting = 0.104,
-                LosslessChargeType = LosslessChargeType.PerTrack,
+                LosslessChargeType = LosslessChargeType.Surcharge,
                 LossyFormatKey = "320 MP3",
                 LosslessFormatKey = "WAV",
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Attribute,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Fixed,
                 FixedCurrencyCode = "GBP",
                 CanUseShoppingCart = true,
                 PreviewDomain = "assets.boomkat.com"
@@ -1054,7 +1054,7 @@ namespace Core.TrackDatasourceConfiguration
                 UseAffiliateTag = false,
                 TaxRate = 0,
                 LosslessWeighting = 0,
-                LosslessChargeType = LosslessChargeType.DoubleLossy,
+                LosslessChargeType = LosslessChargeType.Calculation,
                 AvailableFormats = new List<APICommon.TrackDatasourceConfig.ValidMusicFormat>
                 {
                     APICommon.TrackDatasourceConfig.ValidMusicFormat.StemLossless
@@ -1064,7 +1064,7 @@ namespace Core.TrackDatasourceConfiguration
                 LossyStemFormatKey = "stem-lossy",
                 LosslessStemFormatKey = "stem-lossless",
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Attribute,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Fixed,
                 FixedCurrencyCode = "USD",
                 CartRequiresLogin = true,
                 CartLoggedInString = "Profile",
@@ -1211,11 +1211,11 @@ namespace Core.TrackDatasourceConfiguration
                 UseAffiliateTag = true,
                 TaxRate = 0,
                 LosslessWeighting = 1.99,
-                LosslessChargeType = LosslessChargeType.PerAlbum,
+                LosslessChargeType = LosslessChargeType.Surcharge,
                 LossyFormatKey = "mp3_192",
                 LosslessFormatKey = "wav",
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Parameter,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Dynamic,
                 CartRequiresLogin = false,
                 CartLoginURL = "https://www.junodownload.com/cart/",
                 ViewCartURL = "https://www.junodownload.com/cart/",
@@ -1303,7 +1303,7 @@ namespace Core.TrackDatasourceConfiguration
             retConfig.LossyStemFormatKey = "stem-lossy";
             retConfig.LosslessStemFormatKey = "stem-lossless";
             retConfig.LosslessWeighting = 0;
-            retConfig.LosslessChargeType = LosslessChargeType.DoubleLossy;
+            retConfig.LosslessChargeType = LosslessChargeType.Calculation;
             return retConfig;
         }
 
@@ -1545,11 +1545,11 @@ namespace Core.TrackDatasourceConfiguration
                 UseAffiliateTag = true,
                 TaxRate = 0,
                 LosslessWeighting = 0,
-                LosslessChargeType = LosslessChargeType.DoubleLossy,
+                LosslessChargeType = LosslessChargeType.Calculation,
                 LossyFormatKey = "mp3",
                 LosslessFormatKey = "wav",
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Attribute,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Fixed,
                 FixedCurrencyCode = "USD",
                 CartRequiresLogin = true,
                 CartLoggedInString = "top-menu-logout",
@@ -1682,11 +1682,11 @@ namespace Core.TrackDatasourceConfiguration
                 DateFormat = @"yyyy-MM-dd",
                 TaxRate = 0,
                 LosslessWeighting = 0.75,
-                LosslessChargeType = LosslessChargeType.PerTrack,
+                LosslessChargeType = LosslessChargeType.Surcharge,
                 LossyFormatKey = "mp3",
                 LosslessFormatKey = "wav",
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Attribute,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Fixed,
                 FixedCurrencyCode = "USD",
                 CartRequiresLogin = true,
                 CartLoggedInString = @"class=""user-dropdown""",
@@ -1770,7 +1770,7 @@ namespace Core.TrackDatasourceConfiguration
             retConfig.LossyStemFormatKey = "stem-lossy";
             retConfig.LosslessStemFormatKey = "stem-lossless";
             retConfig.LosslessWeighting = 0;
-            retConfig.LosslessChargeType = LosslessChargeType.DoubleLossy;
+            retConfig.LosslessChargeType = LosslessChargeType.Calculation;
             return retConfig;
         }
 
@@ -1831,9 +1831,9 @@ namespace Core.TrackDatasourceConfiguration
                 UserAgent = ApplicationLogic.UserAgentString,
                 TaxRate = 0,
                 LosslessWeighting = 1.99,
-                LosslessChargeType = LosslessChargeType.PerAlbum,
+                LosslessChargeType = LosslessChargeType.Surcharge,
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Attribute,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Fixed,
                 FixedCurrencyCode = "EUR",
                 CartRequiresLogin = false,
                 CartLoginURL = "https://www.whatpeopleplay.com/profile/login/",
