@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using Core;
+using Xunit;
+
+namespace Sollavan.Tests
+{
+    /// <summary>
+    /// A fresh data store and a copy of the shipped iso.s3db for the tests that touch Core's static
+    /// state (CurrencyManager, ContentFetcher's proxy). Requests go to a closed local port, so a
+    /// datasource that follows a link fails at once instead of reaching a store.
+    /// </summary>
+    public class CoreFixture : IDisposable
+    {
+        public string Folder { get; } = Path.Combine(Path.GetTempPath(), "sollavan-tests-" + Guid.NewGuid().ToString("N"));
+        public DataAccessManager DataAccessManager { get; }
+
+        public CoreFixture()
+        {
+            Directory.CreateDirectory(Folder);
+            ContentFetcher.SetProxy(new WebProxy("http://127.0.0.1:9"));
+            DataAccessManager = new DataAccessManager(Path.Combine(Folder, "sollavan.s3db"));
+
+            var isoCopy = Path.Combine(Folder, "iso.s3db");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iso.s3db"), isoCopy);
+            var currencyDatabase = new DatabaseManager(isoCopy, "CurrencyTests");
+            currencyDatabase.PrepareStatement("AddRate", "insert into ExchangeRates (SourceCode, TargetCode, Rate, LastRefreshed) values (@SourceCode, @TargetCode, @Rate, @LastRefreshed)");
+            currencyDatabase.ExecutePreparedNonQuery("AddRate", new Dictionary<string, object>
+            {
+                { "SourceCode", "GBP" }, { "TargetCode", "EUR" }, { "Rate", 1.25 }, { "LastRefreshed", DatabaseManager.DateTimeToStringForDB(DateTime.Now) }
+            });
+            CurrencyManager.Setup(currencyDatabase);
+        }
+
+        public string WriteFile(string name, string content)
+        {
+            var path = Path.Combine(Folder, name);
+            File.WriteAllText(path, content);
+            return path;
+        }
+
+        public void Dispose()
+        {
+            ContentFetcher.SetProxy(null);
+        }
+    }
+
+    [CollectionDefinition("Core", DisableParallelization = true)]
+    public class CoreCollection : ICollectionFixture<CoreFixture>
+    {
+    }
+}
