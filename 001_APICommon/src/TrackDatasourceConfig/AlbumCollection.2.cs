@@ -3,29 +3,38 @@ using HtmlAgilityPack;
 
 namespace APICommon.TrackDatasourceConfig
 {
+    /// <summary>
+    /// Reads the albums from a JSON array or from the HTML nodes that an album path selected; any
+    /// other source, or none, holds no albums.
+    /// </summary>
     public partial class AlbumCollection
     {
         private int GetCount()
         {
-            var htmlNodes = _collection as HtmlNodeCollection;
-            if (htmlNodes != null)
+            var jsonAlbums = _collection as JsonArray;
+            if (jsonAlbums != null)
             {
-                return htmlNodes.Count;
+                return jsonAlbums.Count;
             }
 
-            var jsonArray = _collection as JsonArray;
-            return jsonArray != null ? jsonArray.Count : 0;
+            var htmlAlbums = _collection as HtmlNodeCollection;
+            if (htmlAlbums != null)
+            {
+                return htmlAlbums.Count;
+            }
+
+            return 0;
         }
 
         private object GetItem(int index)
         {
-            var htmlNodes = _collection as HtmlNodeCollection;
-            if (htmlNodes != null)
+            var jsonAlbums = _collection as JsonArray;
+            if (jsonAlbums != null)
             {
-                return htmlNodes[index];
+                return jsonAlbums[index];
             }
 
-            return ((JsonArray)_collection)[index];
+            return ((HtmlNodeCollection)_collection)[index];
         }
     }
 }
