@@ -9,6 +9,7 @@ using APICommon.InAppMessaging;
 using APICommon.TrackComparison;
 using APICommon.TrackDatasourceConfig;
 using Core.SyncLogic;
+using Core.ThirdPartyAPI;
 using Action = APICommon.ActionTracking.Action;
 
 namespace Core
@@ -889,9 +890,9 @@ namespace Core
                         return new ActionSyncCustomEvent(id, actionDate, actionStatus, eventString2);
 
                     case ActionCode.SyncLastFetchTimesChanged:
-                        var data = SerializerHelper.DeserializeFromXml<DatasourceFetchData>(rawDatabaseActionData);
+                        var fetchData = SerializerHelper.DeserializeFromXml<DatasourceFetchData>(rawDatabaseActionData);
 
-                        return new ActionSyncLastFetchTimesChanged(id, actionDate, actionStatus, data);
+                        return new ActionSyncLastFetchTimesChanged(id, actionDate, actionStatus, fetchData);
 
                     default: throw new Exception("Bad ActionCode[" + actionCode + "] on Load");
                 }

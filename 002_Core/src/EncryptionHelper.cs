@@ -23,6 +23,42 @@ namespace Core
 			return ASCIIEncoding.ASCII.GetString(desCrypto.Key);
 		}
 
+		internal static string Encrypt(string plainText, string passPhrase)
+		{
+			using (Aes aes = CreateAes(passPhrase))
+			{
+				byte[] plainBytes = Encoding.UTF8.GetBytes(plainText);
+				byte[] cipherBytes = aes.CreateEncryptor().TransformFinalBlock(plainBytes, 0, plainBytes.Length);
+				byte[] result = new byte[aes.IV.Length + cipherBytes.Length];
+				aes.IV.CopyTo(result, 0);
+				cipherBytes.CopyTo(result, aes.IV.Length);
+				return Convert.ToBase64String(result);
+			}
+		}
+
+		internal static string Decrypt(string cipherText, string passPhrase)
+		{
+			byte[] cipherBytes = Convert.FromBase64String(cipherText);
+			using (Aes aes = CreateAes(passPhrase))
+			{
+				byte[] iv = new byte[aes.BlockSize / 8];
+				Array.Copy(cipherBytes, iv, iv.Length);
+				aes.IV = iv;
+				byte[] plainBytes = aes.CreateDecryptor().TransformFinalBlock(cipherBytes, iv.Length, cipherBytes.Length - iv.Length);
+				return Encoding.UTF8.GetString(plainBytes);
+			}
+		}
+
+		private static Aes CreateAes(string passPhrase)
+		{
+			Aes aes = Aes.Create();
+			using (Rfc2898DeriveBytes keyBytes = new Rfc2898DeriveBytes(passPhrase, Encoding.UTF8.GetBytes(SecretKey), 1000))
+			{
+				aes.Key = keyBytes.GetBytes(32);
+			}
+			return aes;
+		}
+
 		internal static void EncryptFile(string sInputFilename, string sOutputFilename, string sKey)
 		{
 			FileStream fsInput = new FileStream(sInputFilename,	FileMode.Open,FileAccess.Read);

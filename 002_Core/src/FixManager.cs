@@ -1,4 +1,5 @@
 using System.IO;
+using APICommon;
 using APICommon.Common;
 using log4net;
 
