@@ -42,7 +42,7 @@ namespace Core.InAppMessaging
             }
 
             // The flag is cleared after loading so that the load alone does not trigger a save.
-            _dataAccessManager.LoadInAppMessageQueue();
+            MessageQueue.AddRange(_dataAccessManager.LoadInAppMessageQueue());
             _queueChanged = false;
         }
 
