@@ -6,7 +6,6 @@ using System.Reflection;
 using APICommon.Common;
 using APICommon.TrackDatasourceConfig;
 using Core.DataAccess;
-using Core.Database;
 
 namespace Core.TrackDatasourceConfiguration
 { 
@@ -436,11 +435,11 @@ namespace Core.TrackDatasourceConfiguration
                 DateFormat = "yyyyMMdd",
                 TaxRate = 0,
                 LosslessWeighting = 0.75,
-                LosslessChargeType = LosslessChargeType.PerTrack,
+                LosslessChargeType = LosslessChargeType.Surcharge,
                 LossyFormatKey = "320 MP3",
                 LosslessFormatKey = "WAV",
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Attribute,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Fixed,
                 FixedCurrencyCode = "USD",
                 RelaxPreviewMediaRestrictions = true,
                 CanUseShoppingCart = true
@@ -680,11 +679,11 @@ namespace Core.TrackDatasourceConfiguration
                 TaxRate = 20,                
                 CurrencyCodesForTaxRate = new List<string> { "GBP", "EUR" },
                 LosslessWeighting = 0.75,
-                LosslessChargeType = LosslessChargeType.PerTrack,
+                LosslessChargeType = LosslessChargeType.Surcharge,
                 LossyFormatKey = "320 MP3",
                 LosslessFormatKey = "WAV",
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Parameter,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Dynamic,
                 CartRequiresLogin = true,
                 CartIsMultiItemCapable = true,
                 CartLoginURL = "http://www.beatport.com/cart",
@@ -772,13 +771,13 @@ namespace Core.TrackDatasourceConfiguration
             retConfig.CanSearch = false;
             retConfig.CanGetCharts = false;
             retConfig.CanRecheckPrices = false;
-            retConfig.AvailableFormats = new List<ValidMusicFormat> { ValidMusicFormat.AAC, ValidMusicFormat.FLAC };
+            retConfig.AvailableFormats = new List<APICommon.TrackDatasourceConfig.ValidMusicFormat> { APICommon.TrackDatasourceConfig.ValidMusicFormat.StemLossy, APICommon.TrackDatasourceConfig.ValidMusicFormat.StemLossless };
             retConfig.LossyStemFormatKey = "stem-lossy";
             retConfig.LosslessStemFormatKey = "stem-lossless";
-            // Stems set LosslessWeighting to 0 and use DoubleLossy, unlike the 0.75 per-track
+            // Stems set LosslessWeighting to 0 and use Calculation, unlike the 0.75 per-track
             // weighting they would otherwise inherit.
             retConfig.LosslessWeighting = 0;
-            retConfig.LosslessChargeType = LosslessChargeType.DoubleLossy;
+            retConfig.LosslessChargeType = LosslessChargeType.Calculation;
             // Only the root array changes. Every other scrape item is inherited from the Beatport
             // setup.
             retConfig.HtmlScrapeConfig.RootTracksPath = CreateJsonRootNodeScrapeItem("stems");
@@ -848,11 +847,11 @@ namespace Core.TrackDatasourceConfiguration
                 DateFormat = @"MMMM yyyy",
                 TaxRate = 0,
                 LosslessWeighting = 0.46,
-                LosslessChargeType = LosslessChargeType.PerTrack,
+                LosslessChargeType = LosslessChargeType.Surcharge,
                 LossyFormatKey = "320 MP3",
                 LosslessFormatKey = "WAV",
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Parameter,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Dynamic,
                 CanUseShoppingCart = true,
                 MaxPreviewSeconds = 120,
                 PreviewDomain = "cloudfront.net",
@@ -956,11 +955,11 @@ namespace Core.TrackDatasourceConfiguration
                 DateFormat = @"dd MMMM yyyy",
                 TaxRate = 0,
                 LosslessWeighting = 0.104,
-                LosslessChargeType = LosslessChargeType.PerTrack,
+                LosslessChargeType = LosslessChargeType.Surcharge,
                 LossyFormatKey = "320 MP3",
                 LosslessFormatKey = "WAV",
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Attribute,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Fixed,
                 FixedCurrencyCode = "GBP",
                 CanUseShoppingCart = true,
                 PreviewDomain = "assets.boomkat.com"
@@ -1055,17 +1054,17 @@ namespace Core.TrackDatasourceConfiguration
                 UseAffiliateTag = false,
                 TaxRate = 0,
                 LosslessWeighting = 0,
-                LosslessChargeType = LosslessChargeType.DoubleLossy,
-                AvailableFormats = new List<ValidMusicFormat>
+                LosslessChargeType = LosslessChargeType.Calculation,
+                AvailableFormats = new List<APICommon.TrackDatasourceConfig.ValidMusicFormat>
                 {
-                    ValidMusicFormat.FLAC
+                    APICommon.TrackDatasourceConfig.ValidMusicFormat.StemLossless
                 },
                 LossyFormatKey = "mp3",
                 LosslessFormatKey = "wav",
                 LossyStemFormatKey = "stem-lossy",
                 LosslessStemFormatKey = "stem-lossless",
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Attribute,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Fixed,
                 FixedCurrencyCode = "USD",
                 CartRequiresLogin = true,
                 CartLoggedInString = "Profile",
@@ -1212,11 +1211,11 @@ namespace Core.TrackDatasourceConfiguration
                 UseAffiliateTag = true,
                 TaxRate = 0,
                 LosslessWeighting = 1.99,
-                LosslessChargeType = LosslessChargeType.PerAlbum,
+                LosslessChargeType = LosslessChargeType.Surcharge,
                 LossyFormatKey = "mp3_192",
                 LosslessFormatKey = "wav",
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Parameter,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Dynamic,
                 CartRequiresLogin = false,
                 CartLoginURL = "https://www.junodownload.com/cart/",
                 ViewCartURL = "https://www.junodownload.com/cart/",
@@ -1300,11 +1299,11 @@ namespace Core.TrackDatasourceConfiguration
             retConfig.CanSearch = false;
             retConfig.CanGetCharts = false;
             retConfig.CanRecheckPrices = false;
-            retConfig.AvailableFormats = new List<ValidMusicFormat> { ValidMusicFormat.AAC, ValidMusicFormat.FLAC };
+            retConfig.AvailableFormats = new List<APICommon.TrackDatasourceConfig.ValidMusicFormat> { APICommon.TrackDatasourceConfig.ValidMusicFormat.StemLossy, APICommon.TrackDatasourceConfig.ValidMusicFormat.StemLossless };
             retConfig.LossyStemFormatKey = "stem-lossy";
             retConfig.LosslessStemFormatKey = "stem-lossless";
             retConfig.LosslessWeighting = 0;
-            retConfig.LosslessChargeType = LosslessChargeType.DoubleLossy;
+            retConfig.LosslessChargeType = LosslessChargeType.Calculation;
             return retConfig;
         }
 
@@ -1463,7 +1462,7 @@ namespace Core.TrackDatasourceConfiguration
                 new PostProcess("get-from-url", "parse-json", "preview_mp3_128_url"),
                 new PostProcess("replace", @"\/", "/")
             };
-            retConfig.AvailableFormats = new List<ValidMusicFormat> { ValidMusicFormat.MP3 };
+            retConfig.AvailableFormats = new List<APICommon.TrackDatasourceConfig.ValidMusicFormat> { APICommon.TrackDatasourceConfig.ValidMusicFormat.MpThree256 };
             retConfig.LossyFormatKey = "mp3";
             retConfig.TimeSensitivePreviews = true;
 			retConfig.RelaxPreviewMediaRestrictions = true;
@@ -1546,11 +1545,11 @@ namespace Core.TrackDatasourceConfiguration
                 UseAffiliateTag = true,
                 TaxRate = 0,
                 LosslessWeighting = 0,
-                LosslessChargeType = LosslessChargeType.DoubleLossy,
+                LosslessChargeType = LosslessChargeType.Calculation,
                 LossyFormatKey = "mp3",
                 LosslessFormatKey = "wav",
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Attribute,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Fixed,
                 FixedCurrencyCode = "USD",
                 CartRequiresLogin = true,
                 CartLoggedInString = "top-menu-logout",
@@ -1683,11 +1682,11 @@ namespace Core.TrackDatasourceConfiguration
                 DateFormat = @"yyyy-MM-dd",
                 TaxRate = 0,
                 LosslessWeighting = 0.75,
-                LosslessChargeType = LosslessChargeType.PerTrack,
+                LosslessChargeType = LosslessChargeType.Surcharge,
                 LossyFormatKey = "mp3",
                 LosslessFormatKey = "wav",
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Attribute,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Fixed,
                 FixedCurrencyCode = "USD",
                 CartRequiresLogin = true,
                 CartLoggedInString = @"class=""user-dropdown""",
@@ -1767,11 +1766,11 @@ namespace Core.TrackDatasourceConfiguration
             retConfig.CanSearch = false;
             retConfig.CanRecheckPrices = false;
             retConfig.CanGetCharts = false;
-            retConfig.AvailableFormats = new List<ValidMusicFormat> { ValidMusicFormat.AAC, ValidMusicFormat.FLAC };
+            retConfig.AvailableFormats = new List<APICommon.TrackDatasourceConfig.ValidMusicFormat> { APICommon.TrackDatasourceConfig.ValidMusicFormat.StemLossy, APICommon.TrackDatasourceConfig.ValidMusicFormat.StemLossless };
             retConfig.LossyStemFormatKey = "stem-lossy";
             retConfig.LosslessStemFormatKey = "stem-lossless";
             retConfig.LosslessWeighting = 0;
-            retConfig.LosslessChargeType = LosslessChargeType.DoubleLossy;
+            retConfig.LosslessChargeType = LosslessChargeType.Calculation;
             return retConfig;
         }
 
@@ -1832,9 +1831,9 @@ namespace Core.TrackDatasourceConfiguration
                 UserAgent = ApplicationLogic.UserAgentString,
                 TaxRate = 0,
                 LosslessWeighting = 1.99,
-                LosslessChargeType = LosslessChargeType.PerAlbum,
+                LosslessChargeType = LosslessChargeType.Surcharge,
                 CurrencyNeedsSettingOnSession = false,
-                CurrencyDefinitionType = CurrencyDefinitionTypes.Attribute,
+                CurrencyDefinitionType = CurrencyDefinitionTypes.Fixed,
                 FixedCurrencyCode = "EUR",
                 CartRequiresLogin = false,
                 CartLoginURL = "https://www.whatpeopleplay.com/profile/login/",
