@@ -47,7 +47,7 @@ namespace Core
                     Utils.AddGenresToTrack(extantTrack, track.Genres);
                     foreach (var price in track.Prices)
                     {
-                        extantTrack.AddPrice(price.Source, new PriceData(price.Price, null, price.Currency, price.Format, price.CatNumber));
+                        extantTrack.AddPrice(price);
                     }
                     foreach (var source in track.Sources)
                     {
