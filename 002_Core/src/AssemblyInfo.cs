@@ -16,3 +16,4 @@ using System.Runtime.CompilerServices;
 // The assembly version has the format "{Major}.{Minor}.{Build}.{Revision}".
 
 [assembly: AssemblyVersion("1.28.0.0")]
+[assembly: InternalsVisibleTo("Sollavan.Tests")]

@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using APICommon.Common;
+using Core;
+using Core.Authentication;
+using Core.InAppMessaging;
+using Xunit;
+
+namespace Sollavan.Tests
+{
+    /// <summary>
+    /// DatabaseManager keeps one open connection per manager name for the whole process, so these
+    /// tests run in the Core collection and hand the connection back when they finish.
+    /// </summary>
+    [Collection("Core")]
+    public class StorageTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "sollavan-storage-" + Guid.NewGuid().ToString("N"));
+        private DataAccessManager _dataAccessManager;
+
+        public StorageTests()
+        {
+            Directory.CreateDirectory(_folder);
+        }
+
+        public void Dispose()
+        {
+            ReleaseConnection();
+            Directory.Delete(_folder, true);
+        }
+
+        private string DatabasePath => Path.Combine(_folder, "sollavan.s3db");
+
+        private void ReleaseConnection()
+        {
+            var shared = new DatabaseManager(DatabasePath, "DataAccessManager");
+            if (shared.DatabaseConnection != null)
+            {
+                shared.Cleanup();
+            }
+        }
+
+        /// <summary>Opens the test's database file afresh, as a new start of the program does.</summary>
+        private DataAccessManager OpenDatabase()
+        {
+            ReleaseConnection();
+            _dataAccessManager = new DataAccessManager(DatabasePath);
+            return _dataAccessManager;
+        }
+
+        private static DLL_Track Track(string title, string artist)
+        {
+            var track = new DLL_Track(title, artist, "", "Some Label", new[] { "House" }, new DateTime(2020, 5, 1), "http://previews.example/" + title + ".mp3", "http://covers.example/" + title + ".jpg");
+            track.AddSource("Beatport", "http://store.example/" + title);
+            track.AddPrice(new DLL_TrackPrice("Beatport", "USD", 1.49, "mp3-320", title));
+            return track;
+        }
+
+        private static List<DLL_Track> LoadList(DataAccessManager dataAccessManager, TrackListType list)
+        {
+            var loaded = new List<DLL_Track>();
+            DataAccessManager.TracksLoadedToTracklistEventHandler handler = (tracks, type) => { if (type == list) loaded.AddRange(tracks); };
+            dataAccessManager.TracksLoadedToTracklistEvent += handler;
+            Assert.True(dataAccessManager.LoadTrackList(list, "Title", "asc"));
+            dataAccessManager.TracksLoadedToTracklistEvent -= handler;
+            return loaded;
+        }
+
+        [Fact]
+        public void NewDatabaseKeepsPlaylistShortlistFiltersAndSettings()
+        {
+            var dataAccessManager = OpenDatabase();
+            Assert.True(File.Exists(DatabasePath));
+
+            Assert.True(dataAccessManager.AddTracksToList(new List<DLL_Track> { Track("Beta", "Artist B"), Track("Alpha", "Artist A") }, TrackListType.Playlist));
+            Assert.True(dataAccessManager.AddTrackToList(Track("Gamma", "Artist C"), TrackListType.Shortlist));
+            dataAccessManager.SaveFilters(new List<TrackFilter> { new TrackFilter(FilterKey.Artist, "Artist X", FilterType.Equals) { Inclusive = true } });
+            var settings = dataAccessManager.LoadApplicationSettings();
+            settings.ProfileId = 42;
+            settings.DisplayName = "Tester";
+            settings.sSortKey = "Artist";
+            dataAccessManager.SaveApplicationSettings(settings);
+
+            var reopened = OpenDatabase();
+
+            var playlist = LoadList(reopened, TrackListType.Playlist);
+            Assert.Equal(new[] { "Alpha", "Beta" }, playlist.Select(t => t.Title));
+            Assert.Equal("Artist A", playlist[0].Artist);
+            Assert.Equal("Beatport", playlist[0].Prices.Single().Source);
+            Assert.Equal("Gamma", LoadList(reopened, TrackListType.Shortlist).Single().Title);
+
+            var filter = reopened.LoadFilters().Single();
+            Assert.Equal(FilterKey.Artist, filter.Key);
+            Assert.Equal("Artist X", filter.Value);
+            Assert.True(filter.Inclusive);
+
+            var loadedSettings = reopened.LoadApplicationSettings();
+            Assert.Equal(42, loadedSettings.ProfileId);
+            Assert.Equal("Tester", loadedSettings.DisplayName);
+            Assert.Equal("Artist", loadedSettings.sSortKey);
+        }
+
+        [Fact]
+        public void CredentialsAreStoredEncryptedAndReadBack()
+        {
+            CredentialsManager.Initialise(OpenDatabase());
+            CredentialsManager.UpdateCredentials("SoundeoWeb", "dj@mail.example", "s3cret-pass");
+
+            var stored = _dataAccessManager.GetDatabaseManager().ExecuteScalar("select SettingsForGroup from ApplicationSettings where SettingsGroupName = 'CredentialsWallett';");
+            Assert.Contains("SoundeoWeb", stored);
+            Assert.DoesNotContain("s3cret-pass", stored);
+            Assert.DoesNotContain("dj@mail.example", stored);
+
+            CredentialsManager.Initialise(OpenDatabase());
+            var credentials = CredentialsManager.GetCredentials("SoundeoWeb");
+            Assert.Equal("dj@mail.example", credentials.Username);
+            Assert.Equal("s3cret-pass", credentials.Password);
+            Assert.Null(CredentialsManager.GetCredentials("Unknown"));
+        }
+
+        [Fact]
+        public void ChatMessageIsSentAndSupportReplyReceived()
+        {
+            var userId = "test-user-" + Guid.NewGuid().ToString("N");
+            SendBird.ChatStore.CreateUser(ChatManager.ChatAdminUserID, "Support");
+            var channel = SendBird.ChatStore.CreateChannel(new[] { userId, ChatManager.ChatAdminUserID }, true, userId, null, null);
+
+            var channelBound = new ManualResetEventSlim();
+            var sent = new ManualResetEventSlim();
+            var received = new ManualResetEventSlim();
+            ChatMessage sentMessage = null, receivedMessage = null;
+            ChatManager.ChatClientConnectionFinishedEventHandler onConnected = (user, other) => { if (user != null) ChatManager.BindToMyChannel(); };
+            ChatManager.ChatChannelConnectionFinishedEventHandler onChannel = name => { if (name != null) channelBound.Set(); };
+            ChatManager.SendMessageFinishedEventHandler onSent = (message, ok) => { if (ok) { sentMessage = message; sent.Set(); } };
+            ChatManager.MessageReceivedEventHandler onReceived = message => { if (!ChatManager.IsMe(message.FromUser)) { receivedMessage = message; received.Set(); } };
+            ChatManager.ChatClientConnectionFinishedEvent += onConnected;
+            ChatManager.ChatChannelConnectionFinishedEvent += onChannel;
+            ChatManager.SendMessageFinishedEvent += onSent;
+            ChatManager.MessageReceivedEvent += onReceived;
+            try
+            {
+                ChatManager.Init(userId);
+                Assert.True(channelBound.Wait(TimeSpan.FromSeconds(10)));
+                Assert.True(ChatManager.Connected);
+
+                Assert.True(ChatManager.SendMessage("Hello support"));
+                Assert.True(sent.Wait(TimeSpan.FromSeconds(10)));
+                Assert.Equal("Hello support", sentMessage.MessageContent);
+                Assert.True(ChatManager.IsMe(sentMessage.FromUser));
+                Assert.Contains(SendBird.ChatStore.GetMessages(channel.Url), m => m.Message == "Hello support" && m.Sender.UserId == userId);
+
+                SendBird.ChatStore.PostMessage(channel.Url, ChatManager.ChatAdminUserID, "How can we help?");
+                Assert.True(received.Wait(TimeSpan.FromSeconds(10)));
+                Assert.Equal("How can we help?", receivedMessage.MessageContent);
+                Assert.Equal(ChatManager.ChatAdminUserID, receivedMessage.FromUser.UserId);
+            }
+            finally
+            {
+                ChatManager.ChatClientConnectionFinishedEvent -= onConnected;
+                ChatManager.ChatChannelConnectionFinishedEvent -= onChannel;
+                ChatManager.SendMessageFinishedEvent -= onSent;
+                ChatManager.MessageReceivedEvent -= onReceived;
+                ChatManager.Cleanup();
+            }
+        }
+    }
+}
