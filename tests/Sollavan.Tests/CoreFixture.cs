@@ -8,21 +8,18 @@ using Xunit;
 namespace Sollavan.Tests
 {
     /// <summary>
-    /// A fresh data store and a copy of the shipped iso.s3db for the tests that touch Core's static
-    /// state (CurrencyManager, ContentFetcher's proxy). Requests go to a closed local port, so a
-    /// datasource that follows a link fails at once instead of reaching a store.
+    /// A copy of the shipped iso.s3db for the tests that touch Core's static state
+    /// (CurrencyManager, ContentFetcher's proxy, the data store connection). Requests go to a
+    /// closed local port, so a datasource that follows a link fails at once instead of reaching a
+    /// store.
     /// </summary>
     public class CoreFixture : IDisposable
     {
         public string Folder { get; } = Path.Combine(Path.GetTempPath(), "sollavan-tests-" + Guid.NewGuid().ToString("N"));
-        public DataAccessManager DataAccessManager { get; }
-
         public CoreFixture()
         {
             Directory.CreateDirectory(Folder);
             ContentFetcher.SetProxy(new WebProxy("http://127.0.0.1:9"));
-            DataAccessManager = new DataAccessManager(Path.Combine(Folder, "sollavan.s3db"));
-
             var isoCopy = Path.Combine(Folder, "iso.s3db");
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iso.s3db"), isoCopy);
             var currencyDatabase = new DatabaseManager(isoCopy, "CurrencyTests");
@@ -32,6 +29,21 @@ namespace Sollavan.Tests
                 { "SourceCode", "GBP" }, { "TargetCode", "EUR" }, { "Rate", 1.25 }, { "LastRefreshed", DatabaseManager.DateTimeToStringForDB(DateTime.Now) }
             });
             CurrencyManager.Setup(currencyDatabase);
+        }
+
+        /// <summary>
+        /// A data store on a new file. DatabaseManager shares one connection per manager name, so
+        /// the one left open by an earlier test is closed first.
+        /// </summary>
+        public DataAccessManager NewDataAccessManager()
+        {
+            var path = Path.Combine(Folder, Guid.NewGuid().ToString("N") + ".s3db");
+            var shared = new DatabaseManager(path, "DataAccessManager");
+            if (shared.DatabaseConnection != null)
+            {
+                shared.Cleanup();
+            }
+            return new DataAccessManager(path);
         }
 
         public string WriteFile(string name, string content)

@@ -26,11 +26,13 @@ namespace Sollavan.Tests
             "</body></html>";
 
         private readonly CoreFixture _fixture;
+        private readonly DataAccessManager _dataAccessManager;
 
         public DatasourceTests(CoreFixture fixture)
         {
             _fixture = fixture;
-            TrackDatasourceConfigFactory.Initialise(fixture.DataAccessManager);
+            _dataAccessManager = fixture.NewDataAccessManager();
+            TrackDatasourceConfigFactory.Initialise(_dataAccessManager);
         }
 
         private static string BeatportPage(string arrayName, string title, DateTime released)
@@ -101,7 +103,7 @@ namespace Sollavan.Tests
             }
             configuration.BaseDatasourceURLs = new List<string> { new Uri(_fixture.Folder).AbsoluteUri + "/" + name + "-__GenreValue__.html" };
             configuration.HtmlScrapeConfig.NextPageUrl = null;
-            _fixture.DataAccessManager.SaveTrackDatasourceConfig(configuration);
+            _dataAccessManager.SaveTrackDatasourceConfig(configuration);
             return Registered(name);
         }
 
@@ -115,7 +117,7 @@ namespace Sollavan.Tests
                 { "Techno", BeatportPage("tracks", "Techno Last Month", today.AddDays(-30)) }
             });
             var stems = WithSavedPages("BeatportStems", new Dictionary<string, string> { { "House", BeatportPage("stems", "Stem Today", today) } });
-            var manager = new DatasourceManager(new List<TrackDatasource> { beatport, stems }, _fixture.DataAccessManager, new DLL_Settings(), new RateLimitManager());
+            var manager = new DatasourceManager(new List<TrackDatasource> { beatport, stems }, _dataAccessManager, new DLL_Settings(), new RateLimitManager());
 
             Assert.Equal(3, manager.GetTotalDataChunks());
             var walked = new List<string>();

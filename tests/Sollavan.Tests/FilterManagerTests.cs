@@ -21,8 +21,7 @@ namespace Sollavan.Tests
 
         public FilterManagerTests(CoreFixture fixture)
         {
-            _filterManager = new FilterManager(fixture.DataAccessManager);
-            _filterManager.RemoveFilters(false);
+            _filterManager = new FilterManager(fixture.NewDataAccessManager());
         }
 
         [Fact]
