@@ -553,7 +553,7 @@ namespace Core
 
         /// <summary>
         /// Last stage for every extracted value. The order is: type override, prefix and suffix,
-        /// affiliate tag, name swap, entity decoding, post-processing, URL completion, trim,
+        /// name swap, entity decoding, post-processing, URL completion, affiliate tag, trim,
         /// fallback. Moving a step changes what the later ones see. For example, the prefix is in
         /// place before any post-processing runs.
         /// </summary>
@@ -597,11 +597,6 @@ namespace Core
                         returnValue = returnValue + config.Suffix;
                     }
 
-                    if (config.AddAffiliateTag)
-                    {
-                        returnValue = AddAffiliateTag(returnValue);
-                    }
-
                     if (config.SwitchCommaSeparatedNameParts)
                     {
                         returnValue = SwitchNameParts(returnValue);
@@ -630,6 +625,11 @@ namespace Core
                     if (config.CompleteAsCurrentPageUrl)
                     {
                         returnValue = EnsureURLIsCompleteFromCurrentURL(returnValue);
+                    }
+
+                    if (config.AddAffiliateTag)
+                    {
+                        returnValue = AddAffiliateTag(returnValue);
                     }
 
                     // Trimming happens before the fallback check, so a value of only whitespace is

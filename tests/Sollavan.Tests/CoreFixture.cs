@@ -20,6 +20,8 @@ namespace Sollavan.Tests
         {
             Directory.CreateDirectory(Folder);
             ContentFetcher.SetProxy(new WebProxy("http://127.0.0.1:9"));
+            // As in the program, the data store is up before the currency data is used.
+            NewDataAccessManager();
             var isoCopy = Path.Combine(Folder, "iso.s3db");
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iso.s3db"), isoCopy);
             var currencyDatabase = new DatabaseManager(isoCopy, "CurrencyTests");
