@@ -524,7 +524,8 @@ namespace Core
         /// <summary>
         /// Fetches the next page of the current chunk. daysFrom of -1 fetches back to the chunk's
         /// last fetch time (or the default fetch days when it has none). The chunk's fetch time is
-        /// recorded once its last page has been fetched, under the filter mode and chunk URL.
+        /// recorded once its last page has been fetched without errors, under the filter mode and
+        /// chunk URL.
         /// </summary>
         public List<DLL_Track> GetNextChunk(FilterMode filterMode, int daysFrom)
         {
@@ -554,10 +555,11 @@ namespace Core
             LogWriter.Info("Getting chunk from [" + _currentDatasource.GetName() + "] Key[" + lastFetchKey + "] From[" + fromDate + "]");
 
             _rateLimitManager.WaitForRateLimit(_currentDatasource.GetName());
+            _currentDatasource.ErrorsEncountered = false;
             var tracks = _currentDatasource.GetTrackDataChunk(fromDate, fetchTime);
             _rateLimitManager.RecordRequest(_currentDatasource.GetName());
 
-            if (!_currentDatasource.GenreHasMore())
+            if (!_currentDatasource.GenreHasMore() && !_currentDatasource.ErrorsEncountered)
             {
                 _lastFetchTimes[lastFetchKey] = fetchTime;
                 _dataAccessManager.SaveLastFetchTimes(_lastFetchTimes);
