@@ -11,14 +11,10 @@ using log4net;
 using log4net.Repository.Hierarchy;
 using APICommon;
 using APICommon.Common;
-using APICommon.LicenceManagement;
 using System.Net;
 
 using Core.ActionTracking;
-using Core.Internationalisation;
 using Core.InAppMessaging;
-using Core.Storm;
-using Core.Preferences;
 using Core.SyncLogic;
 
 [assembly: log4net.Config.XmlConfigurator(Watch = true)]

@@ -1,9 +1,7 @@
 using APICommon.Common;
-using APICommon.Database;
 using APICommon.ThirdPartyAPI.Spotify;
 using Core.ActionTracking;
 using Core.AutoSync;
-using Core.EndUser;
 using Core.ThirdPartyAPI;
 using log4net;
 using System;
@@ -675,7 +673,7 @@ namespace Core
             if (trackToRemove != null)
             {
                 // The short-circuit means the dialog appears only when confirmation is asked for.
-                if (!getUserConfirmation || RaiseShowMessageEvent("Confirm remove", "Are you sure you want to remove \"" + trackToRemove.Title + "\" from your playlist?", MessageType.Question, MessageButtons.YesNo) == DialogResponse.Yes)
+                if (!getUserConfirmation || RaiseShowMessageEvent("Confirm remove", "Are you sure you want to remove \"" + trackToRemove.Title + "\" from your playlist?", MessageType.Question, MessageButtons.YesNo) == MessageResult.Yes)
                 {
                     LogWriter.Debug("Removing track from playlist [" + trackToRemove.Title + "]");
                     if (_playlistManager.RemoveTrackFromList(trackToRemove, recordForAutoSync, false))
@@ -694,7 +692,7 @@ namespace Core
             // A null or empty list, or a busy job manager, makes this a no-op with no message.
             if (tracksToRemove != null && tracksToRemove.Count > 0 && !BackgroundJobManager.IsProcessing(true))
             {
-                if (!getUserConfirmation || RaiseShowMessageEvent("Confirm remove", "Are you sure you want to remove " + tracksToRemove.Count + " tracks from your playlist?", MessageType.Question, MessageButtons.YesNo) == DialogResponse.Yes)
+                if (!getUserConfirmation || RaiseShowMessageEvent("Confirm remove", "Are you sure you want to remove " + tracksToRemove.Count + " tracks from your playlist?", MessageType.Question, MessageButtons.YesNo) == MessageResult.Yes)
                 {
                     // When run inline, no progress is shown and FinishBackgroundJob is not called,
                     // because no job was started.

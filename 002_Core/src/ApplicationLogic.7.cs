@@ -1,24 +1,17 @@
 using System;
 using APICommon;
-using APICommon.Artists;
 using APICommon.Common;
 using APICommon.Devices;
 using APICommon.Login;
-using APICommon.ThirdPartyApplications;
 using APICommon.TrackComparison;
 using Core.Analytics;
-using Core.UserSettings;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Timers;
 using Core.ThirdPartyAPI;
 using log4net;
 using log4net.Repository.Hierarchy;
-using Core.Devices;
 using Core.MediaPlayer;
-using Core.Sync;
-using Core.Tracklists;
-using Plugin.GoogleAnalytics.Abstractions;
 
 namespace Core
 {

@@ -12,8 +12,6 @@ using Mono.Data.Sqlite;
 using HtmlAgilityPack;
 
 using APICommon.Common;
-using APICommon.SimpleProfile;
-using APICommon.Shop;
 using APICommon.Devices;
 using APICommon.ActionTracking;
 using Core.ActionTracking;
@@ -22,7 +20,6 @@ using Core.SyncLogic;
 using APICommon.ThirdPartyAPI.Spotify;
 using Core.ThirdPartyAPI;
 using Core.Authentication;
-using APICommon.Login.ThirdParty;
 using APICommon.InAppMessaging;
 using Core.InAppMessaging;
 using APICommon.Login;
@@ -44,7 +41,7 @@ namespace Core
         public const int OptimiseAppEveryNoOfDays = 30;
         public const int MaxFilters = 5000;
         public const int FailedApiLoginThrottleThresholdSeconds = 60;
-        public const FilterType FollowIgnoreFilterType = FilterType.Following;
+        public const FilterType FollowIgnoreFilterType = FilterType.Equals;
 
         private const string SupportPageURL = "http://www.musicapp.example/Support";
         private const string PrivacyPolicyPageURL = "http://www.musicapp.example/assets/legal/privacy.txt";
@@ -71,8 +68,6 @@ namespace Core
         }
 
         private const bool AutoSyncRemoveFromPlaylistBy = true; // must match SollavanAPI.UpdatePlaylistTrackHistoryPreferences.RemoveFromPlaylistBy
-
-        public delegate void LoadEventHandler(string text);
 
         public event LoadEventHandler AppLoadEvent;
         public event TrackListClearedEventHandler TrackListClearedEvent;
@@ -105,7 +100,6 @@ namespace Core
         public event NotifyUserOfUpdateEventHandler NotifyUserOfUpdateEvent;
         public event ApplicationExitEventHandler ApplicationExitEvent;
 
-        public delegate void UpdateJobLabelEventHandler(string jobName);
         public static event UpdateJobLabelEventHandler UpdateJobLabelEvent;
 
         public static event AutoSyncManager.AutoSyncPollStartedEventHandler AutoSyncPollStarted;

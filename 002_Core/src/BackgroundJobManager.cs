@@ -61,6 +61,11 @@ namespace Core
             return ActiveJob;
         }
 
+        public static Thread StartJob(ThreadStart oJob)
+        {
+            return StartJob(oJob, "", false);
+        }
+
         /// <summary>
         /// Returns null when the job was queued rather than started. Queued jobs start in FIFO
         /// order, one per CleanupJob call.
@@ -141,6 +146,11 @@ namespace Core
 
         }
 
+        public static void UpdateGUIForJobState(string sMessage, int iProgressAmount)
+        {
+            UpdateGUIForJobState(sMessage, iProgressAmount, false);
+        }
+
         public static void Pause()
         {
             Pause(FinishMessagePauseMilliseconds);
@@ -166,6 +176,11 @@ namespace Core
             }
 
             return (_jobProcessing); 
+        }
+
+        public static bool IsProcessing()
+        {
+            return IsProcessing(false);
         }
 
         public static bool IsProcessing(string busyMessage)
