@@ -658,6 +658,44 @@ namespace Core
 			return whatsNewText;
 		}
 		
+		public bool HasApplicationRunBefore()
+		{
+			return _appSettings.bApplicationHasRunBefore;
+		}
+
+		/// <summary>
+		/// The lists are reloaded from storage in the new order, keeping any view shown.
+		/// </summary>
+		public void SortTracklistsBy(string sortKey)
+		{
+			_appSettings.sSortKey = sortKey;
+			SaveApplicationSettings();
+
+			if (TrackListsAreDisplayingView())
+			{
+				LoadViewOfTrackListData(_musicFileTypeInView);
+			}
+			else
+			{
+				LoadTrackListData();
+			}
+		}
+
+		public void SortTracklistsByOrder(string sortOrder)
+		{
+			_appSettings.sSortOrder = sortOrder;
+			SaveApplicationSettings();
+
+			if (TrackListsAreDisplayingView())
+			{
+				LoadViewOfTrackListData(_musicFileTypeInView);
+			}
+			else
+			{
+				LoadTrackListData();
+			}
+		}
+
 		public string GetCurrentTracklistSortKey()
 		{
 			return _appSettings.sSortKey;
@@ -859,6 +897,24 @@ namespace Core
             }
 		}
 
+        /// <summary>
+        /// Takes the tracks the new filter fails off the playlist, then adds the filter, as the
+        /// playlist manager does both.
+        /// </summary>
+        public bool AddFilterAndFilterPlaylist(TrackFilter filterToAdd)
+        {
+            if (_playlistManager.FilterListThenAddFilter(_filterManager, filterToAdd))
+            {
+                _filterManager.Persist();
+                RecalculatePlaylistSkipBuffer();
+                RaisePlaylistChangedEvent();
+                return true;
+            }
+
+            RaiseMaxFiltersReachedMessage();
+            return false;
+        }
+
         private void RaiseMaxFiltersReachedMessage()
         {
             RaiseShowMessageEvent("Filters",
@@ -926,6 +982,21 @@ namespace Core
                 datasourceNames.Add(ds.GetName(), ds.GetLabel());
 			}
 			return datasourceNames;
+		}
+
+		public List<TrackDatasource> GetAllDatasources()
+		{
+			return _datasourceManager.GetAllRegisteredDatasources();
+		}
+
+		public List<TrackDatasource> GetFindFriendlyDatasources()
+		{
+			return _datasourceManager.GetAllRegisteredDatasources().Where(ds => ds.FindFriendly).ToList();
+		}
+
+		public List<string> GetDatasourceLabelsForSearching()
+		{
+			return _datasourceManager.GetRegisteredDatasourcesForSearching().Select(ds => ds.GetLabel()).ToList();
 		}
 
 		public List<string> GetAvailableGenresForSpecifiedDatasources(List<string> datasourceNames)
@@ -1118,6 +1189,32 @@ namespace Core
 			// any setting that changes which tracks are skipped.
 			_playlistManager.SetTrackSkipBufferCount(
 				GetNumberOfTracksWhichWouldBeSkipped(_appSettings));
+		}
+
+		/// <summary>
+		/// Counts the unlistened playlist tracks that playing next would pass over with these
+		/// settings: a track by the artist of the last track played, or another mix of its title.
+		/// </summary>
+		private int GetNumberOfTracksWhichWouldBeSkipped(DLL_Settings settings)
+		{
+			int tracksSkipped = 0;
+			DLL_Track lastPlayedTrack = null;
+			foreach (DLL_Track track in _playlistManager.GetUnlistenedTracks())
+			{
+				bool sameArtist = lastPlayedTrack != null && APICommon.TrackComparison.TrackComparisonManager.CompareArtists(lastPlayedTrack.Artist, track.Artist, false);
+				bool mixOfSameTrack = sameArtist && APICommon.TrackComparison.TrackComparisonManager.TransformTitleToAlternativeSearchTitle(lastPlayedTrack.Title)
+					.Equals(APICommon.TrackComparison.TrackComparisonManager.TransformTitleToAlternativeSearchTitle(track.Title));
+
+				if ((settings.bMediaPlayerSkipTracksBySameArtist && sameArtist) || (settings.bMediaPlayerSkipMixesOfSameTrack && mixOfSameTrack))
+				{
+					tracksSkipped++;
+				}
+				else
+				{
+					lastPlayedTrack = track;
+				}
+			}
+			return tracksSkipped;
 		}
     }
 }

@@ -111,6 +111,112 @@ namespace Core
             FinishBackgroundJob();
         }
 
+        public void GetLatestTracks(int daysFrom)
+        {
+            if (BackgroundJobManager.IsProcessing(true))
+            {
+                LogWriter.Debug("Background Job Manager reports BUSY");
+                return;
+            }
+            BackgroundJobManager.StartJob(() => BackgroundGetLatestTracks(FilterMode.Exclude, daysFrom), "GetLatestTracks", "Getting latest tracks..", true);
+        }
+
+        public void GetLatestFollowedTracks(int daysFrom)
+        {
+            if (BackgroundJobManager.IsProcessing(true))
+            {
+                LogWriter.Debug("Background Job Manager reports BUSY");
+                return;
+            }
+            BackgroundJobManager.StartJob(() => BackgroundGetLatestTracks(FilterMode.Include, daysFrom), "GetLatestFollowedTracks", "Getting latest tracks from who you follow..", true);
+        }
+
+        public void GetPopularTracks(List<string> genres)
+        {
+            if (BackgroundJobManager.IsProcessing(true))
+            {
+                LogWriter.Debug("Background Job Manager reports BUSY");
+                return;
+            }
+            BackgroundJobManager.StartJob(() => FetchTracksFromAPI("Popular", FilterMode.Exclude, genres), "GetPopularTracks", "Getting popular tracks..", true);
+        }
+
+        public void GetTracksFromCharts(List<string> chartIds)
+        {
+            if (BackgroundJobManager.IsProcessing(true))
+            {
+                LogWriter.Debug("Background Job Manager reports BUSY");
+                return;
+            }
+            BackgroundJobManager.StartJob(() => FetchTracksFromAPI("Chart", FilterMode.Exclude, chartIds), "GetTracksFromCharts", "Getting chart tracks..", true);
+        }
+
+        public void GetStoreCharts(List<string> storeNames)
+        {
+            if (BackgroundJobManager.IsProcessing(true))
+            {
+                LogWriter.Debug("Background Job Manager reports BUSY");
+                return;
+            }
+            BackgroundJobManager.StartJob(() => BackgroundGetStoreCharts(FilterMode.Exclude, storeNames), "GetStoreCharts", "Getting store charts..", true);
+        }
+
+        /// <summary>
+        /// One option per DJ chart for the genres: the text shown and the chart id that
+        /// GetTracksFromCharts takes.
+        /// </summary>
+        public List<object> GetDJChartOptions(List<string> genres)
+        {
+            var options = new List<object>();
+            foreach (DJChart chart in ApiUtils.GetDJChartData(genres))
+            {
+                options.Add(new KeyValuePair<string, string>(chart.Name + " - " + chart.DJ, chart.Id));
+            }
+            return options;
+        }
+
+        /// <summary>
+        /// actionType is "shortlisted" or "purchased".
+        /// </summary>
+        public List<UserShortlistedTrackActionData> GetMoreByArtistOptions(string actionType)
+        {
+            return ApiUtils.GetUserTrackActionData("Artist", actionType, ApplicationInstanceId);
+        }
+
+        public List<UserShortlistedTrackActionData> GetMoreByPublishingLabelOptions(string actionType)
+        {
+            return ApiUtils.GetUserTrackActionData("PublishingLabel", actionType, ApplicationInstanceId);
+        }
+
+        /// <summary>
+        /// Groups the actions by the tracks' Artist or PublishingLabel (getMoreByType). orderBy
+        /// "count" puts the most tracks first; anything else the most recent first.
+        /// </summary>
+        public static List<UserShortlistedActionSummary> BuildOrderedShortlistedActionSummaryList(IEnumerable<UserShortlistedTrackActionData> shortlistedTrackActions, string getMoreByType, string orderBy)
+        {
+            var summaries = new Dictionary<string, UserShortlistedActionSummary>();
+            foreach (UserShortlistedTrackActionData action in shortlistedTrackActions)
+            {
+                string key = getMoreByType.Equals("PublishingLabel") ? action.ShortlistedTrack.PublishingLabel : action.ShortlistedTrack.Artist;
+                if (string.IsNullOrEmpty(key))
+                {
+                    continue;
+                }
+                if (!summaries.ContainsKey(key))
+                {
+                    summaries.Add(key, new UserShortlistedActionSummary { Key = key, Tracks = new List<DLL_Track>() });
+                }
+                summaries[key].Tracks.Add(action.ShortlistedTrack);
+                summaries[key].UpdateMostRecent(action.DateShortlisted);
+            }
+
+            if (orderBy.Equals("count"))
+            {
+                return summaries.Values.OrderByDescending(s => s.Count).ThenByDescending(s => s.MostRecent).ToList();
+            }
+            return summaries.Values.OrderByDescending(s => s.MostRecent).ToList();
+        }
+
         private void ReportMaxTracksLimitReached(TrackListType list)
         {
             RaiseShowMessageEvent("Max tracks limit reached",
@@ -364,6 +470,22 @@ namespace Core
             RaisePlaylistChangedEvent(); // Covers the possibility the update method did not find any tracks to update
            
             LogWriter.Info(string.Format("Tracks Added [{0}] Tracks Updated [{1}]", result.TracksAdded.Count, result.TracksUpdated.Count));
+            return result;
+        }
+
+        /// <summary>
+        /// Pushes tracks that come from another device (AutoSync, sync import); the caller raises
+        /// the added event for the tracks added.
+        /// </summary>
+        public PushTracksToListResult AddOrUpdateTracksToPlaylist(List<DLL_Track> tracks, bool recordForAutoSync)
+        {
+            PushTracksToListResult result = _playlistManager.PushTracksToList(tracks, recordForAutoSync);
+            RecalculatePlaylistSkipBuffer();
+            if (result.TracksUpdated.Count > 0)
+            {
+                RaiseTracksUpdatedOnPlaylistEvent(result.TracksUpdated);
+            }
+            RaisePlaylistChangedEvent();
             return result;
         }
 
@@ -727,6 +849,32 @@ namespace Core
                 return;
             }
             BackgroundJobManager.StartJob(() => BackgroundPreloadTracks(listType), "Preloading tracks..");
+        }
+
+        public int GetPlaylistNonPreloadedTracksCount()
+        {
+            return _playlistManager.GetNonPreloadedTracks().Count;
+        }
+
+        public int GetShortlistNonPreloadedTracksCount()
+        {
+            return _shortlistManager.GetNonPreloadedTracks().Count;
+        }
+
+        /// <summary>
+        /// A track on both lists counts once, as BackgroundPreloadTracks loads it once.
+        /// </summary>
+        public int GetCombinedNonPreloadedTracksCount()
+        {
+            List<DLL_Track> nonPreloadedTracks = _playlistManager.GetNonPreloadedTracks();
+            foreach (DLL_Track track in _shortlistManager.GetNonPreloadedTracks())
+            {
+                if (!nonPreloadedTracks.Contains(track))
+                {
+                    nonPreloadedTracks.Add(track);
+                }
+            }
+            return nonPreloadedTracks.Count;
         }
 
         internal void RaisePreloadProgressEvent(int progress, string text, JobActionResult jobActionResult, List<PreloadTrack> tracks)

@@ -441,6 +441,128 @@ namespace Core
             return _shortlistManager.GetPlayingTrack();
         }
 
+        public DLL_Track GetCurrentPlaylistTrack()
+        {
+            return _playlistManager.GetPlayingTrack();
+        }
+
+        public DLL_Track GetCurrentShortlistTrack()
+        {
+            return _shortlistManager.GetPlayingTrack();
+        }
+
+        public int GetPlaylistCursor()
+        {
+            return _playlistManager.GetCursorPosition();
+        }
+
+        public int GetShortlistCursor()
+        {
+            return _shortlistManager.GetCursorPosition();
+        }
+
+        public List<DLL_Track> GetPlaylistArray()
+        {
+            return new List<DLL_Track>(_playlistManager.GetTrackList());
+        }
+
+        public List<DLL_Track> GetShortlistArray()
+        {
+            return new List<DLL_Track>(_shortlistManager.GetTrackList());
+        }
+
+        public int GetPlaylistTrackCount()
+        {
+            return _playlistManager.GetTrackList().Count;
+        }
+
+        public int GetPlaylistUnlistenedTrackCount()
+        {
+            return _playlistManager.GetUnlistenedCount();
+        }
+
+        public int GetShortlistTrackCount()
+        {
+            return _shortlistManager.GetTrackList().Count;
+        }
+
+        /// <summary>
+        /// Unlistened tracks less the ones the skip settings would pass over, each at the fast
+        /// listen time or the average preview length, as hours:minutes:seconds, e.g. "1:05:00".
+        /// </summary>
+        public string GetRemainingPlaylistTimeString()
+        {
+            int secondsPerTrack = _fastListenModeEnabled ? _appSettings.iFastPreviewSeconds : _playlistManager.AverageNormalPreviewSeconds;
+            int tracksToPlay = Math.Max(0, _playlistManager.GetUnlistenedCount() - _playlistManager.GetTrackSkipBufferCount());
+            TimeSpan remaining = TimeSpan.FromSeconds((double)tracksToPlay * secondsPerTrack);
+
+            return string.Format("{0}:{1:00}:{2:00}", (int)remaining.TotalHours, remaining.Minutes, remaining.Seconds);
+        }
+
+        public void StopPlaylistPlaying()
+        {
+            _playlistManager.StopPlaying();
+        }
+
+        public void PlayPlaylistFromCursor()
+        {
+            _trackFailedToPlay = !_playlistManager.PlayFromCursor(_appSettings.DontStreamPlayback);
+        }
+
+        public void MarkPlaylistTrackAsListened(DLL_Track trackToMark, bool recordForAutoSync, DateTime timeListened)
+        {
+            _playlistManager.MarkTrackListened(trackToMark, true, recordForAutoSync, timeListened);
+        }
+
+        public void MarkPlaylistTrackAsNotListened(DLL_Track trackToMark, bool recordForAutoSync)
+        {
+            _playlistManager.MarkTrackNotListened(trackToMark, true, recordForAutoSync);
+        }
+
+        public void MarkPlaylistTracksAsNotListened(List<DLL_Track> tracksToMark, bool recordForAutoSync)
+        {
+            foreach (DLL_Track track in tracksToMark)
+            {
+                MarkPlaylistTrackAsNotListened(track, recordForAutoSync);
+            }
+        }
+
+        /// <summary>
+        /// Refused (false) while a background job runs. Other devices get one MarkAllListened
+        /// event rather than the list of tracks.
+        /// </summary>
+        public bool MarkAllPlaylistListened(bool recordForAutoSync)
+        {
+            if (BackgroundJobManager.IsProcessing(true))
+            {
+                return false;
+            }
+
+            _playlistManager.MarkAllAsListened(false);
+
+            if (recordForAutoSync)
+            {
+                AutoSyncManager.RecordCustomEvent("MarkAllListened");
+            }
+
+            RaisePlaylistChangedEvent();
+            return true;
+        }
+
+        /// <summary>
+        /// True when listened tracks were taken off the playlist.
+        /// </summary>
+        public bool ClearListenedPlaylistTracks()
+        {
+            int trackCountBefore = _playlistManager.GetTrackList().Count;
+
+            _playlistManager.ClearListenedTracks();
+            RecalculatePlaylistSkipBuffer();
+            RaisePlaylistChangedEvent();
+
+            return _playlistManager.GetTrackList().Count < trackCountBefore;
+        }
+
         public void PlayNextPlaylistTrack()
         {
             LogWriter.Debug("Playing the NextPlaylistTrack");
@@ -634,6 +756,11 @@ namespace Core
             return _skippingCurrentTrack;
         }
 
+        public int GetPlayerButtonSkipAmount()
+        {
+            return _appSettings.iPlayerSkipPercent;
+        }
+
         public bool LikePlaylistTrack(DLL_Track trackToLike, bool recordForAutoSync)
         {
             // Nothing is raised or recorded when the track is null or AddTrackToList returns
@@ -764,6 +891,40 @@ namespace Core
 
             if(showProgress)
                 FinishBackgroundJob();
+        }
+
+        /// <summary>
+        /// Removes every playlist track, in a background job with progress or inline (as AutoSync
+        /// and sync imports do from inside their own work). Only the background form is refused,
+        /// returning false, while another job runs. Other devices get one EmptyPlaylist event.
+        /// </summary>
+        public bool ClearPlaylist(bool recordForAutoSync, bool executeInBackgroundThread)
+        {
+            List<DLL_Track> tracksToRemove = _playlistManager.GetTrackList().ToList();
+
+            if (executeInBackgroundThread)
+            {
+                if (BackgroundJobManager.IsProcessing(true))
+                {
+                    return false;
+                }
+
+                BackgroundJobManager.StartJob(delegate()
+                {
+                    RemoveTracksFromPlaylistInBackground(tracksToRemove, false, true, true);
+                }, "Emptying playlist..", true);
+            }
+            else
+            {
+                RemoveTracksFromPlaylistInBackground(tracksToRemove, false, false, true);
+            }
+
+            if (recordForAutoSync)
+            {
+                AutoSyncManager.RecordCustomEvent("EmptyPlaylist");
+            }
+
+            return true;
         }
 
         public void RemoveTracksFromPlaylistByLabel(string labelKey, bool getUserConfirmation = true)

@@ -165,6 +165,23 @@ namespace Core
             }
         }
 
+        /// <summary>
+        /// True when the shortlist is left empty. Other devices get one EmptyShortlist event.
+        /// </summary>
+        public bool ClearShortlist(bool recordForAutoSync)
+        {
+            RemoveTracksFromShortlist(_shortlistManager.GetTrackList(), false, false);
+
+            if (recordForAutoSync)
+            {
+                AutoSyncManager.RecordCustomEvent("EmptyShortlist");
+            }
+
+            RaiseTracklistClearedEvent(TrackListType.Shortlist);
+
+            return _shortlistManager.GetTrackList().Count == 0;
+        }
+
         public void RemoveTrackFromShortlist(DLL_Track trackToRemove, bool forceRemove, bool recordForAutoSync)
         {
             if (trackToRemove != null)

@@ -267,6 +267,33 @@ namespace Core
 			}
 		}
 
+		/// <summary>
+		/// On success the job is left running for the DownloadCompleteEvent listener, which finishes
+		/// it and installs the update; a failed download finishes the job here.
+		/// </summary>
+		private void BackgroundDownloadUpdate()
+		{
+			LogWriter.Debug("Downloading update from [" + UpdateManager.PackageUrl + "] to [" + _updateManager.UpdateTargetFileSystemPath + "]");
+
+			if (ContentFetcher.DownloadFile(UpdateManager.PackageUrl, _updateManager.UpdateTargetFileSystemPath))
+			{
+				if (DownloadProgressEvent != null)
+				{
+					DownloadProgressEvent(100);
+				}
+
+				if (DownloadCompleteEvent != null)
+				{
+					DownloadCompleteEvent();
+				}
+			}
+			else
+			{
+				BackgroundJobManager.UpdateGUIForJobState("Failed", 100, false);
+				FinishBackgroundJob();
+			}
+		}
+
 		#endregion
 
 		#region MediaPlayer handling code
@@ -470,6 +497,151 @@ namespace Core
                 mediaPlayer.PlayStateChangedEvent += MediaPlayerPlayStateChangeHandler;
                 mediaPlayer.PositionChangedEvent += MediaPlayerPositionChangeHandler;                
             }            
+        }
+
+        /// <summary>
+        /// The buffering handlers move with the playlist to the newly bound player.
+        /// </summary>
+        public void BindPlaylistMediaPlayer(IMediaPlayer mediaPlayer)
+        {
+            _boundMediaPlayer.BufferingStartedEvent -= MediaPlayerBufferingStartedHandler;
+            _boundMediaPlayer.BufferingFinishedEvent -= MediaPlayerBufferingFinishedHandler;
+
+            _boundMediaPlayer = mediaPlayer;
+            _boundMediaPlayer.BufferingStartedEvent += MediaPlayerBufferingStartedHandler;
+            _boundMediaPlayer.BufferingFinishedEvent += MediaPlayerBufferingFinishedHandler;
+
+            _playlistManager.SetPlayer(mediaPlayer);
+        }
+
+        public IMediaPlayer GetPlaylistMediaPlayer()
+        {
+            return _playlistManager.GetPlayer();
+        }
+
+        public TrackListType GetActiveTrackListType()
+        {
+            return _activeTracklist;
+        }
+
+        private TrackListManager GetActiveTrackList()
+        {
+            switch (_activeTracklist)
+            {
+                case TrackListType.Playlist:
+                    return _playlistManager;
+
+                case TrackListType.Shortlist:
+                    return _shortlistManager;
+
+                default:
+                    return null;
+            }
+        }
+
+        public void SetActiveTrackList(TrackListType trackListType)
+        {
+            _activeTracklist = trackListType;
+
+            if (trackListType.Equals(TrackListType.Playlist))
+            {
+                _shortlistManager.SetInactive();
+                _playlistManager.SetActive();
+            }
+            else if (trackListType.Equals(TrackListType.Shortlist))
+            {
+                _playlistManager.SetInactive();
+                _shortlistManager.SetActive();
+            }
+        }
+
+	    #endregion
+
+	    #region Timers and fast listen
+
+        public bool IsFastListenEnabled()
+        {
+            return _fastListenModeEnabled;
+        }
+
+        public void EnableFastListen(bool enableFastListen)
+        {
+            _fastListenModeEnabled = enableFastListen;
+
+            ResetFastListenTimer();
+        }
+
+        /// <summary>
+        /// Restarts the countdown for the playing track; it only runs while fast listen is enabled.
+        /// </summary>
+        public void ResetFastListenTimer()
+        {
+            _fastListenTimer.Stop();
+
+            if (_fastListenModeEnabled)
+            {
+                _fastListenTimer.Start();
+            }
+        }
+
+        public void StopFastListenTimer()
+        {
+            _fastListenTimer.Stop();
+        }
+
+        public void UpdateFastListenInterval(int intervalMilliseconds)
+        {
+            _fastListenTimer.Interval = intervalMilliseconds;
+        }
+
+        public int GetFastListenSkipDelay()
+        {
+            return _appSettings.iFastPreviewSeconds;
+        }
+
+        public void InvalidateFastListenSkipCountBuffer()
+        {
+            _playlistManager.TrackSkipBufferValid = false;
+        }
+
+        public void EnablePlayNextTrackTimer(bool enabled)
+        {
+            _playNextTrackTimer.Enabled = enabled;
+        }
+
+        /// <summary>
+        /// The fast listen time for the playing track is up, so the play-next timer moves on.
+        /// </summary>
+        private void FastListenTimerTick(object sender, ElapsedEventArgs e)
+        {
+            StopFastListenTimer();
+            EnablePlayNextTrackTimer(true);
+        }
+
+        /// <summary>
+        /// The listener plays the next track and switches the play-next timer off again.
+        /// </summary>
+        private void PlayNextTrackTimerTick(object sender, ElapsedEventArgs e)
+        {
+            if (PlayNextTrackEvent != null)
+            {
+                PlayNextTrackEvent();
+            }
+        }
+
+        /// <summary>
+        /// Plays the track at the active list's cursor once more, for example from its remote URL
+        /// after its preload failed.
+        /// </summary>
+        private void ReplayCurrentTrackTimerTick(object sender, ElapsedEventArgs e)
+        {
+            _replayCurrentTrackTimer.Enabled = false;
+
+            var trackList = GetActiveTrackList();
+            if (trackList != null)
+            {
+                _trackFailedToPlay = !trackList.PlayFromCursor(_appSettings.DontStreamPlayback);
+            }
         }
 
 	    #endregion

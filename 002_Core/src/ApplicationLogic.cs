@@ -593,6 +593,83 @@ namespace Core
                 FetchFinishedEvent(tracksWereAdded);
             }
         }
+
+        void RaiseTrackLikedEvent(DLL_Track track)
+        {
+            if (TrackLikedEvent != null)
+            {
+                TrackLikedEvent(track);
+            }
+        }
+
+        void RaiseTrackUpdatedEvent(DLL_Track track, TrackListType list)
+        {
+            if (TrackUpdatedEvent != null)
+            {
+                TrackUpdatedEvent(track, list);
+            }
+        }
+
+        void RaiseTracklistClearedEvent(TrackListType type)
+        {
+            if (TrackListClearedEvent != null)
+            {
+                TrackListClearedEvent(this, type);
+            }
+        }
+
+        internal void RaiseTracksAddedToPlaylistEvent(List<DLL_Track> tracksAdded)
+        {
+            if (TracksAddedToPlaylistEvent != null)
+            {
+                TracksAddedToPlaylistEvent(tracksAdded);
+            }
+        }
+
+        void RaiseTracksRemovedFromPlaylistEvent(List<DLL_Track> tracksRemoved)
+        {
+            if (TracksRemovedFromPlaylistEvent != null)
+            {
+                TracksRemovedFromPlaylistEvent(tracksRemoved);
+            }
+        }
+
+        void RaiseTracksUpdatedOnPlaylistEvent(List<DLL_Track> tracksUpdated)
+        {
+            if (TracksUpdatedOnPlaylistEvent != null)
+            {
+                TracksUpdatedOnPlaylistEvent(tracksUpdated);
+            }
+        }
+
+        void RaiseTracksUpdatedOnShortlistEvent(List<DLL_Track> tracksUpdated)
+        {
+            if (TracksUpdatedOnShortlistEvent != null)
+            {
+                TracksUpdatedOnShortlistEvent(tracksUpdated);
+            }
+        }
+
+        internal void RaiseUpdatePlaylistUIEvent()
+        {
+            if (UpdatePlaylistUIEvent != null)
+            {
+                UpdatePlaylistUIEvent();
+            }
+        }
+
+        internal void RaiseUpdateShortlistUIEvent()
+        {
+            if (UpdateShortlistUIEvent != null)
+            {
+                UpdateShortlistUIEvent();
+            }
+        }
+
+        public void RaiseTracksAreInViewMessage()
+        {
+            RaiseShowMessageEvent("Tracks in view", "Not all tracks are being shown on the lists, please switch to showing all types before doing this.", MessageType.Exclamation, MessageButtons.Ok);
+        }
         #endregion
 
         public bool HasExtendedPermissions()
