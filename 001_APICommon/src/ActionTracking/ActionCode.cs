@@ -27,7 +27,10 @@ namespace APICommon.ActionTracking
         SyncCustomEvent = 18,
         SyncFullResync = 19,
         SyncLastFetchTimesChanged = 20,
-        SyncMultiListened = 21
+        SyncMultiListened = 21,
+        RemoveFromShortlist = 22,
+        MarkListened = 23,
+        ShortlistToBuy = 24
     }
 
     /// <summary>

@@ -397,7 +397,7 @@ namespace Core.ActionTracking
 
         public static bool SaveGetMoreByLabelAction()
         {
-            ActionCustomEvent action = new ActionCustomEvent(CustomEvent.GetMoreByPublishingLabel);
+            ActionCustomEvent action = new ActionCustomEvent(CustomEvent.GetMoreByLabel);
             long actionId = _dataAccessManager.SaveAction(action);
             return actionId > -1;
         }
@@ -476,7 +476,7 @@ namespace Core.ActionTracking
         {
             List<ActionAddToShortlist> returnActions = new List<ActionAddToShortlist>();
 
-            List<Action> actions = _dataAccessManager.GetActions(ActionCode.AddToShortlist, ActionStatus.New);
+            List<Action> actions = _dataAccessManager.GetActions(ActionCode.AddToShortlist, ActionStatus.Fresh);
 
             foreach(Action retrievedAction in actions)
             {
@@ -497,35 +497,35 @@ namespace Core.ActionTracking
 
             List<Action> actions = new List<Action>();
 
-            List<Action> addToShortlistActions = _dataAccessManager.GetActions(ActionCode.AddToShortlist, ActionStatus.New);
+            List<Action> addToShortlistActions = _dataAccessManager.GetActions(ActionCode.AddToShortlist, ActionStatus.Fresh);
 
             foreach(Action retrievedAction in addToShortlistActions)
             {
                 actions.Add(retrievedAction);
             }
 
-            List<Action> removeFromShortlistActions = _dataAccessManager.GetActions(ActionCode.RemoveFromShortlist, ActionStatus.New);
+            List<Action> removeFromShortlistActions = _dataAccessManager.GetActions(ActionCode.RemoveFromShortlist, ActionStatus.Fresh);
 
             foreach (Action retrievedAction in removeFromShortlistActions)
             {
                 actions.Add(retrievedAction);
             }
 
-            List<Action> markListenedActions = _dataAccessManager.GetActions(ActionCode.MarkListened, ActionStatus.New);
+            List<Action> markListenedActions = _dataAccessManager.GetActions(ActionCode.MarkListened, ActionStatus.Fresh);
 
             foreach (Action retrievedAction in markListenedActions)
             {
                 actions.Add(retrievedAction);
             }
 
-            List<Action> markToBuyActions = _dataAccessManager.GetActions(ActionCode.ShortlistToBuy, ActionStatus.New);
+            List<Action> markToBuyActions = _dataAccessManager.GetActions(ActionCode.ShortlistToBuy, ActionStatus.Fresh);
 
             foreach (Action retrievedAction in markToBuyActions)
             {
                 actions.Add(retrievedAction);
             }
 
-            List<Action> customActions = _dataAccessManager.GetActions(ActionCode.CustomEvent, ActionStatus.New);
+            List<Action> customActions = _dataAccessManager.GetActions(ActionCode.CustomEvent, ActionStatus.Fresh);
 
             foreach (Action retrievedAction in customActions)
             {
@@ -552,7 +552,7 @@ namespace Core.ActionTracking
         {
             LogWriter.Debug("Getting oldest actions to consume remotely");
 
-            var actions = _dataAccessManager.GetActions(actionCodes, ActionStatus.New, numberToFetch);
+            var actions = _dataAccessManager.GetActions(actionCodes, ActionStatus.Fresh, numberToFetch);
 
             LogWriter.Debug("Got [" + actions.Count + "] oldest actions");
 

@@ -32,7 +32,7 @@ namespace Core.AutoSync
             ActionCode.SyncAddToShortlist,
             ActionCode.SyncCustomEvent,
             ActionCode.SyncMarkListened,
-            ActionCode.SyncMultiMarkListened,
+            ActionCode.SyncMultiListened,
             ActionCode.SyncMarkNotListened,
             ActionCode.SyncRemoveFromPlaylist,
             ActionCode.SyncRemoveMultipleFromPlaylist,
@@ -1146,7 +1146,7 @@ namespace Core.AutoSync
                 case ActionCode.SyncAddToShortlist: return ProcessAddToShortlist((APICommon.ActionTracking.ActionSyncAddToShortlist)action);
                 case ActionCode.SyncUpdateMultipleToShortlist: return ProcessMultiTracksUpdatedInList((APICommon.ActionTracking.ActionSyncUpdateMultipleToShortlist)action, TrackListType.Shortlist);
                 case ActionCode.SyncMarkListened: return ProcessMarkListened((APICommon.ActionTracking.ActionSyncMarkListened)action);
-                case ActionCode.SyncMultiMarkListened: return ProcessMultiMarkListened((APICommon.ActionTracking.ActionSyncMultiMarkListened)action);
+                case ActionCode.SyncMultiListened: return ProcessMultiMarkListened((APICommon.ActionTracking.ActionSyncMultiMarkListened)action);
                 case ActionCode.SyncMarkNotListened: return ProcessMarkNotListened((APICommon.ActionTracking.ActionSyncMarkNotListened)action);
                 case ActionCode.SyncRemoveFromPlaylist: return ProcessRemoveFromPlaylist((APICommon.ActionTracking.ActionSyncRemoveFromPlaylist)action);
                 case ActionCode.SyncRemoveMultipleFromPlaylist: return ProcessRemoveMultipleFromPlaylist((APICommon.ActionTracking.ActionSyncRemoveMultipleFromPlaylist)action);
