@@ -197,7 +197,7 @@ namespace Core.SyncLogic
                 networkStream = _tcpClient.GetStream();
                 UpdateProgress("Connected to a client", 20);
                 long totalBytesWritten = 0;
-                var receivedBytes = new FileStream(targetPath, FileMode.OpenOrCreate, FileAccess.Write);
+                var receivedBytes = new FileStream(targetPath, FileMode.Create, FileAccess.Write);
                 int read;
                 while ((read = networkStream.Read(buffer, 0, buffer.Length)) > 0)
                 {
