@@ -64,7 +64,7 @@ namespace Sollavan
       }
       else
       {
-        GUIHelper.ShowMessage("Fixing", "Please wait for the fix to finish", MessageType.Information, MessageButtons.OK);
+        GUIHelper.ShowMessage("Fixing", "Please wait for the fix to finish", MessageType.Information, MessageButtons.Ok);
       }
     }
 

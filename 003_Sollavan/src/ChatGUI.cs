@@ -253,7 +253,7 @@ namespace Sollavan
       }
       else
       {
-        GUIHelper.ShowMessage("Chat", "Failed sending message", MessageType.Error, MessageButtons.OK);
+        GUIHelper.ShowMessage("Chat", "Failed sending message", MessageType.Error, MessageButtons.Ok);
       }
       ToggleSendMessageControls(ChatManager.Connected);
     }

@@ -5,9 +5,9 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
-using Sollavan.Core;
-using Sollavan.Core.Analytics;
-using Screen = Sollavan.Core.Analytics.Screen;
+using Core;
+using Core.Analytics;
+using Screen = Core.Analytics.Screen;
 
 namespace Sollavan
 {
@@ -71,7 +71,7 @@ namespace Sollavan
         {
             if (!AtLeastOneCheckboxSelected(DatasourcesList.Controls))
             {
-                GUIHelper.ShowMessage("Problem", "You must choose at least one source", MessageType.Warning, MessageButtons.OK);
+                GUIHelper.ShowMessage("Problem", "You must choose at least one source", MessageType.Exclamation, MessageButtons.Ok);
                 return;
             }
             MoveToNextTabPage();
@@ -81,7 +81,7 @@ namespace Sollavan
         {
             if (!AtLeastOneCheckboxSelected(GenresList.Controls))
             {
-                GUIHelper.ShowMessage("Problem", "You must choose at least one genre", MessageType.Warning, MessageButtons.OK);
+                GUIHelper.ShowMessage("Problem", "You must choose at least one genre", MessageType.Exclamation, MessageButtons.Ok);
                 return;
             }
             MoveToNextTabPage();
@@ -394,22 +394,22 @@ namespace Sollavan
         {
             // When not yet connected, this only starts the connection and stays on the page.
             // Advancing is left to a later call of MovePastCreateAccountStepIfActive.
-            if (!this._applicationController.IsConnectedToFacebook(connectIfNot: true))
+            if (!this._applicationController.IsConnectedToFacebook(doSollavanApiLogin: true))
                 this._applicationController.ConnectToFacebook();
             else
             {
-                GUIHelper.ShowMessage("Good to go", "You're already connected to Facebook, so you're good to go!", MessageType.Information, MessageButtons.OK);
+                GUIHelper.ShowMessage("Good to go", "You're already connected to Facebook, so you're good to go!", MessageType.Information, MessageButtons.Ok);
                 this.MovePastCreateAccountStepIfActive();
             }
         }
 
         private void ContinueWithSpotifyButtonClick(object sender, EventArgs e)
         {
-            if (!this._applicationController.IsConnectedToSpotify(connectIfNot: true))
+            if (!this._applicationController.IsConnectedToSpotify(doSollavanApiLogin: true))
                 this._applicationController.ConnectToSpotify();
             else
             {
-                GUIHelper.ShowMessage("Good to go", "You're already connected to Spotify, so you're good to go!", MessageType.Information, MessageButtons.OK);
+                GUIHelper.ShowMessage("Good to go", "You're already connected to Spotify, so you're good to go!", MessageType.Information, MessageButtons.Ok);
                 this.MovePastCreateAccountStepIfActive();
             }
 
@@ -417,11 +417,11 @@ namespace Sollavan
 
         private void ContinueWithEmailButtonClick(object sender, EventArgs e)
         {
-            if (!this._applicationController.IsConnectedToEmailAccount(connectIfNot: true))
+            if (!this._applicationController.IsConnectedToEmailAccount(doSollavanApiLogin: true))
                 this._applicationController.ConnectToEmail();
             else
             {
-                GUIHelper.ShowMessage("Good to go", "You're already connected to an email address, so you're good to go!", MessageType.Information, MessageButtons.OK);
+                GUIHelper.ShowMessage("Good to go", "You're already connected to an email address, so you're good to go!", MessageType.Information, MessageButtons.Ok);
                 this.MovePastCreateAccountStepIfActive();
             }
 
@@ -431,9 +431,9 @@ namespace Sollavan
         {
             var result = GUIHelper.ShowMessageAndGetResponse("Skipping account creation", 
                 "You can connect to Facebook using the Account menu at the top when you'd like to try out the account based features, they're all free.\n\nOr click Cancel to do it now.",
-                MessageType.Information, MessageButtons.OKCancel);
+                MessageType.Information, MessageButtons.OkCancel);
             // Cancel keeps the user on the account page.
-            if (result == MessageResult.OK)
+            if (result == MessageResult.Ok)
                 this.MoveToNextTabPage();
         }
 

@@ -138,7 +138,7 @@ namespace Sollavan
                 Tag = filter,
                 SubItems =
                 {
-                    filter.GetFilterType().GetEnumDescription(),
+                    CommonHelper.GetEnumDescription(filter.GetFilterType()),
                     filter.GetValue()
                 }
             };
@@ -191,7 +191,7 @@ namespace Sollavan
                 if (filter != null)
                 {
                     ValueEditBox.Text = filter.GetValue();
-                    TypeComboBox.Text = filter.GetFilterType().GetEnumDescription();
+                    TypeComboBox.Text = CommonHelper.GetEnumDescription(filter.GetFilterType());
                     ActionComboBox.Text = GetUserFriendlyActionString(filter.GetActionString());
                 }
             }
@@ -228,7 +228,7 @@ namespace Sollavan
                 {
                     listFilter.SetAction(ConvertFromUserFriendlyActionString(ActionComboBox.Text));
                     listFilter.SetValue(ValueEditBox.Text);
-                    listFilter.SetFilterType(TypeComboBox.Text.GetValueFromEnumDescription<FilterType>());
+                    listFilter.SetFilterType(CommonHelper.GetValueFromEnumDescription<FilterType>(TypeComboBox.Text));
                 }
                 selectedItem.Text = ActionComboBox.Text;
                 selectedItem.SubItems[1].Text = TypeComboBox.Text;
@@ -267,7 +267,7 @@ namespace Sollavan
                                              filterKey,
                                              ConvertFromUserFriendlyActionString(ActionComboBox.Text),
                                              ValueEditBox.Text,
-                                             TypeComboBox.Text.GetValueFromEnumDescription<FilterType>()));
+                                             CommonHelper.GetValueFromEnumDescription<FilterType>(TypeComboBox.Text)));
                 _activeListView.Items.Add(newUIFilter);
                 ValueEditBox.Text = "";
                 TypeComboBox.Text = "";

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using APICommon.Common;
 using Core;
-using Core.Tracing;
 
 namespace Sollavan
 {
@@ -36,7 +35,7 @@ namespace Sollavan
                 case DialogResult.No:
                     return MessageResult.No;
                 case DialogResult.OK:
-                    return MessageResult.OK;
+                    return MessageResult.Ok;
                 case DialogResult.Cancel:
                     return MessageResult.Cancel;
                 // Only Yes, No, OK and Cancel can come back from the button sets that
@@ -77,7 +76,7 @@ namespace Sollavan
                     return MessageBoxIcon.Asterisk;
                 case MessageType.Question:
                     return MessageBoxIcon.Question;
-                case MessageType.Warning:
+                case MessageType.Exclamation:
                     return MessageBoxIcon.Warning;
                 // Adding a MessageType member without a case here makes every dialog of that type
                 // throw.
@@ -94,9 +93,9 @@ namespace Sollavan
                     return MessageBoxButtons.YesNo;
                 case MessageButtons.YesNoCancel:
                     return MessageBoxButtons.YesNoCancel;
-                case MessageButtons.OK:
+                case MessageButtons.Ok:
                     return MessageBoxButtons.OK;
-                case MessageButtons.OKCancel:
+                case MessageButtons.OkCancel:
                     return MessageBoxButtons.OKCancel;
                 // Adding a MessageButtons member without a case here makes every dialog using it
                 // throw.

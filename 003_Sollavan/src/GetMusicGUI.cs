@@ -694,7 +694,7 @@ namespace Sollavan
                 }
             }
 
-            GUIHelper.ShowMessage("Choose genres", "Choose at least one genre to get the latest tracks", MessageType.Warning, MessageButtons.OK);
+            GUIHelper.ShowMessage("Choose genres", "Choose at least one genre to get the latest tracks", MessageType.Exclamation, MessageButtons.Ok);
             return false;
         }
 
@@ -740,7 +740,7 @@ namespace Sollavan
                 }
             }
 
-            GUIHelper.ShowMessage("Who I follow", "Choose at least one genre and follow at least one artist or publishing label to get the latest tracks from who you follow", MessageType.Warning, MessageButtons.OK);
+            GUIHelper.ShowMessage("Who I follow", "Choose at least one genre and follow at least one artist or publishing label to get the latest tracks from who you follow", MessageType.Exclamation, MessageButtons.Ok);
             return false;
         }
 
@@ -765,7 +765,7 @@ namespace Sollavan
                 return true;
             }
 
-            GUIHelper.ShowMessage("Choose genres", "Choose at least one genre to get the popular tracks", MessageType.Warning, MessageButtons.OK);
+            GUIHelper.ShowMessage("Choose genres", "Choose at least one genre to get the popular tracks", MessageType.Exclamation, MessageButtons.Ok);
             return false;
         }
 
@@ -792,7 +792,7 @@ namespace Sollavan
                 return true;
             }
 
-            GUIHelper.ShowMessage("Choose store", "Choose at least one store to get the chart tracks", MessageType.Warning, MessageButtons.OK);
+            GUIHelper.ShowMessage("Choose store", "Choose at least one store to get the chart tracks", MessageType.Exclamation, MessageButtons.Ok);
             return false;
         }
 
@@ -822,7 +822,7 @@ namespace Sollavan
             // A count of zero asks for a selection, and any other failure reports the maximum of
             // 100.
             detailedMessage = chartsSelected == 0 ? @"Choose at least 1 chart or playlist to get the tracks" : string.Format("A maximum of {0} charts or playlists can be selected", 100);
-            GUIHelper.ShowMessage("Choose Charts and Playlists", detailedMessage, MessageType.Warning, MessageButtons.OK);
+            GUIHelper.ShowMessage("Choose Charts and Playlists", detailedMessage, MessageType.Exclamation, MessageButtons.Ok);
             return false;
         }
 
@@ -844,7 +844,7 @@ namespace Sollavan
                 Console.WriteLine(@"Failed casting artist option.");
             }
 
-            GUIHelper.ShowMessage("Choose artist", "Choose an artist to find more tracks from that artist", MessageType.Warning, MessageButtons.OK);
+            GUIHelper.ShowMessage("Choose artist", "Choose an artist to find more tracks from that artist", MessageType.Exclamation, MessageButtons.Ok);
             return false;
         }
 
@@ -866,7 +866,7 @@ namespace Sollavan
                 Console.WriteLine(@"Failed casting label option.");
             }
 
-            GUIHelper.ShowMessage("Choose publishing label", "Choose a publishing label to find more tracks from that label", MessageType.Warning, MessageButtons.OK);
+            GUIHelper.ShowMessage("Choose publishing label", "Choose a publishing label to find more tracks from that label", MessageType.Exclamation, MessageButtons.Ok);
             return false;
         }
 
@@ -879,7 +879,7 @@ namespace Sollavan
                 return true;
             }
 
-            GUIHelper.ShowMessage("Search", "Please specify an artist, title or publishing label to search for", MessageType.Warning, MessageButtons.OK);
+            GUIHelper.ShowMessage("Search", "Please specify an artist, title or publishing label to search for", MessageType.Exclamation, MessageButtons.Ok);
             return false;
         }
 

@@ -66,13 +66,13 @@ namespace Sollavan
             // Any response not listed here, including failures, shows the generic problem text.
             switch (result)
             {
-                case GenerateLoginCodeFromEmailResponse.Success:
+                case GenerateLoginCodeFromEmailResponse.New:
                     this.UpdateGetCodeResultMessageBox(SollavanApiLoginManager.CodeRequestNewAccountSuccessText);
                     break;
-                case GenerateLoginCodeFromEmailResponse.ExistingAccountSuccess:
+                case GenerateLoginCodeFromEmailResponse.ExistingSameEmail:
                     this.UpdateGetCodeResultMessageBox(SollavanApiLoginManager.CodeRequestExistingAccountSuccessText);
                     break;
-                case GenerateLoginCodeFromEmailResponse.DeviceAlreadyTiedToOtherEmail:
+                case GenerateLoginCodeFromEmailResponse.ExistingDifferentEmail:
                     this.UpdateGetCodeResultMessageBox("This device is already tied to an account with a different email address, please use that email address to login.");
                     break;
                 default:

@@ -569,7 +569,7 @@ namespace Sollavan
                     
                     // The OK/Cancel answer is not read. Migration starts whichever button is
                     // chosen.
-                    GUIHelper.ShowMessage("Storage migration", "Some of your data needs to be migrated into a new format which may take some time depending on how much data there is to migrate.\n\nPlease do not switch off your computer or shutdown Sollavan until it has finished or you may lose some of your data permanently.", MessageType.QUESTION, MessageButtons.OKCANCEL);
+                    GUIHelper.ShowMessage("Storage migration", "Some of your data needs to be migrated into a new format which may take some time depending on how much data there is to migrate.\n\nPlease do not switch off your computer or shutdown Sollavan until it has finished or you may lose some of your data permanently.", MessageType.Question, MessageButtons.OkCancel);
                     // On the migration path the track lists are not loaded here, and the startup
                     // checks are skipped.
                     _applicationController.StartBackgroundMigrateStorage();
@@ -614,11 +614,11 @@ namespace Sollavan
                     // database is reported in place of the uninitialised-data error, never both.
                     if (_applicationController.DatabaseWasReset)
                     {
-                        GUIHelper.ShowMessage("Fatal", "The database was corrupt and has been fixed, please send an application report to support from the help menu so we can investigate.", MessageType.ERROR, MessageButtons.OKCANCEL);
+                        GUIHelper.ShowMessage("Fatal", "The database was corrupt and has been fixed, please send an application report to support from the help menu so we can investigate.", MessageType.Error, MessageButtons.OkCancel);
                     }
                     else if (!ApplicationLogic.DataAccessIsInitialised)
                     {
-                        GUIHelper.ShowMessage("Fatal", "There has been a fatal problem loading the database that couldn't be corrected, please send an application report to support from the help menu so we can try to save your data.", MessageType.ERROR, MessageButtons.OKCANCEL);
+                        GUIHelper.ShowMessage("Fatal", "There has been a fatal problem loading the database that couldn't be corrected, please send an application report to support from the help menu so we can try to save your data.", MessageType.Error, MessageButtons.OkCancel);
                         // The apply-fix menu entry is exposed only in the unrecoverable database
                         // case.
                         applyFixToolStripMenuItem.Enabled = true;
@@ -637,7 +637,7 @@ namespace Sollavan
         {
             // The playlist is rebuilt only after confirmation and only when the controller reports
             // a change.
-            if (GUIHelper.ShowMessageAndGetResponse("Confirm mark all as listened", "Are you sure you want to mark all your playlist as listened?", MessageType.CONFIRM) == MessageResult.OK)
+            if (GUIHelper.ShowMessageAndGetResponse("Confirm mark all as listened", "Are you sure you want to mark all your playlist as listened?", MessageType.Question, MessageButtons.OkCancel) == MessageResult.Ok)
             {
                 if (_applicationController.MarkAllPlaylistListened(true))
                 {
@@ -841,7 +841,7 @@ namespace Sollavan
         {
             SplashScreen.CloseScreen();
             // The OK/Cancel answer is not read, so the download proceeds either way.
-            GUIHelper.ShowMessage("New version available", "A new version of Sollavan is available, Sollavan will download the update and will need to restart to apply the changes", MessageType.QUESTION, MessageButtons.OKCANCEL);
+            GUIHelper.ShowMessage("New version available", "A new version of Sollavan is available, Sollavan will download the update and will need to restart to apply the changes", MessageType.Question, MessageButtons.OkCancel);
         }
 
         private void DownloadUpdateFinished()

@@ -5,15 +5,10 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using APICommon.Common;
-using Sollavan.Audio;
 using Core;
 using Core.Analytics;
-using Core.BackgroundJob;
-using Core.PreloadJob;
 using Core.SyncLogic;
 using Core.WebDialog;
-
-using AutoSyncAccepted = Core.AutoSyncAccepted;
 
 namespace Sollavan
 {
@@ -456,7 +451,7 @@ namespace Sollavan
             {
                 GUIHelper.ShowMessage("Not found",
                                       "No What's New text found, wait for the next update when it should get updated.",
-                                      MessageType.Info, MessageButtons.OK);
+                                      MessageType.Information, MessageButtons.Ok);
             }
         }
 
@@ -760,7 +755,7 @@ namespace Sollavan
             }
             else
             {
-                GUIHelper.ShowMessage("Tagging", "Please select a track in the shortlist to tag", MessageType.Warning, MessageButtons.OK);
+                GUIHelper.ShowMessage("Tagging", "Please select a track in the shortlist to tag", MessageType.Exclamation, MessageButtons.Ok);
             }
         }
 

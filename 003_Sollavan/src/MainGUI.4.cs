@@ -1,12 +1,9 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using LibSndFileNET;
-using Sollavan.Core;
-using Sollavan.Core.Analytics;
+using Core;
+using Core.Analytics;
 using APICommon;
-using Sollavan.Core.SoundeoAPI;
-using Sollavan.Core.Model;
 
 namespace Sollavan
 {

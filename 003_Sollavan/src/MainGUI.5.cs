@@ -7,24 +7,12 @@ using System.Windows.Forms;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using APICommon.Common;
-using APICommon.ServerAPI;
-using APICommon.ServerAPI.Activity;
-using APICommon.ServerAPI.Feedback;
-using APICommon.ServerAPI.Platform;
-using APICommon.ServerAPI.UserMgmt;
 using Core.WebDialog;
 using Core;
-using LibSndFile.NET;
 using NAudio.CoreAudioApi;
 using Exception = System.Exception;
 using File = System.IO.File;
-using FileInfo = LibSndFile.NET.FileInfo;
 using Timer = System.Windows.Forms.Timer;
-using Sollavan.Common;
-using Core.Common;
-using Sollavan.Common.TrackShare;
-using Sollavan.Common.GetStarted;
-using Sollavan.Social;
 
 namespace Sollavan
 {

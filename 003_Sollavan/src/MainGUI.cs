@@ -361,7 +361,6 @@ namespace Sollavan
         }
 
 
-        delegate bool PlaylistIsFocussedCallback();
         /// <summary>
         /// This may be called from worker threads; it hops to the UI thread through Invoke because
         /// the tab control can only be read on the thread that owns it.
@@ -379,7 +378,6 @@ namespace Sollavan
             return false;
         }
 
-        delegate bool ShortlistIsFocussedCallback();
         private bool ShortlistIsFocussed()
         {
             if (InvokeRequired)
@@ -515,7 +513,6 @@ namespace Sollavan
         }
         #region Interface updates and feedback
 
-        delegate void UpdateTabHeadingsCallback();
         public void UpdateTabHeadings()
         {
             if (InvokeRequired)
@@ -533,7 +530,6 @@ namespace Sollavan
             TrackListTabs.TabPages["ShortlistTab"].Text = "Shortlist (" + _applicationController.GetShortlistTrackCount().ToString() + ")";
         }
 
-        delegate void AlignPlaylistColumnsToFitCallback();
         private void AlignPlaylistColumnsToFit()
         {
             if (InvokeRequired)
@@ -548,7 +544,6 @@ namespace Sollavan
                 PlaylistTrackList.Columns[1].Width = GetHorizontalSpaceAvailableForTracklist(PlaylistTrackList, 1);
         }
 
-        delegate void AlignShortlistColumnsToFitCallback();
         private void AlignShortlistColumnsToFit()
         {
             if (InvokeRequired)
@@ -583,7 +578,6 @@ namespace Sollavan
             return space - 25;
         }
 
-        delegate void UpdateTrackListGUIControlsCallback();
         public void UpdateTrackListGUIControls()
         {
             if (InvokeRequired)

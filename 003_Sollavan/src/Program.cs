@@ -29,7 +29,7 @@ namespace Sollavan
                 // The unbound variant is needed here because no main form exists yet to own the
                 // dialog.
                 GUIHelper.ShowUnboundMessage("Sollavan problem", "Sollavan is already running",
-                    MessageType.Warning, MessageButtons.OK);
+                    MessageType.Exclamation, MessageButtons.Ok);
                 return;
             }
 
@@ -68,7 +68,7 @@ namespace Sollavan
                         "At this time Sollavan on Windows needs Windows Media Player to be installed so please install Windows Media Player if you wish to use Sollavan.\n\n" +
                         "However, if Windows Media Player is installed and working correctly then please contact support@helpdesk.example and quote this error:\n\n" +
                         ErrorHandler.ExtractExceptionInfo(exception, false) + "]",
-                        MessageType.Error, MessageButtons.OK);
+                        MessageType.Error, MessageButtons.Ok);
                 }else{
                     HandleUncaughtException(exception);
                     System.Environment.Exit(1);

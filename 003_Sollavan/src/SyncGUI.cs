@@ -7,7 +7,6 @@ using System.Threading;
 using System.Windows.Forms;
 
 using Core;
-using Core.Resources;
 using Core.SyncLogic;
 
 namespace Sollavan
@@ -25,7 +24,7 @@ namespace Sollavan
         /// Default sync direction is what we expect our user will be doing most.
         /// Overridden if an alternate starting direction is specified after construction.
         /// </summary>
-        private SyncDirection _direction = SyncDirection.Export;
+        private SyncDirection _direction = SyncDirection.Send;
 
         /// <summary>
         /// Lock control state if sync in progress
@@ -467,7 +466,7 @@ namespace Sollavan
             {
                 // On Import no data type needs to be checked. The first click only receives and
                 // extracts the package, and its types are unknown until then.
-                if (_syncInProgress || !(DataTypeSelected() || SyncHelper.Direction.Equals(SyncDirection.Import)))
+                if (_syncInProgress || !(DataTypeSelected() || SyncHelper.Direction.Equals(SyncDirection.Receive)))
                 {
                     SyncButton.Enabled = false;
                 }
@@ -516,7 +515,7 @@ namespace Sollavan
             // Controls are disabled before any dialog or job so a second click can't start a
             // second job. Every path that starts nothing reaches EnableAllControls.
             DisableAllControls();
-            if (SyncHelper.Direction == SyncDirection.Export)
+            if (SyncHelper.Direction == SyncDirection.Send)
             {
                 if (SyncHelper.TransferMethodType.Equals(SyncTransferMethod.File))
                 {
@@ -549,7 +548,7 @@ namespace Sollavan
                     }
                 }
             }
-            else if (SyncHelper.Direction == SyncDirection.Import)
+            else if (SyncHelper.Direction == SyncDirection.Receive)
             {
                 if (SyncHelper.TransferMethodType.Equals(SyncTransferMethod.File))
                 {
@@ -744,8 +743,8 @@ namespace Sollavan
                         {
                             // correctDirection does not depend on d. On Import before a package is
                             // extracted nothing matches, so every box is disabled and unchecked.
-                            bool correctDirection = (SyncHelper.Direction.Equals(SyncDirection.Import) && SyncHelper.PackageCreated)
-                                || SyncHelper.Direction.Equals(SyncDirection.Export);
+                            bool correctDirection = (SyncHelper.Direction.Equals(SyncDirection.Receive) && SyncHelper.PackageCreated)
+                                || SyncHelper.Direction.Equals(SyncDirection.Send);
                             // Data-type boxes are matched by Text. Overwrite boxes are matched by
                             // Name, which PopulateDataTypeOptions sets to the data type's string
                             // only on Overwrite boxes.
@@ -757,7 +756,7 @@ namespace Sollavan
                             bool designateDataMatch = (cbText.Equals("Overwrite") && cbName.Equals(SyncDataType.Designate.ToString()));
                             // On Export no Overwrite box matches, so each is disabled and
                             // unchecked. Write actions are read only for import.
-                            bool overwriteExportDirection = (cbText.Equals("Overwrite") && SyncHelper.Direction.Equals(SyncDirection.Export));
+                            bool overwriteExportDirection = (cbText.Equals("Overwrite") && SyncHelper.Direction.Equals(SyncDirection.Send));
                             if (correctDirection && !designateDataMatch && !overwriteExportDirection &&
                                 (correctText || correctOverwriteText))
                             {

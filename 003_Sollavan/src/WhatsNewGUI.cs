@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Core.Analytics;
+using Screen = Core.Analytics.Screen;
 
 namespace Sollavan
 {

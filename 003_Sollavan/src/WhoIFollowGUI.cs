@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using Core;
 using Core.Analytics;
+using Screen = Core.Analytics.Screen;
 
 namespace Sollavan
 {
@@ -71,8 +72,8 @@ namespace Sollavan
         if (!string.IsNullOrEmpty(nameToRemove) && (GUIHelper.ShowMessageAndGetResponse(
               "Remove follow", 
               "Are you sure you want to remove " + nameToRemove,
-              MessageType.YesNo,
-              MessageButtons.Button1) == MessageResult.Button1))
+              MessageType.Question,
+              MessageButtons.YesNo) == MessageResult.Yes))
         {
           bool commited = false;
           switch (FollowListsTabControl.TabPages[FollowListsTabControl.SelectedIndex].Name)
@@ -149,7 +150,7 @@ namespace Sollavan
       {
         return _applicationController.FollowArtist(artistName);
       }
-      GUIHelper.ShowMessage("Add follow", "You are already following that artist", MessageType.Warning, MessageButtons.Ok);
+      GUIHelper.ShowMessage("Add follow", "You are already following that artist", MessageType.Exclamation, MessageButtons.Ok);
       return false;
     }
 
@@ -162,7 +163,7 @@ namespace Sollavan
         _applicationController.UnFollowArtist(artistName);
         return true;
       }
-      GUIHelper.ShowMessage("Remove follow", "You were not following that artist", MessageType.Warning, MessageButtons.Ok);
+      GUIHelper.ShowMessage("Remove follow", "You were not following that artist", MessageType.Exclamation, MessageButtons.Ok);
       return false;
     }
 
@@ -172,7 +173,7 @@ namespace Sollavan
       {
         return _applicationController.FollowPublishingLabel(labelName);
       }
-      GUIHelper.ShowMessage("Add follow", "You are already following that label", MessageType.Warning, MessageButtons.Ok);
+      GUIHelper.ShowMessage("Add follow", "You are already following that label", MessageType.Exclamation, MessageButtons.Ok);
       return false;
     }
 
@@ -183,7 +184,7 @@ namespace Sollavan
         _applicationController.UnFollowPublishingLabel(labelName);
         return true;
       }
-      GUIHelper.ShowMessage("Remove follow", "You were not following that label", MessageType.Warning, MessageButtons.Ok);
+      GUIHelper.ShowMessage("Remove follow", "You were not following that label", MessageType.Exclamation, MessageButtons.Ok);
       return false;
     }
 

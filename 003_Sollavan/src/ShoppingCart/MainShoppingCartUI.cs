@@ -71,7 +71,7 @@ namespace Sollavan.ShoppingCart
                     }
                     catch (Exception exception)
                     {
-                        GUIHelper.ShowMessage("Cart Error", "There was a problem sending cart data\n" + exception.Message, MessageType.Error, MessageButtons.OK);
+                        GUIHelper.ShowMessage("Cart Error", "There was a problem sending cart data\n" + exception.Message, MessageType.Error, MessageButtons.Ok);
                     }
                 }
             }
@@ -93,7 +93,7 @@ namespace Sollavan.ShoppingCart
         {
             if (!BrowserSatisfiesRequirements())
             {
-                GUIHelper.ShowMessage("Supported browser not installed", "The Shopping Cart feature requires Internet Explorer 9 or above.\n\nPlease install a supported version of Internet Explorer and try again.", MessageType.Error, MessageButtons.OK);
+                GUIHelper.ShowMessage("Supported browser not installed", "The Shopping Cart feature requires Internet Explorer 9 or above.\n\nPlease install a supported version of Internet Explorer and try again.", MessageType.Error, MessageButtons.Ok);
                 Close();
             }
             else
@@ -770,8 +770,8 @@ namespace Sollavan.ShoppingCart
                     if (track != null)
                     {
                         var tracks = new List<DLL_Track> { track };
-                        var confirmDialogResult = GUIHelper.ShowMessageAndGetResponse("Confirm remove", "Are you sure you want to remove " + track.Title + " from your cart AND shortlist?", MessageType.Question, MessageButtons.OKAndCancel);
-                        if (confirmDialogResult == MessageResult.OK)
+                        var confirmDialogResult = GUIHelper.ShowMessageAndGetResponse("Confirm remove", "Are you sure you want to remove " + track.Title + " from your cart AND shortlist?", MessageType.Question, MessageButtons.OkCancel);
+                        if (confirmDialogResult == MessageResult.Ok)
                         {
                             // The shortlist is changed only after OK, and before the item leaves
                             // the cart.
@@ -841,8 +841,8 @@ namespace Sollavan.ShoppingCart
                     // The list is taken before removal, so the prompt count and the shortlist
                     // removal cover the same tracks.
                     var trackList = GetTrackListFromStoreCart(context.Cart);
-                    var confirmDialogResult = GUIHelper.ShowMessageAndGetResponse("Confirm remove", "Are you sure you want to remove " + trackList.Count + " tracks from your cart AND shortlist?", MessageType.Question, MessageButtons.OKAndCancel);
-                    if (confirmDialogResult == MessageResult.OK)
+                    var confirmDialogResult = GUIHelper.ShowMessageAndGetResponse("Confirm remove", "Are you sure you want to remove " + trackList.Count + " tracks from your cart AND shortlist?", MessageType.Question, MessageButtons.OkCancel);
+                    if (confirmDialogResult == MessageResult.Ok)
                     {
                         ShoppingCartHelper.RemoveTracksFromShortlist(trackList);
                         RemoveAllItemsFromStoreCart(context);
