@@ -351,7 +351,7 @@ namespace Sollavan
             SetProgressBarMaximum(totalTrackCount);
             // Each filter pass starts from a success colour and zero, scaled to the number of
             // tracks rather than to a percentage.
-            UpdateProgressBarColour(JobActionResult.JobSucceeded);
+            UpdateProgressBarColour(JobActionResult.Success);
             UpdateProgressBar(0);
         }
 

@@ -275,7 +275,7 @@ namespace Sollavan
                     // matches the new not-listened state, using the ID from
                     // StringHelper.GetTrackID.
                     foreach (DLL_Track selectedTrack in selectedTracks)
-                        UpdateGUIPlaylistItem(StringHelper.GetTrackID(selectedTrack), UpdateTracklistItemType.Reset);
+                        UpdateGUIPlaylistItem(StringHelper.GetTrackID(selectedTrack), UpdateTracklistItemType.Unhighlight);
                 }
             }
         }
