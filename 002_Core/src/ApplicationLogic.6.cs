@@ -6,19 +6,11 @@ using System.IO;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using HtmlAgilityPack;
-using Core.SaveFile;
 using Core.Audio;
-using Core.SourceComms;
-using Core.Source;
 using Core.InAppMessaging;
 using Core.WebDialog;
-using Core.Catalogue;
 using Core.ThirdPartyAPI;
-using Core.ThirdPartyAPI.Facebook;
-using Core.ThirdPartyAPI.Spotify;
 using Core.AutoSync;
-using Core.Globalisation;
-using Core.Common;
 using APICommon;
 using APICommon.Common;
 using APICommon.ThirdPartyAPI;
@@ -171,6 +163,23 @@ namespace Core
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// True when the shortlist is left empty. Other devices get one EmptyShortlist event.
+        /// </summary>
+        public bool ClearShortlist(bool recordForAutoSync)
+        {
+            RemoveTracksFromShortlist(_shortlistManager.GetTrackList(), false, false);
+
+            if (recordForAutoSync)
+            {
+                AutoSyncManager.RecordCustomEvent("EmptyShortlist");
+            }
+
+            RaiseTracklistClearedEvent(TrackListType.Shortlist);
+
+            return _shortlistManager.GetTrackList().Count == 0;
         }
 
         public void RemoveTrackFromShortlist(DLL_Track trackToRemove, bool forceRemove, bool recordForAutoSync)

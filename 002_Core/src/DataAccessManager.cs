@@ -9,6 +9,7 @@ using APICommon.InAppMessaging;
 using APICommon.TrackComparison;
 using APICommon.TrackDatasourceConfig;
 using Core.SyncLogic;
+using Core.ThirdPartyAPI;
 using Action = APICommon.ActionTracking.Action;
 
 namespace Core
@@ -889,9 +890,9 @@ namespace Core
                         return new ActionSyncCustomEvent(id, actionDate, actionStatus, eventString2);
 
                     case ActionCode.SyncLastFetchTimesChanged:
-                        var data = SerializerHelper.DeserializeFromXml<DatasourceFetchData>(rawDatabaseActionData);
+                        var fetchData = SerializerHelper.DeserializeFromXml<DatasourceFetchData>(rawDatabaseActionData);
 
-                        return new ActionSyncLastFetchTimesChanged(id, actionDate, actionStatus, data);
+                        return new ActionSyncLastFetchTimesChanged(id, actionDate, actionStatus, fetchData);
 
                     default: throw new Exception("Bad ActionCode[" + actionCode + "] on Load");
                 }
@@ -1961,8 +1962,8 @@ namespace Core
 
             switch (typesToLoad)
             {
-                case MusicFileTypes.None:
-                    // When the type is None, tracks are limited to those whose Prices mention wav,
+                case MusicFileTypes.Track:
+                    // When the type is Track, tracks are limited to those whose Prices mention wav,
                     // mp3 or aif. Stem keeps those mentioning "stem-". Any other value applies no
                     // filter.
                     whereClause = " where Prices like '%wav%' or Prices like '%mp3%' or Prices like '%aif%' COLLATE NOCASE";
