@@ -24,7 +24,6 @@ namespace Sollavan
       MessageBrowser.Location = new System.Drawing.Point(0, 0);
       MessageBrowser.MinimumSize = new System.Drawing.Size(20, 20);
       MessageBrowser.Name = "MessageBrowser";
-      MessageBrowser.ScriptErrorsSuppressed = true;
       MessageBrowser.Size = new System.Drawing.Size(600, 400);
       MessageBrowser.TabIndex = 0;
       // 
