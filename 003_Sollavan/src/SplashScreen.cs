@@ -4,94 +4,63 @@ using System.Windows.Forms;
 
 namespace Sollavan
 {
-    /// <summary>
-    /// Start-up screen shown on its own UI thread while MainGUI is built. The static members may be
-    /// called from any thread, before the screen exists and after it has closed.
-    /// </summary>
-    public partial class SplashScreen : Form
+  /// <summary>
+  /// Start-up screen shown on its own UI thread while MainGUI is built. The static members are
+  /// called from the main thread; before the screen is up and after it has closed they do nothing.
+  /// </summary>
+  public partial class SplashScreen : Form
+  {
+    private static Thread _splashThread;
+    private static volatile SplashScreen _splashForm;
+    private static readonly ManualResetEvent SplashShown = new ManualResetEvent(false);
+
+    public SplashScreen()
     {
-        private static readonly object SplashLock = new object();
-        private static SplashScreen _splashForm;
-        private static Thread _splashThread;
-        private static string _status = "";
-        private static bool _closeRequested;
-        /// <summary>
-        /// True while the form is on screen and can take Invoke calls.
-        /// </summary>
-        private static bool _splashVisible;
-
-        public SplashScreen()
-        {
-            InitializeComponent();
-        }
-
-        public static void ShowScreen()
-        {
-            lock (SplashLock)
-            {
-                if (_splashThread != null) return;
-                _splashThread = new Thread(ShowForm);
-                _splashThread.IsBackground = true;
-                _splashThread.SetApartmentState(ApartmentState.STA);
-                _splashThread.Start();
-            }
-        }
-
-        private static void ShowForm()
-        {
-            _splashForm = new SplashScreen();
-            Application.Run(_splashForm);
-        }
-
-        public static void UpdateStatus(string status)
-        {
-            lock (SplashLock)
-            {
-                _status = status;
-                if (_splashVisible)
-                {
-                    _splashForm.BeginInvoke(new Action(_splashForm.ShowStatus));
-                }
-            }
-        }
-
-        public static void CloseScreen()
-        {
-            lock (SplashLock)
-            {
-                _closeRequested = true;
-                if (_splashVisible)
-                {
-                    _splashForm.BeginInvoke(new Action(_splashForm.Close));
-                }
-            }
-        }
-
-        private void ShowStatus()
-        {
-            lock (SplashLock)
-            {
-                StatusLabel.Text = _status;
-            }
-        }
-
-        private void SplashScreenShown(object sender, EventArgs e)
-        {
-            lock (SplashLock)
-            {
-                _splashVisible = true;
-                StatusLabel.Text = _status;
-                // A close asked for before the screen came up is carried out now.
-                if (_closeRequested) BeginInvoke(new Action(Close));
-            }
-        }
-
-        private void SplashScreenFormClosed(object sender, FormClosedEventArgs e)
-        {
-            lock (SplashLock)
-            {
-                _splashVisible = false;
-            }
-        }
+      InitializeComponent();
     }
+
+    public static void ShowScreen()
+    {
+      if (_splashThread != null) return;
+      _splashThread = new Thread(() => Application.Run(new SplashScreen()));
+      _splashThread.IsBackground = true;
+      _splashThread.SetApartmentState(ApartmentState.STA);
+      _splashThread.Start();
+      // The caller builds its forms only once the screen is drawn, and the status is drawn while
+      // the caller waits in Invoke: GDI+ under Mono (libgdiplus) can't lay out text on two
+      // threads at once.
+      SplashShown.WaitOne();
+    }
+
+    public static void UpdateStatus(string status)
+    {
+      SplashScreen splash = _splashForm;
+      if (splash != null) splash.Invoke(new Action(() => splash.ShowStatus(status)));
+    }
+
+    public static void CloseScreen()
+    {
+      SplashScreen splash = _splashForm;
+      _splashForm = null;
+      if (splash != null) splash.Invoke(new Action(splash.Close));
+    }
+
+    private void ShowStatus(string status)
+    {
+      StatusLabel.Text = status;
+      StatusLabel.Refresh();
+    }
+
+    private void SplashScreenShown(object sender, EventArgs e)
+    {
+      Refresh();
+      _splashForm = this;
+      SplashShown.Set();
+    }
+
+    private void SplashScreenFormClosed(object sender, FormClosedEventArgs e)
+    {
+      _splashForm = null;
+    }
+  }
 }
