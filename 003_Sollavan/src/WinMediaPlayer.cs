@@ -11,8 +11,8 @@ namespace Sollavan
     /// </summary>
     public class WinMediaPlayer : Core.MediaPlayer.MediaPlayer
     {
-        // Windows Media Player's code for a file or URL it cannot find.
-        private const int SourceNotFoundErrorCode = unchecked((int)0xC00D1197);
+        // NS_E_FILE_NOT_FOUND: Windows Media Player cannot find or fetch the file or URL.
+        private const int SourceNotFoundErrorCode = unchecked((int)0xC00D001A);
 
         private readonly AxWindowsMediaPlayer _player;
 
