@@ -117,7 +117,7 @@ namespace Sollavan.ShoppingCart
 
                 // Each assignment adds or replaces one cookie. Data that is not a List<string>
                 // throws, and the catch ignores it.
-                if (type.Equals(BrowserModifyType.CustomCookies) && StoreBrowser.Document != null)  // Adding cookies
+                if (type.Equals(BrowserModifyType.Cookies) && StoreBrowser.Document != null)  // Adding cookies
                 {
                     try
                     {
@@ -132,7 +132,7 @@ namespace Sollavan.ShoppingCart
 
                 // Setting DocumentText starts a new load, so DocumentCompleted fires again and the
                 // helper receives this HTML back as a response.
-                if (type.Equals(BrowserModifyType.ModifiedHTML))
+                if (type.Equals(BrowserModifyType.HtmlContent))
                 {
                     string html = data as string;
                     if (html != null)
