@@ -553,7 +553,7 @@ namespace Core
 
         /// <summary>
         /// Last stage for every extracted value. The order is: type override, prefix and suffix,
-        /// affiliate tag, name swap, entity decoding, post-processing, URL completion, trim,
+        /// name swap, entity decoding, post-processing, URL completion, affiliate tag, trim,
         /// fallback. Moving a step changes what the later ones see. For example, the prefix is in
         /// place before any post-processing runs.
         /// </summary>
@@ -597,11 +597,6 @@ namespace Core
                         returnValue = returnValue + config.Suffix;
                     }
 
-                    if (config.AddAffiliateTag)
-                    {
-                        returnValue = AddAffiliateTag(returnValue);
-                    }
-
                     if (config.SwitchCommaSeparatedNameParts)
                     {
                         returnValue = SwitchNameParts(returnValue);
@@ -630,6 +625,11 @@ namespace Core
                     if (config.CompleteAsCurrentPageUrl)
                     {
                         returnValue = EnsureURLIsCompleteFromCurrentURL(returnValue);
+                    }
+
+                    if (config.AddAffiliateTag)
+                    {
+                        returnValue = AddAffiliateTag(returnValue);
                     }
 
                     // Trimming happens before the fallback check, so a value of only whitespace is
@@ -1522,7 +1522,7 @@ namespace Core
 
         public bool SupportsLosslessFormat()
         {
-            return !LosslessChargeType.Equals(LosslessChargeType.Impossible);
+            return !LosslessChargeType.Equals(LosslessChargeType.Unavailable);
         }
 
         public string GetCurrentGenre()
@@ -2281,7 +2281,7 @@ namespace Core
             // a format is taken as it stands.
             if (lossless && string.IsNullOrEmpty(trackPrice.Format))
             {
-                if (!LosslessChargeType.Equals(LosslessChargeType.Impossible))
+                if (!LosslessChargeType.Equals(LosslessChargeType.Unavailable))
                 {
                     returnValue = AddLosslessWeighting(returnValue, trackPrice.Currency);
                 }
@@ -2318,11 +2318,11 @@ namespace Core
         {
             switch (CurrencyDefinitionType)
             {
-                case CurrencyDefinitionTypes.HardCoded:
+                case CurrencyDefinitionTypes.Fixed:
                     return FixedCurrencyCode;
-                case CurrencyDefinitionTypes.UserSpecified:
+                case CurrencyDefinitionTypes.UserDefined:
                     return UserDefinedCurrencyCode;
-                case CurrencyDefinitionTypes.GeoLocation:
+                case CurrencyDefinitionTypes.Dynamic:
                     return CurrencyCodeFromGeoLocation(GeoLocationCountryCode);
             }
 
@@ -2351,26 +2351,26 @@ namespace Core
         }
 
         /// <summary>
-        /// With the default weighting of 1: ChargeSeperately turns 1.00 into 2.00, and UseAlone
-        /// makes the price 1.00 whatever the base price was. NA leaves the price unchanged.
+        /// With the default weighting of 1: Surcharge turns 1.00 into 2.00, and Absolute
+        /// makes the price 1.00 whatever the base price was. None leaves the price unchanged.
         /// </summary>
         public double AddLosslessWeighting(double price, string currencyCode)
         {
-            if (!LosslessChargeType.Equals(LosslessChargeType.NA))
+            if (!LosslessChargeType.Equals(LosslessChargeType.None))
             {
                 var addPrice = GetLosslessWeighting(currencyCode, price);
 
-                if (LosslessChargeType.Equals(LosslessChargeType.ChargeSeperately))
+                if (LosslessChargeType.Equals(LosslessChargeType.Surcharge))
                 {
                     price = price + addPrice;
                 }
 
-                if (LosslessChargeType.Equals(LosslessChargeType.UseAlone))
+                if (LosslessChargeType.Equals(LosslessChargeType.Absolute))
                 {
                     price = addPrice;
                 }
 
-                if (LosslessChargeType.Equals(LosslessChargeType.Impossible))
+                if (LosslessChargeType.Equals(LosslessChargeType.Unavailable))
                 {
                     price = 999999;
                 }
@@ -2466,7 +2466,7 @@ namespace Core
 
                     if (credentials != null && credentials.HasCredentials())
                     {
-                        authenticated = AuthenticationManager.Authenticate(ContentFetcher,
+                        authenticated = Authentication.AuthenticationManager.Authenticate(ContentFetcher,
                             Configuration.AuthenticationURL,
                             Configuration.AuthenticationHeaders,
                             Configuration.AuthenticationParameters,
@@ -2864,27 +2864,27 @@ namespace Core
             {
                 foreach (var format in Configuration.AvailableFormats)
                 {
-                    if (format.Equals(ValidMusicFormat.WAV) ||
-                        format.Equals(ValidMusicFormat.AIFF) ||
-                        format.Equals(ValidMusicFormat.FLAC))
+                    if (format.Equals(ValidMusicFormat.Wav) ||
+                        format.Equals(ValidMusicFormat.Aiff) ||
+                        format.Equals(ValidMusicFormat.Flac))
                     {
                         var newPriceData = new PriceData(rawPriceData.Price, rawPriceData.CurrencyIndicator, rawPriceData.CurrencyCode, Configuration.LossyFormatKey, catNumber);
                         returnFormats.Add(newPriceData);
                     }
 
-                    if (format.Equals(ValidMusicFormat.MP3))
+                    if (format.Equals(ValidMusicFormat.MpThree256))
                     {
                         var newPriceData = new PriceData(AddLosslessWeighting(rawPriceData.Price, rawPriceData.CurrencyCode), rawPriceData.CurrencyIndicator, rawPriceData.CurrencyCode, Configuration.LosslessFormatKey, catNumber);
                         returnFormats.Add(newPriceData);
                     }
 
-                    if (format.Equals(ValidMusicFormat.WAV_Stems))
+                    if (format.Equals(ValidMusicFormat.StemLossless))
                     {
                         var newPriceData = new PriceData(rawPriceData.Price, rawPriceData.CurrencyIndicator, rawPriceData.CurrencyCode, Configuration.LossyStemFormatKey, catNumber);
                         returnFormats.Add(newPriceData);
                     }
 
-                    if (format.Equals(ValidMusicFormat.MP3_Stems))
+                    if (format.Equals(ValidMusicFormat.StemLossy))
                     {
                         var newPriceData = new PriceData(AddLosslessWeighting(rawPriceData.Price, rawPriceData.CurrencyCode), rawPriceData.CurrencyIndicator, rawPriceData.CurrencyCode, Configuration.LosslessStemFormatKey, catNumber);
                         returnFormats.Add(newPriceData);
