@@ -992,10 +992,10 @@ namespace Core
         {
             return new InAppMessage("test",  // message_id 
                 DateTime.Now,  // scheduled_from 
-                TargetPlatforms.ALL, // targets 
+                TargetPlatforms.All, // targets 
                 null,  // target_app_version 
-                ExpirationCriterias.EitherDateOrNumberOfDisplays, // expiration_criteria 
-                DisplayCriterias.Immediately, // display_criteria 
+                ExpirationCriterias.Read, // expiration_criteria 
+                DisplayCriterias.Immediate, // display_criteria 
                 "http://www.sollavan.example/InAppMessaging/PodcastPromo.html",  // source_url 
                 DateTime.MinValue,  // expiration_date 
                 new List<InAppMessageActionButton>{   // action buttons 

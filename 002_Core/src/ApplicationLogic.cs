@@ -415,7 +415,7 @@ namespace Core
             }
             // Logged after the analytics setup, so the app-loaded action is recorded whether or
             // not analytics were suppressed.
-            ActionManager.SaveCustomEventAction(CustomEvent.AppLoaded);
+            ActionManager.SaveCustomEventAction(CustomEvent.Startup);
 
             var rateLimitManager = new Core.WebClientWrapper.RateLimitManager();
             // The datasource list is built from the validated settings and the code version, and
