@@ -1201,9 +1201,9 @@ namespace Core
 			DLL_Track lastPlayedTrack = null;
 			foreach (DLL_Track track in _playlistManager.GetUnlistenedTracks())
 			{
-				bool sameArtist = lastPlayedTrack != null && APICommon.TrackComparison.TrackComparisonManager.CompareArtists(lastPlayedTrack.Artist, track.Artist, false);
-				bool mixOfSameTrack = sameArtist && APICommon.TrackComparison.TrackComparisonManager.TransformTitleToAlternativeSearchTitle(lastPlayedTrack.Title)
-					.Equals(APICommon.TrackComparison.TrackComparisonManager.TransformTitleToAlternativeSearchTitle(track.Title));
+				bool sameArtist = lastPlayedTrack != null && !string.IsNullOrEmpty(track.Artist) && track.Artist.Equals(lastPlayedTrack.Artist, StringComparison.OrdinalIgnoreCase);
+				bool mixOfSameTrack = sameArtist && StringHelper.RemoveMixFromTrackName(track.Title).Trim()
+					.Equals(StringHelper.RemoveMixFromTrackName(lastPlayedTrack.Title).Trim(), StringComparison.OrdinalIgnoreCase);
 
 				if ((settings.bMediaPlayerSkipTracksBySameArtist && sameArtist) || (settings.bMediaPlayerSkipMixesOfSameTrack && mixOfSameTrack))
 				{
