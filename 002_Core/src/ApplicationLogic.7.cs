@@ -630,17 +630,18 @@ namespace Core
         }
 
         /// <summary>
-        /// Plays the track at the active list's cursor once more, for example from its remote URL
-        /// after its preload failed.
+        /// Plays the active list's current track once more, streamed from its remote URL, as
+        /// MediaPlayerErrorHandler asks after clearing a preload that failed to play.
         /// </summary>
         private void ReplayCurrentTrackTimerTick(object sender, ElapsedEventArgs e)
         {
             _replayCurrentTrackTimer.Enabled = false;
 
             var trackList = GetActiveTrackList();
-            if (trackList != null)
+            var track = trackList?.GetPlayingTrack();
+            if (track != null)
             {
-                _trackFailedToPlay = !trackList.PlayFromCursor(_appSettings.DontStreamPlayback);
+                _trackFailedToPlay = !trackList.PlayTrack(track, false);
             }
         }
 
