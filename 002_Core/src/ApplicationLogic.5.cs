@@ -487,11 +487,18 @@ namespace Core
         }
 
         /// <summary>
-        /// Unlistened tracks less the ones the skip settings would pass over, each at the fast
-        /// listen time or the average preview length, as hours:minutes:seconds, e.g. "1:05:00".
+        /// Unlistened tracks less the ones the skip settings would pass over (recounted when the
+        /// skip buffer was invalidated), each at the fast listen time or the average preview
+        /// length, as hours:minutes:seconds, e.g. "1:05:00".
         /// </summary>
         public string GetRemainingPlaylistTimeString()
         {
+            if (!_playlistManager.TrackSkipBufferValid)
+            {
+                RecalculatePlaylistSkipBuffer();
+                _playlistManager.TrackSkipBufferValid = true;
+            }
+
             int secondsPerTrack = _fastListenModeEnabled ? _appSettings.iFastPreviewSeconds : _playlistManager.AverageNormalPreviewSeconds;
             int tracksToPlay = Math.Max(0, _playlistManager.GetUnlistenedCount() - _playlistManager.GetTrackSkipBufferCount());
             TimeSpan remaining = TimeSpan.FromSeconds((double)tracksToPlay * secondsPerTrack);
