@@ -125,7 +125,7 @@ namespace Core
             LogWriter.Debug("Setting up database manager");
 
             _databaseFile = dbPath;
-            _databaseManager = new DatabaseManager(dbPath, "DataAccessManager");
+            _databaseManager = new DatabaseManager(dbPath, "DataAccessManager" + dbPath);
             // The store is checked and its tables are created while the object is being built, so
             // a new instance is ready to use unless the integrity check fails.
             InitialiseDataStore();

@@ -34,8 +34,8 @@ namespace Core
 			get
 			{
 				// The connection is opened lazily on first use. It is opened again after Cleanup
-				// has removed the entry.
-				if (!DatabaseConnections.ContainsKey(_managerName) || DatabaseConnections[_managerName] == null)
+				// has removed the entry or Disconnect has closed it.
+				if (!DatabaseConnections.ContainsKey(_managerName) || DatabaseConnections[_managerName] == null || DatabaseConnections[_managerName].State == ConnectionState.Closed)
 				{
 					LogWriter.Debug("Connecting to database [" + _dbConnectionString + "]");
 
