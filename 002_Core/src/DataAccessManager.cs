@@ -620,7 +620,7 @@ namespace Core
                 case ActionCode.SyncMarkListened:
                     rawActionData = SerializerHelper.SerializeToXml((DLL_Track)actionToSave.Data);
                     break;
-                case ActionCode.SyncMultiMarkListened:
+                case ActionCode.SyncMultiListened:
                     rawActionData = SerializerHelper.SerializeToXml((List<DLL_Track>)actionToSave.Data);
                     break;
                 case ActionCode.SyncMarkNotListened:
@@ -864,7 +864,7 @@ namespace Core
 
                         return new ActionSyncMarkListened(id, actionDate, actionStatus, markListenedTrack);
 
-                    case ActionCode.SyncMultiMarkListened:
+                    case ActionCode.SyncMultiListened:
                         var multiMarkListenedTracks = SerializerHelper.DeserializeFromXml<List<DLL_Track>>(rawDatabaseActionData);
 
                         return new ActionSyncMultiMarkListened(id, actionDate, actionStatus, multiMarkListenedTracks);

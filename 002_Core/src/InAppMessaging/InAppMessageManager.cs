@@ -21,19 +21,19 @@ namespace Core.InAppMessaging
             switch (appLogic.EnvironmentSettings.PlatformIdentifier)
             {
                 case "WIN":
-                    _platform = APICommon.InAppMessaging.TargetPlatforms.WIN;
+                    _platform = APICommon.InAppMessaging.TargetPlatforms.WindowsDesktop;
                     break;
                 case "MAC":
-                    _platform = APICommon.InAppMessaging.TargetPlatforms.MAC;
+                    _platform = APICommon.InAppMessaging.TargetPlatforms.MacDesktop;
                     break;
                 case "MAC-AppStore":
-                    _platform = APICommon.InAppMessaging.TargetPlatforms.MACAppStore;
+                    _platform = APICommon.InAppMessaging.TargetPlatforms.AppStoreMacDesktop;
                     break;
                 case "iOS":
-                    _platform = APICommon.InAppMessaging.TargetPlatforms.IOS;
+                    _platform = APICommon.InAppMessaging.TargetPlatforms.iOS;
                     break;
                 case "ADMIN":
-                    _platform = APICommon.InAppMessaging.TargetPlatforms.ADMIN;
+                    _platform = APICommon.InAppMessaging.TargetPlatforms.InternalAdmin;
                     break;
                 default:
                     // Any identifier outside the five known values stops setup, and the queue is
@@ -93,7 +93,7 @@ namespace Core.InAppMessaging
                     // A message is dropped only when it expires on use and DateDisplayed has been
                     // set past DateTime.MinValue, so an OnUse message that was never displayed
                     // stays queued.
-                    if (i.ExpirationCriteria.Equals(APICommon.InAppMessaging.ExpirationCriterias.OnUse) && i.DateDisplayed > DateTime.MinValue)
+                    if (i.ExpirationCriteria.Equals(APICommon.InAppMessaging.ExpirationCriterias.Read) && i.DateDisplayed > DateTime.MinValue)
                     {
                         itemsToRemove.Add(i);
                     }
@@ -145,18 +145,18 @@ namespace Core.InAppMessaging
 
         private static bool MessageTargettedForThisPlatform(APICommon.InAppMessaging.InAppMessage message)
         {
-            if (message.TargetPlatform.Equals(APICommon.InAppMessaging.TargetPlatforms.ALL))
+            if (message.TargetPlatform.Equals(APICommon.InAppMessaging.TargetPlatforms.All))
             {
                 return true;
             }
 
-            // MACDESKTOP also matches WIN, so desktop messages reach both Mac builds and Windows,
+            // Desktop also matches WindowsDesktop, so desktop messages reach both Mac builds and Windows,
             // but never iOS or ADMIN.
-            if (message.TargetPlatform.Equals(APICommon.InAppMessaging.TargetPlatforms.MACDESKTOP))
+            if (message.TargetPlatform.Equals(APICommon.InAppMessaging.TargetPlatforms.Desktop))
             {
-                if (_platform.Equals(APICommon.InAppMessaging.TargetPlatforms.MAC) 
-                        || _platform.Equals(APICommon.InAppMessaging.TargetPlatforms.MACAppStore) 
-                        || _platform.Equals(APICommon.InAppMessaging.TargetPlatforms.WIN))
+                if (_platform.Equals(APICommon.InAppMessaging.TargetPlatforms.MacDesktop) 
+                        || _platform.Equals(APICommon.InAppMessaging.TargetPlatforms.AppStoreMacDesktop) 
+                        || _platform.Equals(APICommon.InAppMessaging.TargetPlatforms.WindowsDesktop))
                 {
                     return true;
                 }
@@ -204,10 +204,10 @@ namespace Core.InAppMessaging
             {
                 switch (message.DisplayCriteria)
                 {
-                    case APICommon.InAppMessaging.DisplayCriterias.Always:
+                    case APICommon.InAppMessaging.DisplayCriterias.Immediate:
                         return true;
 
-                    case APICommon.InAppMessaging.DisplayCriterias.OncePerDayAfterMessageDate:
+                    case APICommon.InAppMessaging.DisplayCriterias.Scheduled:
                         if (message.MessageDate <= DateTime.Now)
                         {
                             return true;
@@ -217,7 +217,7 @@ namespace Core.InAppMessaging
 
                     // With no remote profile the message is not shown; with one, it becomes
                     // eligible once the use count reaches 15.
-                    case APICommon.InAppMessaging.DisplayCriterias.OncePerMonthAfterPlayCountIs15:
+                    case APICommon.InAppMessaging.DisplayCriterias.After15Times:
                         if (_appLogic.RemoteAppProfile != null)
                         {
                             if (_appLogic.RemoteAppProfile.NoOfTimesUsed >= 15)
