@@ -12,8 +12,8 @@ using Xunit;
 namespace Sollavan.Tests
 {
     /// <summary>
-    /// DatabaseManager keeps one open connection per manager name for the whole process, so these
-    /// tests run in the Core collection and hand the connection back when they finish.
+    /// DatabaseManager keeps one open connection per database for the whole process; each test
+    /// closes it when reopening its database and when it finishes.
     /// </summary>
     [Collection("Core")]
     public class StorageTests : IDisposable
@@ -28,25 +28,16 @@ namespace Sollavan.Tests
 
         public void Dispose()
         {
-            ReleaseConnection();
+            _dataAccessManager?.GetDatabaseManager().Cleanup();
             Directory.Delete(_folder, true);
         }
 
         private string DatabasePath => Path.Combine(_folder, "sollavan.s3db");
 
-        private void ReleaseConnection()
-        {
-            var shared = new DatabaseManager(DatabasePath, "DataAccessManager");
-            if (shared.DatabaseConnection != null)
-            {
-                shared.Cleanup();
-            }
-        }
-
         /// <summary>Opens the test's database file afresh, as a new start of the program does.</summary>
         private DataAccessManager OpenDatabase()
         {
-            ReleaseConnection();
+            _dataAccessManager?.GetDatabaseManager().Cleanup();
             _dataAccessManager = new DataAccessManager(DatabasePath);
             return _dataAccessManager;
         }
@@ -125,6 +116,7 @@ namespace Sollavan.Tests
         public void ChatMessageIsSentAndSupportReplyReceived()
         {
             var userId = "test-user-" + Guid.NewGuid().ToString("N");
+            SendBird.ChatStore.CreateUser(userId, "");
             SendBird.ChatStore.CreateUser(ChatManager.ChatAdminUserID, "Support");
             var channel = SendBird.ChatStore.CreateChannel(new[] { userId, ChatManager.ChatAdminUserID }, true, userId, null, null);
 
