@@ -1356,8 +1356,8 @@ namespace Core
             // The ID is taken from the item rather than generated, so the same ID links its
             // TrackHistoryArtists rows without reading last_insert_rowid. An ID that is already
             // present fails the primary key, and that item is reported as failed.
-            _databaseManager.PrepareStatement("InsertTracksToHistory",
-                                              "insert into TrackHistory (ID, Title, DateAdded) values (@ID, @Title, @DateAdded);");
+            _databaseManager.PrepareStatement("InsertHistoryItemsToHistory",
+                                              "insert into TrackHistory (ID, Artist, Title, DateAdded) values (@ID, @Artist, @Title, @DateAdded);");
             _databaseManager.PrepareStatement("InsertTracksArtistsToHistory",
                                               "insert into TrackHistoryArtists (ID, Artist) values (@ID, @Artist);");
 
@@ -1374,11 +1374,12 @@ namespace Core
                     var data = new Dictionary<string, object>
                                    {
                                     {"ID", historyItem.Id},
+                                    {"Artist", historyItem.Artist},
                                     {"Title", historyItem.Title},
                                     {"DateAdded", DatabaseManager.DateTimeToStringForDB(historyItem.DateAdded)}
                                 };
 
-                    if (_databaseManager.ExecutePreparedNonQuery("InsertTracksToHistory", data) > 0)
+                    if (_databaseManager.ExecutePreparedNonQuery("InsertHistoryItemsToHistory", data) > 0)
                     {
                         foreach (string artist in artists)
                         {
@@ -1413,7 +1414,7 @@ namespace Core
             }
 
             _databaseManager.CommitTransaction();
-            _databaseManager.ClearPreparedStatements(new[] { "InsertTracksToHistory", "InsertTracksArtistsToHistory" });
+            _databaseManager.ClearPreparedStatements(new[] { "InsertHistoryItemsToHistory", "InsertTracksArtistsToHistory" });
 
             return allItemsInsertedSuccessfully;
         }
@@ -2648,7 +2649,7 @@ namespace Core
             LogWriter.Debug("Loading items from history..");
             var trackHistoryItemList = new List<TrackHistoryItem>();
 
-            DataTable resultTable = _databaseManager.GetDataTable("select trackhistory.id, title, dateadded, Artist from trackhistory inner join trackhistoryartists on trackhistory.id = trackhistoryartists.id order by trackhistory.id asc");
+            DataTable resultTable = _databaseManager.GetDataTable("select trackhistory.id, title, dateadded, trackhistoryartists.Artist from trackhistory inner join trackhistoryartists on trackhistory.id = trackhistoryartists.id order by trackhistory.id asc");
 
             LogWriter.Debug("Rows to load [" + resultTable.Rows.Count + "]");
 

@@ -95,6 +95,30 @@ namespace Sollavan.Tests
         }
 
         [Fact]
+        public void ListeningHistoryIsCopiedIntoAnotherDatabaseAndKeepsGrowing()
+        {
+            var source = OpenDatabase();
+            Assert.True(source.AddTracksToHistory(new List<DLL_Track> { Track("Alpha", "Artist A & Artist B"), Track("Beta", "Artist C") }));
+            var history = source.GetItemsFromHistory();
+            Assert.Equal(2, history.Count);
+
+            var copy = new DataAccessManager(Path.Combine(_folder, "copy.s3db"));
+            try
+            {
+                Assert.True(copy.AddHistoryItemsToHistory(history));
+                Assert.True(copy.AddTracksToHistory(new List<DLL_Track> { Track("Gamma", "Artist D") }));
+                var copied = copy.GetItemsFromHistory();
+                Assert.Equal(3, copied.Count);
+                Assert.Equal(history.Select(h => h.Title + "|" + h.Artist), copied.Take(2).Select(h => h.Title + "|" + h.Artist));
+                Assert.True(copy.TrackInHistory(Track("Alpha", "Artist B")));
+            }
+            finally
+            {
+                copy.GetDatabaseManager().Cleanup();
+            }
+        }
+
+        [Fact]
         public void CredentialsAreStoredEncryptedAndReadBack()
         {
             CredentialsManager.Initialise(OpenDatabase());
