@@ -99,11 +99,11 @@ namespace Sollavan
 
     /// <summary>
     /// This may be raised off the UI thread, so every control change goes through the Invoke-based
-    /// helpers. Codes other than Start and Done only append their message.
+    /// helpers. Codes other than Started and Finished only append their message.
     /// </summary>
     private void HandleFixActionEvent( FixActionCode code, string message )
     {
-      if (code.Equals(FixActionCode.Start))
+      if (code.Equals(FixActionCode.Started))
       {
         UpdateApplyButtonState(false, "Fixing..");
         UpdateCancelButtonState(false, null);
@@ -112,7 +112,7 @@ namespace Sollavan
         _fixing = true;
       }
 
-      if (code.Equals(FixActionCode.Done))
+      if (code.Equals(FixActionCode.Finished))
       {
         // Apply is re-enabled only so the user can close. The code box stays disabled until
         // SetupUI runs on close.

@@ -349,7 +349,7 @@ namespace Sollavan
       ChatMessage message = new ChatMessage
       {
         UtcDateTimeSent = DateTime.Now,
-        Type = ChatMessageType.System,
+        Type = ChatMessageType.Info,
         FromUser = null,
         MessageContent = messageContent
       };

@@ -475,22 +475,22 @@ namespace Sollavan
             switch (tabPageName)
             {
                 case "CreateAccount":
-                    AppClient.ViewScreen(Screen.OnboardingCreateAccount);
+                    AppClient.ViewScreen(Screen.ConfigWizardCreateAccount);
                     break;
                 case "Welcome":
-                    AppClient.ViewScreen(Screen.OnboardingWelcome);
+                    AppClient.ViewScreen(Screen.ConfigWizardWelcome);
                     break;
                 case "Step1":
-                    AppClient.ViewScreen(Screen.OnboardingStep1);
+                    AppClient.ViewScreen(Screen.ConfigWizardSources);
                     break;
                 case "Step2":
-                    AppClient.ViewScreen(Screen.OnboardingStep2);
+                    AppClient.ViewScreen(Screen.ConfigWizardGenres);
                     break;
                 case "Step3":
-                    AppClient.ViewScreen(Screen.OnboardingStep3);
+                    AppClient.ViewScreen(Screen.ConfigWizardQuality);
                     break;
                 case "Step4":
-                    AppClient.ViewScreen(Screen.OnboardingStep4);
+                    AppClient.ViewScreen(Screen.ConfigWizardDig);
                     break;
             }
         }

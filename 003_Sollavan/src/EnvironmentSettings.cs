@@ -45,7 +45,7 @@ namespace Sollavan
         private const int _autoSyncPollIntervalSeconds = 60; // interval in seconds between checks for commands in the server
         private const int _autoSyncPollMaxActionsPerBatch = 50;
         private const bool _concurrentDatabaseCalls = true;
-        private readonly List<SyncTransferMethod> _syncTransferMethods = new List<SyncTransferMethod>() { SyncTransferMethod.ClassicSync, SyncTransferMethod.FileTransfer };
+        private readonly List<SyncTransferMethod> _syncTransferMethods = new List<SyncTransferMethod>() { SyncTransferMethod.Network, SyncTransferMethod.Filesystem };
        
 
         public bool OverrideOfflineContentRightsRestriction

@@ -298,7 +298,7 @@ namespace Sollavan
 
         private void FiltersGUI_Activated(object sender, System.EventArgs e)
         {
-            AppClient.ViewScreen(Core.Analytics.Screen.Filters);
+            AppClient.ViewScreen(Core.Analytics.Screen.FilterSettings);
         }
 
         protected override void Dispose(bool disposing)

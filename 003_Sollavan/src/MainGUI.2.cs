@@ -423,7 +423,7 @@ namespace Sollavan
             else
             {
                 AlignShortlistColumnsToFit();
-                AppClient.ViewScreen(Core.Analytics.Screen.Favourites);
+                AppClient.ViewScreen(Core.Analytics.Screen.Shortlist);
             }
         }
 

@@ -52,7 +52,7 @@ namespace Sollavan
 
         private void DiscussSollavanOnFacebookToolStripMenuItemClick(object sender, EventArgs e)
         {
-            AppClient.ViewScreen(Core.Analytics.Screen.SocialMedia);
+            AppClient.ViewScreen(Core.Analytics.Screen.DiscussOnFacebook);
             Core.NetworkHelper.OpenURLInBrowser(_applicationController.GetFacebookSollavanFanPageUrl());
         }
 
@@ -457,7 +457,7 @@ namespace Sollavan
 
         private void SupportFaQsToolStripMenuItemClick(object sender, EventArgs e)
         {
-            AppClient.ViewScreen(Core.Analytics.Screen.Support);
+            AppClient.ViewScreen(Core.Analytics.Screen.SupportFAQs);
             NetworkHelper.OpenURLInBrowser(_applicationController.GetSupportPageUrl());
         }
 

@@ -419,7 +419,7 @@ namespace Sollavan
                 if (price.Value < 999999 && Utils.TrackFormatMatches(price.Key.Format, settings.bPreferredFormatIsLossless, true))
                 {
                     return price.Value > 0
-                        ? string.Format("{0}{1:F2} {2}", CurrencyManager.GetCurrencySymbol(settings.CurrencyCode), price.Value, price.Key.Source)
+                        ? string.Format("{0}{1:F2} {2}", Core.CurrencyManager.GetCurrencySymbol(settings.CurrencyCode), price.Value, price.Key.Source)
                         : ApplicationLogic.ZeroPriceLabel;
                 }
             }

@@ -322,7 +322,7 @@ namespace Sollavan
 	    private void SourcesGUI_Activated(object sender, EventArgs e)
 	    {
 	        // Runs on every activation, so returning focus to the dialog reports the screen again.
-	        Core.Analytics.AppClient.ViewScreen(Core.Analytics.Screen.SourcesSettingsPage);
+	        Core.Analytics.AppClient.ViewScreen(Core.Analytics.Screen.SourceSettings);
 	    }
 
 	    protected override void Dispose(bool disposing)

@@ -400,7 +400,7 @@ namespace Sollavan
                     // Name carries the data type so DisplayDataTypeOptions can match this
                     // Overwrite box, whose Text is the same on every row.
                     var overwriteCheckbox = new CheckBox() { Name = type.ToString(), Text = @"Overwrite", Enabled = false, Tag = type };
-                    if (type.Equals(SyncDataType.Designate))
+                    if (type.Equals(SyncDataType.Settings))
                     {
                         overwriteCheckbox.Checked = true; // This checkbox is locked to checked always
                     }
@@ -517,7 +517,7 @@ namespace Sollavan
             DisableAllControls();
             if (SyncHelper.Direction == SyncDirection.Send)
             {
-                if (SyncHelper.TransferMethodType.Equals(SyncTransferMethod.File))
+                if (SyncHelper.TransferMethodType.Equals(SyncTransferMethod.Filesystem))
                 {
                     if (ChooseDestinationFolder.ShowDialog() == DialogResult.Cancel)
                     {
@@ -550,7 +550,7 @@ namespace Sollavan
             }
             else if (SyncHelper.Direction == SyncDirection.Receive)
             {
-                if (SyncHelper.TransferMethodType.Equals(SyncTransferMethod.File))
+                if (SyncHelper.TransferMethodType.Equals(SyncTransferMethod.Filesystem))
                 {
                     // Import over File takes two clicks. While no package exists the archive is
                     // received and extracted, and PackageExtractedGetActions then enables its data
@@ -750,10 +750,10 @@ namespace Sollavan
                             // only on Overwrite boxes.
                             bool correctText = cbText.Equals(d.ToString());
                             bool correctOverwriteText = (cbText.Equals("Overwrite") && cbName.Equals(d.ToString()));
-                            // The Designate Overwrite box never matches, so it stays disabled. The
+                            // The Settings Overwrite box never matches, so it stays disabled. The
                             // check before unchecking also skips it, so it keeps the checked state
                             // set in PopulateDataTypeOptions.
-                            bool designateDataMatch = (cbText.Equals("Overwrite") && cbName.Equals(SyncDataType.Designate.ToString()));
+                            bool designateDataMatch = (cbText.Equals("Overwrite") && cbName.Equals(SyncDataType.Settings.ToString()));
                             // On Export no Overwrite box matches, so each is disabled and
                             // unchecked. Write actions are read only for import.
                             bool overwriteExportDirection = (cbText.Equals("Overwrite") && SyncHelper.Direction.Equals(SyncDirection.Send));
@@ -776,8 +776,8 @@ namespace Sollavan
                         }
                         else
                         {
-                            // Every unmatched box is unchecked except the Designate Overwrite box.
-                            if (!cbText.Equals("Overwrite") || !cbName.Equals(SyncDataType.Designate.ToString()))
+                            // Every unmatched box is unchecked except the Settings Overwrite box.
+                            if (!cbText.Equals("Overwrite") || !cbName.Equals(SyncDataType.Settings.ToString()))
                             {
                                 cb.Checked = false;
                             }

@@ -186,7 +186,7 @@ namespace Sollavan
         private void TaggingGUI_Activated(object sender, EventArgs e)
         {
             // Records a screen view on every activation, not just the first.
-            AppClient.ViewScreen(Screen.TaggingGUI);
+            AppClient.ViewScreen(Screen.TagTrack);
         }
     }
 }

@@ -874,7 +874,7 @@ namespace Sollavan.ShoppingCart
         {
             // This is raised on every activation, so returning focus to this window reports the
             // screen again.
-            AppClient.ViewScreen(Core.Analytics.Screen.ShoppingCart);
+            AppClient.ViewScreen(Core.Analytics.Screen.BuyShortlist);
         }
     }
 }
