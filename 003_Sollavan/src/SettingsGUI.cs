@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using APICommon.Common;
 using Core;
 using Core.Analytics;
+using CurrencyManager = Core.CurrencyManager;
 using Screen = Core.Analytics.Screen;
 
 namespace Sollavan
