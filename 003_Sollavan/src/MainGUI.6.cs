@@ -414,16 +414,10 @@ namespace Sollavan
         private string GetCheapestPriceText(DLL_Track track)
         {
             DLL_Settings settings = _applicationController.GetApplicationSettings();
-            foreach (var price in _applicationController.GetDatasourceManager().GetOrderedAccuratePricesForTrack(track, settings.bPreferredFormatIsLossless, settings.CurrencyCode))
-            {
-                if (price.Value < 999999 && Utils.TrackFormatMatches(price.Key.Format, settings.bPreferredFormatIsLossless, true))
-                {
-                    return price.Value > 0
-                        ? string.Format("{0}{1:F2} {2}", Core.CurrencyManager.GetCurrencySymbol(settings.CurrencyCode), price.Value, price.Key.Source)
-                        : ApplicationLogic.ZeroPriceLabel;
-                }
-            }
-            return ApplicationLogic.FormatNotAvailableLabel;
+            DatasourceManager datasourceManager = _applicationController.GetDatasourceManager();
+            DLL_TrackPrice cheapest = datasourceManager.GetCheapestAccuratePrice(track, settings.bPreferredFormatIsLossless, settings.CurrencyCode, false);
+            return cheapest == null ? ApplicationLogic.FormatNotAvailableLabel
+                : datasourceManager.GetRegisteredDatasourceByName(cheapest.Source).BuildAccuratePriceString(cheapest, settings.bPreferredFormatIsLossless, settings.CurrencyCode);
         }
 
         private static void HighlightTrackListItem(ListViewItem item)
