@@ -1,0 +1,131 @@
+// The stand-in's music: tracks, releases, DJ charts and each store's genres, read from catalogue.tsv.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+
+namespace StubServer
+{
+    public class CatalogueTrack
+    {
+        public int Id;
+        public string Artist, Title, Mix, Remixer, Label, Release, CatNo, Genre;
+        public int Age, Bpm;
+        public decimal Price;
+
+        public DateTime Released
+        {
+            get { return DateTime.Today.AddDays(-Age); }
+        }
+
+        /// <summary>The title as stores show it: "Title (Mix)".</summary>
+        public string FullTitle
+        {
+            get { return string.IsNullOrEmpty(Mix) ? Title : Title + " (" + Mix + ")"; }
+        }
+
+        public string Slug
+        {
+            get { return Catalogue.Slug(Title); }
+        }
+    }
+
+    public class CatalogueChart
+    {
+        public string Id, Name, DJ, Genre;
+        public int Age;
+        public List<int> TrackIds;
+    }
+
+    public class Catalogue
+    {
+        public readonly List<CatalogueTrack> Tracks = new List<CatalogueTrack>();
+        public readonly List<CatalogueChart> Charts = new List<CatalogueChart>();
+        /// <summary>Store name -> catalogue genre -> the store's genre key and value.</summary>
+        private readonly Dictionary<string, Dictionary<string, KeyValuePair<string, string>>> _storeGenres =
+            new Dictionary<string, Dictionary<string, KeyValuePair<string, string>>>();
+
+        public static Catalogue Load(string path)
+        {
+            var catalogue = new Catalogue();
+            foreach (var line in File.ReadAllLines(path).Where(l => l.Length > 0 && !l.StartsWith("#")))
+            {
+                var cells = line.Split('\t');
+                switch (cells[0])
+                {
+                    case "track":
+                        catalogue.Tracks.Add(new CatalogueTrack
+                        {
+                            Id = int.Parse(cells[1]), Artist = cells[2], Title = cells[3], Mix = cells[4], Remixer = cells[5],
+                            Label = cells[6], Release = cells[7], CatNo = cells[8], Genre = cells[9], Age = int.Parse(cells[10]),
+                            Bpm = int.Parse(cells[11]), Price = decimal.Parse(cells[12], CultureInfo.InvariantCulture)
+                        });
+                        break;
+                    case "chart":
+                        catalogue.Charts.Add(new CatalogueChart
+                        {
+                            Id = cells[1], Name = cells[2], DJ = cells[3], Genre = cells[4], Age = int.Parse(cells[5]),
+                            TrackIds = cells[6].Split(',').Select(int.Parse).ToList()
+                        });
+                        break;
+                    case "genre":
+                        foreach (var storeGenre in cells.Skip(2).Select(c => c.Split('|')))
+                        {
+                            if (!catalogue._storeGenres.ContainsKey(storeGenre[0]))
+                            {
+                                catalogue._storeGenres[storeGenre[0]] = new Dictionary<string, KeyValuePair<string, string>>();
+                            }
+
+                            catalogue._storeGenres[storeGenre[0]][cells[1]] = new KeyValuePair<string, string>(storeGenre[1], storeGenre[2]);
+                        }
+
+                        break;
+                }
+            }
+
+            return catalogue;
+        }
+
+        public CatalogueTrack Track(int id)
+        {
+            return Tracks.FirstOrDefault(t => t.Id == id);
+        }
+
+        /// <summary>The store's genre key for the track's genre, or null when the store does not list it.</summary>
+        public string StoreGenre(string store, CatalogueTrack track)
+        {
+            KeyValuePair<string, string> genre;
+            return _storeGenres[store].TryGetValue(track.Genre, out genre) ? genre.Key : null;
+        }
+
+        /// <summary>
+        /// The store's tracks in any of the given genre values (its genre keys when byKey), newest first;
+        /// every track the store lists for null.
+        /// </summary>
+        public List<CatalogueTrack> StoreTracks(string store, IEnumerable<string> genreValues, bool byKey = false)
+        {
+            var genres = _storeGenres[store];
+            var wanted = genreValues == null ? null : new HashSet<string>(genreValues, StringComparer.OrdinalIgnoreCase);
+            return Tracks.Where(t => genres.ContainsKey(t.Genre)
+                                     && (wanted == null || wanted.Contains(byKey ? genres[t.Genre].Key : genres[t.Genre].Value)))
+                .OrderBy(t => t.Age).ThenBy(t => t.Id).ToList();
+        }
+
+        /// <summary>The tracks whose artist, title, mix, label or release holds every word of the term.</summary>
+        public List<CatalogueTrack> Search(string store, string term)
+        {
+            var words = (term ?? "").ToLowerInvariant().Split(new[] { ' ', '+' }, StringSplitOptions.RemoveEmptyEntries);
+            return StoreTracks(store, null).Where(t =>
+            {
+                var text = string.Join(" ", t.Artist, t.Title, t.Mix, t.Remixer, t.Label, t.Release).ToLowerInvariant();
+                return words.All(text.Contains);
+            }).ToList();
+        }
+
+        public static string Slug(string text)
+        {
+            return new string(text.ToLowerInvariant().Select(c => char.IsLetterOrDigit(c) ? c : '-').ToArray()).Trim('-');
+        }
+    }
+}
