@@ -2,8 +2,11 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 
 namespace SendBird
@@ -16,6 +19,7 @@ namespace SendBird
     /// </summary>
     public static class ChatStore
     {
+        [Serializable]
         private class ChannelRecord
         {
             public string Url;
@@ -35,10 +39,18 @@ namespace SendBird
         private static readonly Dictionary<string, ChannelRecord> Channels = new Dictionary<string, ChannelRecord>();
         private static readonly BlockingCollection<Action> Callbacks = new BlockingCollection<Action>();
         private static long _sequence;
+        private static string _sharedPath;
+        private static DateTime _sharedWriteTime;
+        private static Timer _sharedPoll;
 
         static ChatStore()
         {
             new Thread(RunCallbacks) { IsBackground = true, Name = "SendBird callbacks" }.Start();
+            var standInRoot = ConfigurationManager.AppSettings["StandInRoot"];
+            if (!string.IsNullOrEmpty(standInRoot))
+            {
+                ShareState(standInRoot);
+            }
         }
 
         #region Service side (REST API stand-in, support)
@@ -46,7 +58,7 @@ namespace SendBird
         /// <summary>Returns the new user, or null when the ID is taken.</summary>
         public static User CreateUser(string userId, string nickname)
         {
-            lock (Lock)
+            using (Open(true))
             {
                 if (string.IsNullOrEmpty(userId) || Users.ContainsKey(userId))
                 {
@@ -61,7 +73,7 @@ namespace SendBird
 
         public static User GetUser(string userId)
         {
-            lock (Lock)
+            using (Open(false))
             {
                 User user;
                 return userId != null && Users.TryGetValue(userId, out user) ? user.Copy() : null;
@@ -76,7 +88,7 @@ namespace SendBird
         {
             List<string> members = userIds.Distinct().ToList();
 
-            lock (Lock)
+            using (Open(true))
             {
                 string missing = members.FirstOrDefault(id => id == null || !Users.ContainsKey(id));
                 if (members.Count == 0 || missing != null)
@@ -113,7 +125,7 @@ namespace SendBird
         /// </summary>
         public static List<GroupChannel> GetChannels(string memberUserId, bool includeEmpty = true)
         {
-            lock (Lock)
+            using (Open(false))
             {
                 return Channels.Values
                     .Where(c => (memberUserId == null || c.Members.Contains(memberUserId)) && (includeEmpty || c.Messages.Count > 0))
@@ -125,7 +137,7 @@ namespace SendBird
 
         public static int GetUnreadMessageCount(string channelUrl, string userId)
         {
-            lock (Lock)
+            using (Open(false))
             {
                 ChannelRecord channel = Find(channelUrl);
                 if (channel == null || userId == null || !channel.Members.Contains(userId))
@@ -140,7 +152,7 @@ namespace SendBird
 
         public static List<UserMessage> GetMessages(string channelUrl)
         {
-            lock (Lock)
+            using (Open(false))
             {
                 ChannelRecord channel = Find(channelUrl);
                 return channel == null ? new List<UserMessage>() : channel.Messages.ToList();
@@ -160,7 +172,7 @@ namespace SendBird
                 throw error;
             }
 
-            lock (Lock)
+            using (Open(true))
             {
                 User sender = Users[senderUserId];
                 sender.LastSeenAt = posted.CreatedAt;
@@ -171,6 +183,21 @@ namespace SendBird
             }
 
             return posted;
+        }
+
+        /// <summary>
+        /// Keeps the store in a file shared by every process pointed at the same stand-in root (the program
+        /// and the stand-in of the chat REST API); what another process posts reaches this one's handlers.
+        /// </summary>
+        public static void ShareState(string standInRoot)
+        {
+            using (Open(false))
+            {
+                _sharedPath = Path.Combine(Path.GetTempPath(), "sendbird-stand-in-" + new Uri(standInRoot).Port + ".state");
+                Load(false);
+            }
+
+            _sharedPoll = new Timer(_ => { using (Open(false)) { } }, null, 1000, 1000);
         }
 
         #endregion
@@ -189,7 +216,7 @@ namespace SendBird
 
         internal static User Connect(string userId)
         {
-            lock (Lock)
+            using (Open(true))
             {
                 User user;
                 if (!Users.TryGetValue(userId, out user))
@@ -205,7 +232,7 @@ namespace SendBird
 
         internal static void Disconnect(string userId)
         {
-            lock (Lock)
+            using (Open(true))
             {
                 User user;
                 if (Users.TryGetValue(userId, out user))
@@ -223,7 +250,7 @@ namespace SendBird
 
         internal static bool IsMember(string channelUrl, string userId)
         {
-            lock (Lock)
+            using (Open(false))
             {
                 ChannelRecord channel = Find(channelUrl);
                 return channel != null && userId != null && channel.Members.Contains(userId);
@@ -232,7 +259,7 @@ namespace SendBird
 
         internal static string GetChannelName(string channelUrl)
         {
-            lock (Lock)
+            using (Open(false))
             {
                 ChannelRecord channel = Find(channelUrl);
                 return channel == null ? null : channel.Name;
@@ -241,7 +268,7 @@ namespace SendBird
 
         internal static List<User> GetMembers(string channelUrl)
         {
-            lock (Lock)
+            using (Open(false))
             {
                 ChannelRecord channel = Find(channelUrl);
                 return channel == null ? new List<User>() : channel.Members.Select(id => Users[id].Copy()).ToList();
@@ -250,7 +277,7 @@ namespace SendBird
 
         internal static List<User> GetTypingMembers(string channelUrl)
         {
-            lock (Lock)
+            using (Open(false))
             {
                 ChannelRecord channel = Find(channelUrl);
                 return channel == null ? new List<User>() : channel.Typing.Select(id => Users[id].Copy()).ToList();
@@ -266,7 +293,7 @@ namespace SendBird
             UserMessage message = new UserMessage { ChannelUrl = channelUrl, Message = text, CreatedAt = Now() };
             bool stoppedTyping;
 
-            lock (Lock)
+            using (Open(true))
             {
                 User sender;
                 message.Sender = senderUserId != null && Users.TryGetValue(senderUserId, out sender) ? sender.Copy() : new User { UserId = senderUserId };
@@ -311,7 +338,7 @@ namespace SendBird
 
         internal static void MarkAsRead(string channelUrl, string userId)
         {
-            lock (Lock)
+            using (Open(true))
             {
                 ChannelRecord channel = Find(channelUrl);
                 if (channel != null && userId != null && channel.Members.Contains(userId) && channel.Messages.Count > 0)
@@ -324,7 +351,7 @@ namespace SendBird
         /// <summary>The number of members, the sender aside, who have not read the message.</summary>
         internal static int GetReadReceipt(string channelUrl, UserMessage message)
         {
-            lock (Lock)
+            using (Open(false))
             {
                 ChannelRecord channel = Find(channelUrl);
                 if (channel == null)
@@ -338,7 +365,7 @@ namespace SendBird
 
         internal static void SetTyping(string channelUrl, string userId, bool typing)
         {
-            lock (Lock)
+            using (Open(true))
             {
                 ChannelRecord channel = Find(channelUrl);
                 if (channel == null || userId == null || !channel.Members.Contains(userId) || channel.Typing.Contains(userId) == typing)
@@ -362,7 +389,7 @@ namespace SendBird
         /// <summary>Messages before the given ID, oldest first, at most limit of them.</summary>
         internal static List<UserMessage> GetMessagesBefore(string channelUrl, long beforeMessageId, int limit)
         {
-            lock (Lock)
+            using (Open(false))
             {
                 ChannelRecord channel = Find(channelUrl);
                 if (channel == null)
@@ -378,6 +405,106 @@ namespace SendBird
         #endregion
 
         #region Private
+
+        [Serializable]
+        private class SharedState
+        {
+            public Dictionary<string, User> Users;
+            public Dictionary<string, ChannelRecord> Channels;
+            public long Sequence;
+        }
+
+        private sealed class Access : IDisposable
+        {
+            private readonly bool _write;
+
+            public Access(bool write)
+            {
+                _write = write;
+            }
+
+            public void Dispose()
+            {
+                try
+                {
+                    if (_write && _sharedPath != null)
+                    {
+                        var temporary = _sharedPath + "." + Process.GetCurrentProcess().Id;
+                        using (var stream = File.Create(temporary))
+                        {
+                            new BinaryFormatter().Serialize(stream, new SharedState { Users = Users, Channels = Channels, Sequence = _sequence });
+                        }
+
+                        File.Copy(temporary, _sharedPath, true);
+                        File.Delete(temporary);
+                        _sharedWriteTime = File.GetLastWriteTimeUtc(_sharedPath);
+                    }
+                }
+                finally
+                {
+                    Monitor.Exit(Lock);
+                }
+            }
+        }
+
+        /// <summary>Takes the store's lock, first reading what another process changed in the shared file.</summary>
+        private static Access Open(bool write)
+        {
+            Monitor.Enter(Lock);
+            Load(true);
+            return new Access(write);
+        }
+
+        private static void Load(bool notify)
+        {
+            if (_sharedPath == null || !File.Exists(_sharedPath) || File.GetLastWriteTimeUtc(_sharedPath) == _sharedWriteTime)
+            {
+                return;
+            }
+
+            SharedState state;
+            try
+            {
+                _sharedWriteTime = File.GetLastWriteTimeUtc(_sharedPath);
+                using (var stream = File.OpenRead(_sharedPath))
+                {
+                    state = (SharedState)new BinaryFormatter().Deserialize(stream);
+                }
+            }
+            catch (Exception e)
+            {
+                Trace.TraceError("SendBird shared state unreadable: " + e.Message);
+                return;
+            }
+
+            var known = new HashSet<long>(Channels.Values.SelectMany(c => c.Messages).Select(m => m.MessageId));
+            Users.Clear();
+            Channels.Clear();
+            foreach (var user in state.Users)
+            {
+                Users.Add(user.Key, user.Value);
+            }
+
+            foreach (var channel in state.Channels)
+            {
+                Channels.Add(channel.Key, channel.Value);
+            }
+
+            _sequence = state.Sequence;
+            foreach (var channel in Channels.Values.Where(c => notify))
+            {
+                foreach (var message in channel.Messages.Where(m => !known.Contains(m.MessageId)))
+                {
+                    NotifyClient(channel.Url, message.Sender.UserId, (handler, groupChannel) =>
+                    {
+                        if (handler.OnMessageReceived != null)
+                        {
+                            handler.OnMessageReceived(groupChannel, message);
+                        }
+                    });
+                }
+            }
+        }
 
         private static ChannelRecord Find(string channelUrl)
         {

@@ -13,6 +13,7 @@ namespace SendBird
         }
     }
 
+    [Serializable]
     public class User
     {
         public enum UserConnectionStatus
@@ -34,6 +35,7 @@ namespace SendBird
         }
     }
 
+    [Serializable]
     public abstract class BaseMessage
     {
         public long MessageId { get; internal set; }
@@ -42,6 +44,7 @@ namespace SendBird
         public long CreatedAt { get; internal set; }
     }
 
+    [Serializable]
     public class UserMessage : BaseMessage
     {
         public string Message { get; internal set; }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace StubServer
 {
@@ -42,6 +43,13 @@ namespace StubServer
     {
         public readonly List<CatalogueTrack> Tracks = new List<CatalogueTrack>();
         public readonly List<CatalogueChart> Charts = new List<CatalogueChart>();
+        /// <summary>Units of each currency a US dollar buys.</summary>
+        public readonly Dictionary<string, decimal> UsdRates = new Dictionary<string, decimal>();
+        /// <summary>Address prefix -> country code and name.</summary>
+        private readonly List<string[]> _countries = new List<string[]>();
+        public string LatestVersion;
+        /// <summary>Store, login, password of the store accounts the stand-in knows.</summary>
+        public readonly List<string[]> Accounts = new List<string[]>();
         /// <summary>Store name -> catalogue genre -> the store's genre key and value.</summary>
         private readonly Dictionary<string, Dictionary<string, KeyValuePair<string, string>>> _storeGenres =
             new Dictionary<string, Dictionary<string, KeyValuePair<string, string>>>();
@@ -69,6 +77,18 @@ namespace StubServer
                             TrackIds = cells[6].Split(',').Select(int.Parse).ToList()
                         });
                         break;
+                    case "rate":
+                        catalogue.UsdRates[cells[1]] = decimal.Parse(cells[2], CultureInfo.InvariantCulture);
+                        break;
+                    case "country":
+                        catalogue._countries.Add(cells.Skip(1).ToArray());
+                        break;
+                    case "account":
+                        catalogue.Accounts.Add(cells.Skip(1).ToArray());
+                        break;
+                    case "version":
+                        catalogue.LatestVersion = cells[1];
+                        break;
                     case "genre":
                         foreach (var storeGenre in cells.Skip(2).Select(c => c.Split('|')))
                         {
@@ -92,6 +112,13 @@ namespace StubServer
             return Tracks.FirstOrDefault(t => t.Id == id);
         }
 
+        /// <summary>The country code and name for an IP address (the longest matching prefix), or null.</summary>
+        public string[] Country(string ip)
+        {
+            var match = _countries.Where(c => ip.StartsWith(c[0])).OrderByDescending(c => c[0].Length).FirstOrDefault();
+            return match == null ? null : new[] { match[1], match[2] };
+        }
+
         /// <summary>The store's genre key for the track's genre, or null when the store does not list it.</summary>
         public string StoreGenre(string store, CatalogueTrack track)
         {
@@ -105,7 +132,12 @@ namespace StubServer
         /// </summary>
         public List<CatalogueTrack> StoreTracks(string store, IEnumerable<string> genreValues, bool byKey = false)
         {
-            var genres = _storeGenres[store];
+            Dictionary<string, KeyValuePair<string, string>> genres;
+            if (!_storeGenres.TryGetValue(store, out genres))
+            {
+                genres = Tracks.Select(t => t.Genre).Distinct().ToDictionary(g => g, g => new KeyValuePair<string, string>(g, g));
+            }
+
             var wanted = genreValues == null ? null : new HashSet<string>(genreValues, StringComparer.OrdinalIgnoreCase);
             return Tracks.Where(t => genres.ContainsKey(t.Genre)
                                      && (wanted == null || wanted.Contains(byKey ? genres[t.Genre].Key : genres[t.Genre].Value)))
@@ -115,12 +147,17 @@ namespace StubServer
         /// <summary>The tracks whose artist, title, mix, label or release holds every word of the term.</summary>
         public List<CatalogueTrack> Search(string store, string term)
         {
-            var words = (term ?? "").ToLowerInvariant().Split(new[] { ' ', '+' }, StringSplitOptions.RemoveEmptyEntries);
+            var words = Words(term);
             return StoreTracks(store, null).Where(t =>
             {
-                var text = string.Join(" ", t.Artist, t.Title, t.Mix, t.Remixer, t.Label, t.Release).ToLowerInvariant();
-                return words.All(text.Contains);
+                var text = Words(string.Join(" ", t.Artist, t.Title, t.Mix, t.Remixer, t.Label, t.Release));
+                return words.Length > 0 && words.All(text.Contains);
             }).ToList();
+        }
+
+        private static string[] Words(string text)
+        {
+            return Regex.Split((text ?? "").ToLowerInvariant(), @"\W+").Where(w => w.Length > 0).ToArray();
         }
 
         public static string Slug(string text)

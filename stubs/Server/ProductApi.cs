@@ -9,6 +9,7 @@ using APICommon;
 using APICommon.ActionTracking;
 using APICommon.AutoSync;
 using APICommon.Common;
+using APICommon.Data;
 using APICommon.Devices;
 using APICommon.InAppMessaging;
 using APICommon.Login;
@@ -176,8 +177,11 @@ namespace StubServer
         {
             lock (_lock)
             {
-                Installation(installationId).Messages.Add(new InAppMessage("stand-in-" + Guid.NewGuid().ToString("N"), DateTime.Now, TargetPlatforms.All,
-                    new Version(1, 0), ExpirationCriterias.Never, DisplayCriterias.Always, url, ApiUtils.MinimumAllowedDateTime, new List<InAppMessageActionButton>()));
+                InstallationOf(installationId).Messages.Add(new InAppMessage
+                {
+                    MessageID = "stand-in-" + Guid.NewGuid().ToString("N"), MessageDate = DateTime.Now, MessageURL = url,
+                    DateDisplayed = ApiUtils.MinimumAllowedDateTime, ActionButtons = new List<InAppMessageActionButton>()
+                });
             }
         }
 
@@ -214,7 +218,7 @@ namespace StubServer
 
         private OperationResponse UpdateProfile(ApplicationProfile profile)
         {
-            var installation = Installation(profile.ApplicationInstanceID);
+            var installation = InstallationOf(profile.ApplicationInstanceId);
             installation.TimesUsed++;
             installation.LastUsed = DateTime.Now;
             installation.Platform = profile.Platform;
@@ -234,7 +238,7 @@ namespace StubServer
             installation.Messages.Clear();
             _server.Log.WriteLine("Product API: profile of [{0}] updated, used {1} times, {2} actions, {3} messages handed out",
                 installation.Id, installation.TimesUsed, profile.Actions == null ? 0 : profile.Actions.Count, piggyback.InAppMessages.Count);
-            return new OperationResponse(true, ApiUtils.SerializeToXml(piggyback), OperationResponseError.None);
+            return new OperationResponse(true, ApiUtils.SerializeToXml(piggyback), OperationResponseError.NoError);
         }
 
         private GenerateLoginCodeFromEmailResponse GenerateLoginCode(SollavanGenerateLoginCodeFromEmailRequest request)
@@ -244,7 +248,7 @@ namespace StubServer
                 return GenerateLoginCodeFromEmailResponse.Failed;
             }
 
-            var installation = Installation(request.ApplicationInstanceID);
+            var installation = InstallationOf(request.ApplicationInstanceID);
             var tiedTo = _accounts.FirstOrDefault(a => a.ProfileId == installation.ProfileId);
             if (tiedTo != null && !string.Equals(tiedTo.Email, request.Email, StringComparison.OrdinalIgnoreCase))
             {
@@ -261,7 +265,7 @@ namespace StubServer
 
         private SollavanLoginResponse Login(SollavanLoginData login)
         {
-            var installation = Installation(login.ApplicationInstanceID);
+            var installation = InstallationOf(login.ApplicationInstanceID);
             Account account = null;
             switch (login.LoginType)
             {
@@ -326,7 +330,7 @@ namespace StubServer
             return account;
         }
 
-        private Installation Installation(string id)
+        private Installation InstallationOf(string id)
         {
             Installation installation;
             if (!_installations.TryGetValue(id ?? "", out installation))
@@ -397,7 +401,7 @@ namespace StubServer
         {
             var purchased = string.Equals(request.SourceType, "purchased", StringComparison.OrdinalIgnoreCase);
             var options = new List<UserShortlistedTrackActionData>();
-            foreach (var action in Installation(request.AppInstanceID).Actions)
+            foreach (var action in InstallationOf(request.AppInstanceID).Actions)
             {
                 var tracks = new List<DLL_Track>();
                 if (!purchased && action.Code == ActionCode.AddToShortlist && action.Data is DLL_Track)

@@ -49,7 +49,7 @@ namespace StubServer
             Services = new Services(this);
             Stores = new Stores(this);
             _hosts[new Uri(ProductApiRoot).Host] = ProductApi.Handle;
-            _hosts["standin"] = HandleControl;
+            _hosts["standin.local"] = HandleControl;
             Services.Register(_hosts);
             Stores.Register(_hosts);
             _listener.Prefixes.Add(Root + "/");
@@ -95,8 +95,13 @@ namespace StubServer
             var request = new Request(context);
             try
             {
-                Func<Request, bool> handler;
-                if (!_hosts.TryGetValue(request.Host, out handler) || !handler(request))
+                Func<Request, bool> handler = null;
+                for (var host = request.Host; handler == null && host.Contains("."); host = host.Substring(host.IndexOf('.') + 1))
+                {
+                    _hosts.TryGetValue(host, out handler);
+                }
+
+                if (handler == null || !handler(request))
                 {
                     request.Reply(404, "text/plain", "Not found");
                 }
@@ -109,7 +114,7 @@ namespace StubServer
         }
 
         /// <summary>
-        /// What a run sets up on the stand-in (the support side, the operator): POST /standin/{what}.
+        /// What a run sets up on the stand-in (the support side, the operator): POST /standin.local/{what}.
         /// </summary>
         private bool HandleControl(Request request)
         {
@@ -129,6 +134,12 @@ namespace StubServer
                     break;
                 case "/chatreply":
                     Services.PostSupportReply(request.Query["user"], request.BodyText());
+                    break;
+                case "/soundeoaccount":
+                    Stores.AddSoundeoAccount(request.Query["login"], request.Query["password"]);
+                    break;
+                case "/update":
+                    Services.PublishUpdate(request.Query["version"], request.Body);
                     break;
                 case "/spotifytoken":
                     Services.AddSpotifyToken(request.Query["token"], request.Query["user"]);
@@ -194,7 +205,7 @@ namespace StubServer
         public T ReadXml<T>()
         {
             var body = Body;
-            var xml = body.Length > 1 && body[0] == 'P' && body[1] == 'K' || body.Length > 1 && body[0] == 0x1f && body[1] == 0x8b
+            var xml = body.Length > 1 && body[0] == 0x1f && body[1] == 0x8b
                 ? CompressionHelper.Unzip(body)
                 : Encoding.UTF8.GetString(body);
             return (T)new XmlSerializer(typeof(T)).Deserialize(new StringReader(xml.TrimStart('\uFEFF')));
