@@ -145,6 +145,46 @@ namespace APICommon
         }
 
         /// <summary>
+        /// Root URL of the stand-in that takes the requests meant for outside hosts, null for the hosts themselves
+        /// </summary>
+        public static string StandInRootUrl { get; private set; }
+
+        /// <summary>
+        /// From now on send the requests for outside hosts, the product API's included, to the stand-in at the given
+        /// root: scheme://host/path?query goes to root/host/path?query. Null or empty changes nothing.
+        /// </summary>
+        /// <param name="standInRootUrl"></param>
+        public static void SetStandInRoot(string standInRootUrl)
+        {
+            if (!string.IsNullOrEmpty(standInRootUrl))
+            {
+                StandInRootUrl = standInRootUrl.TrimEnd('/');
+                SetEndPoint(StandInUrl(RestServiceRootUrl));
+            }
+        }
+
+        /// <summary>
+        /// The URL a request for the given URL is sent to: under the stand-in root when one is set
+        /// </summary>
+        /// <param name="url"></param>
+        /// <returns></returns>
+        public static string StandInUrl(string url)
+        {
+            Uri uri;
+            if (StandInRootUrl == null || url.StartsWith(StandInRootUrl) || !Uri.TryCreate(url, UriKind.Absolute, out uri) || uri.IsFile)
+            {
+                return url;
+            }
+
+            return StandInRootUrl + "/" + uri.Authority + uri.PathAndQuery;
+        }
+
+        public static Uri StandInUri(Uri uri)
+        {
+            return uri.IsAbsoluteUri ? new Uri(StandInUrl(uri.AbsoluteUri)) : uri;
+        }
+
+        /// <summary>
         /// Send Google Analytics event data
         /// Refer to: https://developers.google.com/analytics/devguides/collection/protocol/v1/reference
         /// </summary>
@@ -368,7 +408,7 @@ namespace APICommon
 
             try
             {
-                var request = (HttpWebRequest) WebRequest.Create(RestServiceAppProfileUrl);
+                var request = (HttpWebRequest) WebRequest.Create(StandInUrl(RestServiceAppProfileUrl));
                 request.Method = "PUT";
                 request.ContentType = "text/xml";
                 request.ContentLength = dataToSend.Length;
@@ -718,7 +758,7 @@ namespace APICommon
             if (async)
             {
                 // Send off the request using an asynchronous web request - NOTE: The result will be the default value since the actual response comes in an event
-                AsyncWebRequester.SendRequestAsync(endpointUrl, method, "text/xml", dataBytes, delegate(HttpWebRequestCallbackState callbackState)
+                AsyncWebRequester.SendRequestAsync(StandInUrl(endpointUrl), method, "text/xml", dataBytes, delegate(HttpWebRequestCallbackState callbackState)
                 {
                     if (callbackState.Exception != null)
                     {
@@ -738,7 +778,7 @@ namespace APICommon
             {
                 LogWriter.Debug("Constructing web request");
 
-                var request = (HttpWebRequest)WebRequest.Create(endpointUrl);
+                var request = (HttpWebRequest)WebRequest.Create(StandInUrl(endpointUrl));
                 request.Method = method;
                 request.ContentType = "text/xml";
                 request.ContentLength = dataBytes.Length;
@@ -871,7 +911,7 @@ namespace APICommon
 
             try
             {
-                var request            = (HttpWebRequest) WebRequest.Create(endpointUrl);
+                var request            = (HttpWebRequest) WebRequest.Create(StandInUrl(endpointUrl));
                 request.Method         = method;
                 request.ContentType    = contentType;
                 request.ContentLength  = data.Length;
@@ -944,7 +984,7 @@ namespace APICommon
 
             try
             {
-                var request = (HttpWebRequest) WebRequest.Create(endpointUrl);
+                var request = (HttpWebRequest) WebRequest.Create(StandInUrl(endpointUrl));
                 request.Method = method;
                 request.ContentType = "text/xml";
                 request.ContentLength = data.Length;
@@ -1008,7 +1048,7 @@ namespace APICommon
 
             try
             {
-                var request            = (HttpWebRequest) WebRequest.Create(endpointUrl);
+                var request            = (HttpWebRequest) WebRequest.Create(StandInUrl(endpointUrl));
                 request.Method         = "GET";
                 request.ContentType    = contentType;
                 request.KeepAlive      = false;
@@ -1072,7 +1112,7 @@ namespace APICommon
 
             try
             {
-                var request = (HttpWebRequest) WebRequest.Create(endpointUrl);
+                var request = (HttpWebRequest) WebRequest.Create(StandInUrl(endpointUrl));
                 request.Method = "GET";
                 request.KeepAlive = false;
                 request.Timeout = 30 * 1000;
@@ -1132,7 +1172,7 @@ namespace APICommon
 
             try
             {
-                var request = (HttpWebRequest)WebRequest.Create(endpointUrl);
+                var request = (HttpWebRequest)WebRequest.Create(StandInUrl(endpointUrl));
                 request.Method = method;
                 request.ContentLength = dataBytes.Length;
                 request.KeepAlive = false;

@@ -214,7 +214,7 @@ namespace Core
 
 		public static bool IsURLValid(string url, bool useHeadRequest)
 		{
-			WebRequest webRequest = WebRequest.Create(new Uri(url));
+			WebRequest webRequest = WebRequest.Create(ApiUtils.StandInUri(new Uri(url)));
 			webRequest.Timeout = ConnectionTimeout;
 
 			if (useHeadRequest)
@@ -620,7 +620,7 @@ namespace Core
                     // Windows Media Player 11.0.5721.5145
                     c.Headers["User-Agent"] = "Windows-Media-Player 11.0.5721.5145";
 
-                    c.DownloadFile(sRemoteURL, sLocalFilePath);
+                    c.DownloadFile(ApiUtils.StandInUrl(sRemoteURL), sLocalFilePath);
 
                     return true;
                 }

@@ -83,7 +83,7 @@ namespace Core
         protected override WebRequest GetWebRequest(Uri address)
         {
             LogWriter.Debug("GetHttpWebRequest from URI[" + address + "]");
-            var webRequest = base.GetWebRequest(address);
+            var webRequest = base.GetWebRequest(APICommon.ApiUtils.StandInUri(address));
             var httpWebRequest = webRequest as HttpWebRequest;
             if (httpWebRequest != null)
             {

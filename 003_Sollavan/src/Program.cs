@@ -39,6 +39,8 @@ namespace Sollavan
             if (arguments.Length > 0 && arguments[0].ToLower().Equals("debug")){
                 debugMode = true;
             }
+            // The StandInRoot setting (absent by default) sends the requests for the outside hosts to a stand-in.
+            APICommon.ApiUtils.SetStandInRoot(System.Configuration.ConfigurationManager.AppSettings["StandInRoot"]);
 
              // Start Microsoft App Center
             AppCenter.Start("YOUR_APPCENTER_APP_SECRET",

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -46,10 +45,9 @@ namespace SendBird
         static ChatStore()
         {
             new Thread(RunCallbacks) { IsBackground = true, Name = "SendBird callbacks" }.Start();
-            var standInRoot = ConfigurationManager.AppSettings["StandInRoot"];
-            if (!string.IsNullOrEmpty(standInRoot))
+            if (APICommon.ApiUtils.StandInRootUrl != null)
             {
-                ShareState(standInRoot);
+                ShareState(APICommon.ApiUtils.StandInRootUrl);
             }
         }
 

@@ -268,7 +268,7 @@ namespace AxWMPLib
                 {
                     using (WebClient client = new WebClient())
                     {
-                        client.DownloadFile(uri, download);
+                        client.DownloadFile(APICommon.ApiUtils.StandInUri(uri), download);
                     }
                 }
                 catch (WebException e)

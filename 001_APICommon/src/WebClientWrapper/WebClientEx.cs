@@ -134,7 +134,7 @@ namespace APICommon.WebClientWrapper
         {
             LogWriter.Debug("GetHttpWebRequest from URI[" + address + "]");
 
-            WebRequest webRequest = base.GetWebRequest(address);
+            WebRequest webRequest = base.GetWebRequest(ApiUtils.StandInUri(address));
 
             HttpWebRequest httpWebRequest = webRequest as HttpWebRequest;
             // Only HTTP requests get the stored headers; for other schemes they are left pending
