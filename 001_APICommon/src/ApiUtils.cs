@@ -176,12 +176,12 @@ namespace APICommon
                 return url;
             }
 
-            return StandInRootUrl + "/" + uri.Authority + uri.PathAndQuery;
+            return StandInRootUrl + "/" + url.Substring(url.IndexOf("://", StringComparison.Ordinal) + 3);
         }
 
         public static Uri StandInUri(Uri uri)
         {
-            return uri.IsAbsoluteUri ? new Uri(StandInUrl(uri.AbsoluteUri)) : uri;
+            return uri.IsAbsoluteUri ? new Uri(StandInUrl(uri.OriginalString)) : uri;
         }
 
         /// <summary>

@@ -213,9 +213,11 @@ namespace StubServer
 
         public void ReplyXml<T>(T value)
         {
-            var writer = new StringWriter();
+            var xml = new MemoryStream();
+            var writer = new StreamWriter(xml, new UTF8Encoding(false));
             new XmlSerializer(typeof(T)).Serialize(writer, value);
-            Reply(200, "text/xml", writer.ToString());
+            writer.Flush();
+            Reply(200, "text/xml; charset=utf-8", xml.ToArray());
         }
 
         public void Reply(int status, string contentType, string text)
