@@ -358,9 +358,9 @@ namespace Core
             {
                 var amount = amountMatch.Value.TrimEnd('.', ',');
                 var lastSeparator = amount.LastIndexOfAny(new[] { '.', ',' });
-                // The last separator is the decimal point when two or fewer digits follow it;
-                // any other separator groups thousands.
-                if (lastSeparator >= 0 && amount.Length - lastSeparator - 1 <= 2)
+                // The last separator is the decimal point unless exactly three digits follow it,
+                // as they do after a separator that groups thousands.
+                if (lastSeparator >= 0 && amount.Length - lastSeparator - 1 != 3)
                 {
                     amount = amount.Substring(0, lastSeparator).Replace(".", "").Replace(",", "") + "." + amount.Substring(lastSeparator + 1);
                 }

@@ -690,7 +690,7 @@ namespace StubServer
             if (request.Path == "/just-added")
             {
                 var genres = (request.Query["gf"] ?? "").Split(',');
-                return TraxsourceListing(request, genres.Contains("28") ? Catalogue.StoreTracks("Traxsource", null) : Catalogue.StoreTracks("Traxsource", genres));
+                return TraxsourceListing(request, genres.Contains("28") ? Catalogue.StoreTracks("TraxsourceStems", null) : Catalogue.StoreTracks("Traxsource", genres));
             }
 
             if (parts.Length == 5 && parts[0] == "genre" && parts[3] == "top" && parts[4] == "tracks")
