@@ -150,17 +150,20 @@ namespace APICommon
         public static string StandInRootUrl { get; private set; }
 
         /// <summary>
+        /// The product API's own root, kept while a stand-in takes its requests
+        /// </summary>
+        private static string _productApiRootUrl;
+
+        /// <summary>
         /// From now on send the requests for outside hosts, the product API's included, to the stand-in at the given
-        /// root: scheme://host/path?query goes to root/host/path?query. Null or empty changes nothing.
+        /// root: scheme://host/path?query goes to root/host/path?query. Null or empty sends them to the hosts.
         /// </summary>
         /// <param name="standInRootUrl"></param>
         public static void SetStandInRoot(string standInRootUrl)
         {
-            if (!string.IsNullOrEmpty(standInRootUrl))
-            {
-                StandInRootUrl = standInRootUrl.TrimEnd('/');
-                SetEndPoint(StandInUrl(RestServiceRootUrl));
-            }
+            _productApiRootUrl = _productApiRootUrl ?? RestServiceRootUrl;
+            StandInRootUrl = string.IsNullOrEmpty(standInRootUrl) ? null : standInRootUrl.TrimEnd('/');
+            SetEndPoint(StandInUrl(_productApiRootUrl));
         }
 
         /// <summary>

@@ -15,20 +15,16 @@ namespace Sollavan.Tests
     /// DatasourceManager: the tracks and prices that come out are the catalogue's.
     /// </summary>
     [Collection("Core")]
-    public class DatasourceStandInTests
+    public class DatasourceStandInTests : IClassFixture<StandInFixture>
     {
+        private static Catalogue Catalogue;
         private readonly DataAccessManager _dataAccessManager;
 
-        public DatasourceStandInTests(CoreFixture fixture)
+        public DatasourceStandInTests(CoreFixture fixture, StandInFixture standIn)
         {
-            Assert.NotNull(StandIn.Server);
+            Catalogue = standIn.Server.Catalogue;
             _dataAccessManager = fixture.NewDataAccessManager();
             TrackDatasourceConfigFactory.Initialise(_dataAccessManager);
-        }
-
-        private static Catalogue Catalogue
-        {
-            get { return StandIn.Server.Catalogue; }
         }
 
         /// <summary>A manager over the default datasource of that name, with only the genre of the catalogue's first track on.</summary>

@@ -11,37 +11,40 @@ using Xunit;
 namespace Sollavan.Tests
 {
     /// <summary>
-    /// The stand-in server (stubs/Server) on a free local port, with the program pointed at it as the
-    /// StandInRoot setting does. Started once for the test run; what it prints is kept.
+    /// The stand-in server (stubs/Server) on a free local port for one test class, with the program pointed at
+    /// it as the StandInRoot setting does; what it prints is kept.
     /// </summary>
-    public static class StandIn
+    public class StandInFixture : IDisposable
     {
-        private static readonly Lazy<StubServer.Server> Instance = new Lazy<StubServer.Server>(() =>
+        public StringWriter Console { get; } = new StringWriter();
+        public StubServer.Server Server { get; }
+
+        public StandInFixture()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             var port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            var server = new StubServer.Server(port, Console);
-            server.Start();
-            ApiUtils.SetStandInRoot(server.Root);
-            return server;
-        });
+            Server = new StubServer.Server(port, Console);
+            Server.Start();
+            ApiUtils.SetStandInRoot(Server.Root);
+        }
 
-        public static readonly StringWriter Console = new StringWriter();
-
-        public static StubServer.Server Server
+        public void Dispose()
         {
-            get { return Instance.Value; }
+            ApiUtils.SetStandInRoot(null);
+            Server.Stop();
         }
     }
 
     [Collection("Core")]
-    public class ServerStandInTests
+    public class ServerStandInTests : IClassFixture<StandInFixture>
     {
-        public ServerStandInTests(CoreFixture fixture)
+        private readonly StandInFixture _standIn;
+
+        public ServerStandInTests(CoreFixture core, StandInFixture standIn)
         {
-            Assert.NotNull(StandIn.Server);
+            _standIn = standIn;
         }
 
         [Fact]
@@ -49,7 +52,7 @@ namespace Sollavan.Tests
         {
             var installation = ApiUtils.GenerateUniqueApplicationInstanceId();
             Assert.Equal(GenerateLoginCodeFromEmailResponse.New, SollavanApiLoginManager.GenerateLoginCodeFromEmail("dj@listener.example", installation));
-            var code = Regex.Matches(StandIn.Console.ToString(), @"dj@listener\.example: your temporary Sollavan login code is (\d+)").Cast<Match>().Last().Groups[1].Value;
+            var code = Regex.Matches(_standIn.Console.ToString(), @"dj@listener\.example: your temporary Sollavan login code is (\d+)").Cast<Match>().Last().Groups[1].Value;
 
             Assert.Equal(-1, SollavanApiLoginManager.LoginWithEmailAndTempLoginCode("dj@listener.example", code == "123456" ? "654321" : "123456", installation, -1).ProfileID);
             Assert.False(SollavanApiLoginManager.IsLoggedIn);
@@ -68,11 +71,11 @@ namespace Sollavan.Tests
             var first = ApiUtils.GetPopularTracks(new System.Collections.Generic.List<string>(), 0, installation);
             var second = ApiUtils.GetPopularTracks(new System.Collections.Generic.List<string>(), 50, installation);
 
-            Assert.Equal(StandIn.Server.Catalogue.Tracks.Count, first.TotalTracks);
+            Assert.Equal(_standIn.Server.Catalogue.Tracks.Count, first.TotalTracks);
             Assert.Equal(50, first.Tracks.Count);
             Assert.Equal(first.TotalTracks - 50, second.Tracks.Count);
             var titles = first.Tracks.Concat(second.Tracks).Select(t => t.Artist + " - " + t.Title).ToList();
-            Assert.Equal(StandIn.Server.Catalogue.Tracks.Select(t => t.Artist + " - " + t.FullTitle).OrderBy(t => t), titles.OrderBy(t => t));
+            Assert.Equal(_standIn.Server.Catalogue.Tracks.Select(t => t.Artist + " - " + t.FullTitle).OrderBy(t => t), titles.OrderBy(t => t));
             Assert.All(first.Tracks, t => Assert.NotEmpty(t.Prices));
         }
     }
