@@ -170,10 +170,10 @@ namespace Sollavan
 
                 // False means the request was not started, for example because a job is already
                 // running. No finished event follows, so _processing stays false.
+                this._processing = true;
                 if (this._applicationController.GenerateLoginCodeFromEmailAddress(this.EmailAddress.Text))
                 {
                     this.UpdateGetCodeResultMessageBox("Requesting login code...");
-                    this._processing = true;
                 }
                 else
                 {
@@ -223,10 +223,10 @@ namespace Sollavan
 
             if (GeneralHelper.IsValidEmail(this.EmailAddress.Text) && !string.IsNullOrWhiteSpace(this.LoginCode.Text))
             {
+                this._processing = true;
                 if (this._applicationController.LoginWithEmailAddress(this.EmailAddress.Text, this.LoginCode.Text))
                 {
                     this.UpdateLoginResultMessageBox("Logging in...");
-                    this._processing = true;
                 }
                 else
                 {
