@@ -101,7 +101,7 @@ namespace Sollavan
       {
         if (_applicationController.RemoveDeviceFromAccount((string)item.Tag))
         {
-          DevicesListView.Items.Remove(item);
+          RefreshDevices();
         }
         else
         {
