@@ -440,9 +440,10 @@ namespace StubServer
                     break;
                 }
 
+                var localId = action.ID;
                 action.ID = ++_lastActionId;
                 _autoSync.Add(new QueuedAction { ProfileId = push.ProfileID, From = push.ApplicationInstanceID, Action = action });
-                response.PushedActionIds.Add(action.ID);
+                response.PushedActionIds.Add(localId);
             }
 
             _server.Log.WriteLine("Product API: AutoSync push of {0} actions for profile {1}", response.PushedActionIds.Count, push.ProfileID);
