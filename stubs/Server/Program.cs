@@ -141,6 +141,9 @@ namespace StubServer
                 case "/update":
                     Services.PublishUpdate(request.Query["version"], request.Body);
                     break;
+                case "/facebooktoken":
+                    Services.AddFacebookToken(request.Query["token"], request.Query["id"], request.Query["name"], request.Query["email"]);
+                    break;
                 case "/spotifytoken":
                     Services.AddSpotifyToken(request.Query["token"], request.Query["user"]);
                     break;

@@ -1,5 +1,5 @@
 // Stand-ins for the other outside services: geo-IP, the exchange-rate feed, the update site, the chat service's
-// REST API (sharing the SendBird stand-in's ChatStore), the Spotify Web API, and the preview MP3s and cover images.
+// REST API (sharing the SendBird stand-in's ChatStore), the Spotify Web API, the Facebook Graph API profile, and the preview MP3s and cover images.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -26,6 +26,8 @@ namespace StubServer
         /// <summary>Spotify access token -> user id; user id -> its playlists (id -> name, track ids).</summary>
         private readonly Dictionary<string, string> _spotifyTokens = new Dictionary<string, string>();
         private readonly Dictionary<string, List<SpotifyPlaylist>> _spotifyPlaylists = new Dictionary<string, List<SpotifyPlaylist>>();
+        /// <summary>Facebook access token -> the profile it reads: id, name, e-mail (null when not granted).</summary>
+        private readonly Dictionary<string, string[]> _facebookTokens = new Dictionary<string, string[]>();
 
         private class SpotifyPlaylist
         {
@@ -49,6 +51,7 @@ namespace StubServer
             hosts["www.product-updates.example"] = Updates;
             hosts["api.sendbird.com"] = Chat;
             hosts["api.spotify.com"] = Spotify;
+            hosts["graph.facebook.com"] = FacebookGraph;
         }
 
         #region Media
@@ -244,6 +247,44 @@ namespace StubServer
 
             ChatStore.PostMessage(channel.Url, SupportUserId, message);
             _server.Log.WriteLine("Chat: support replied to [{0}]", userId);
+        }
+
+        #endregion
+
+        #region Facebook Graph API (https://graph.facebook.com)
+
+        /// <summary>Lets the access token read the profile of the Facebook user given (e-mail null: not granted).</summary>
+        public void AddFacebookToken(string token, string id, string name, string email)
+        {
+            lock (_lock)
+            {
+                _facebookTokens[token] = new[] { id, name, email };
+            }
+        }
+
+        private bool FacebookGraph(Request request)
+        {
+            if (request.Path != "/me")
+            {
+                return false;
+            }
+
+            string[] profile;
+            lock (_lock)
+            {
+                if (!_facebookTokens.TryGetValue(request.Query["access_token"] ?? "", out profile))
+                {
+                    request.Reply(400, "application/json; charset=utf-8", JsonConvert.SerializeObject(new { error = new { message = "Invalid OAuth access token.", type = "OAuthException", code = 190 } }));
+                    return true;
+                }
+            }
+
+            request.Reply(200, "application/json; charset=utf-8", JsonConvert.SerializeObject(new
+            {
+                id = profile[0], name = profile[1], email = profile[2],
+                picture = new { data = new { url = "https://i.scdn.co/image/" + profile[0] + ".jpg" } }
+            }, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }));
+            return true;
         }
 
         #endregion
