@@ -235,6 +235,7 @@ namespace StubServer
                 var response = _context.Response;
                 response.StatusCode = status;
                 response.ContentType = contentType;
+                response.KeepAlive = false;
                 if (headers != null)
                 {
                     foreach (var header in headers)
