@@ -82,6 +82,11 @@ namespace Core
                 foreach (KeyValuePair<string, DateTime> apiKeyAndLastSearchDate in _sollavanApp.GetDataSourceLastFetchTimes())
                 {
                     double daysOverMax = (DateTime.Now - apiKeyAndLastSearchDate.Value).TotalDays;
+                    if (daysOverMax > APICommon.Common.CommonSettings.DaysToRetainLastFetchTimes)
+                    {
+                        expiredKeys.Add(apiKeyAndLastSearchDate.Key);
+                        continue;
+                    }
                     string friendlyKey = MassageLastFetchKey(apiKeyAndLastSearchDate.Key);
 
                     if (friendlyKey.Length > 0)
