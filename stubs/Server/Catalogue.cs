@@ -119,6 +119,12 @@ namespace StubServer
             return match == null ? null : new[] { match[1], match[2] };
         }
 
+        /// <summary>Lets the geo-IP answer the country for addresses starting with the prefix.</summary>
+        public void AddCountry(string prefix, string code, string name)
+        {
+            _countries.Add(new[] { prefix, code, name });
+        }
+
         /// <summary>The store's genre key for the track's genre, or null when the store does not list it.</summary>
         public string StoreGenre(string store, CatalogueTrack track)
         {
