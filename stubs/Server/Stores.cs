@@ -270,7 +270,7 @@ namespace StubServer
                 + "<ul><li class=\"buyItem\"><h4><span class=\"base-text-color\">" + Money("$", tracks.Sum(t => t.Price)) + "</span> <span class=\"buyItemExtra\">USD</span></h4></li></ul>\n"
                 + "<table id=\"track_table\">\n" + rows + "</table>\n"
                 + "<div class=\"tralbum-tags\"><a class=\"tag\" href=\"https://bandcamp.com/tag/" + Catalogue.Slug(release.Genre) + "\">" + E(Catalogue.StoreGenre("Bandcamp", release)) + "</a></div>\n"
-                + "<script>var TralbumData = { current: {}, trackinfo: " + trackInfo + ", url: \"" + BandcampAlbumUrl(release) + "\" };</script>"));
+                + "<div id=\"pagedata\" style=\"display:none\">" + ("{ current: {}, trackinfo: " + trackInfo + ", url: \"" + BandcampAlbumUrl(release) + "\" }").Replace("&", "&amp;").Replace("<", "&lt;") + "</div>"));
         }
 
         #endregion
@@ -587,6 +587,10 @@ namespace StubServer
                     var query = System.Web.HttpUtility.ParseQueryString(request.Raw.Url.Query);
                     query["offset"] = (offset + limit).ToString();
                     response["next_href"] = "https://api.soundcloud.com/tracks?" + query;
+                }
+                else
+                {
+                    response["next_href"] = null;
                 }
 
                 return ReplyJson(request, response);

@@ -56,6 +56,7 @@ namespace Sollavan.Tests
                 // Bandcamp shows the release's price, which the datasource shares among its tracks.
                 var price = name == "Bandcamp" ? release.Sum(t => t.Price) / release.Count : listed.Price;
                 Assert.Equal((double)price, track.Prices[0].Price, 2);
+                Assert.NotEmpty(track.Prices[0].CatNumber);
             }
         }
 
