@@ -178,7 +178,7 @@ namespace Sollavan
             if (downloadResult != null)
             {
                 CoverArt.Text = _trackToTag.CoverURL;
-                CoverArtAvatar.ImageLocation = _trackToTag.CoverURL;
+                CoverArtAvatar.ImageLocation = APICommon.ApiUtils.StandInUrl(_trackToTag.CoverURL);
                 _downloadedCoverArtPath = downloadResult;
             }
         }
