@@ -57,6 +57,7 @@ namespace Sollavan
       DetailsTextBox.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
       DetailsTextBox.Size = new System.Drawing.Size(376, 120);
       DetailsTextBox.TabIndex = 3;
+      DetailsTextBox.TabStop = false;
       // 
       // OkButton
       // 

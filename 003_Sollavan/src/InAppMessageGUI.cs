@@ -23,8 +23,11 @@ namespace Sollavan
 
       if (_message.ActionButtons != null)
       {
-        foreach (InAppMessageActionButton actionButton in _message.ActionButtons)
+        // The panel fills from the right, after Close, so the buttons go in from the last one to
+        // read in the message's order.
+        for (int i = _message.ActionButtons.Count - 1; i >= 0; i--)
         {
+          InAppMessageActionButton actionButton = _message.ActionButtons[i];
           var button = new Button { Text = actionButton.Text, AutoSize = true, Tag = actionButton, UseVisualStyleBackColor = true };
           button.Click += ActionButtonClick;
           ButtonsPanel.Controls.Add(button);

@@ -33,14 +33,14 @@ namespace Sollavan
       DevicesListView.Location = new System.Drawing.Point(12, 12);
       DevicesListView.MultiSelect = false;
       DevicesListView.Name = "DevicesListView";
-      DevicesListView.Size = new System.Drawing.Size(560, 220);
+      DevicesListView.Size = new System.Drawing.Size(660, 220);
       DevicesListView.SmallImageList = PlatformImageList;
       DevicesListView.TabIndex = 0;
       DevicesListView.UseCompatibleStateImageBehavior = false;
       DevicesListView.View = System.Windows.Forms.View.Details;
       DevicesListView.SelectedIndexChanged += new System.EventHandler(DevicesListViewSelectedIndexChanged);
       DeviceColumn.Text = "Device";
-      DeviceColumn.Width = 250;
+      DeviceColumn.Width = 330;
       PlatformColumn.Text = "Platform";
       PlatformColumn.Width = 80;
       VersionColumn.Text = "Version";
@@ -48,7 +48,7 @@ namespace Sollavan
       TimesUsedColumn.Text = "Times used";
       TimesUsedColumn.Width = 70;
       LastUsedColumn.Text = "Last used";
-      LastUsedColumn.Width = 85;
+      LastUsedColumn.Width = 105;
       // 
       // PlatformImageList
       // 
@@ -64,12 +64,12 @@ namespace Sollavan
       StatusLabel.AutoEllipsis = true;
       StatusLabel.Location = new System.Drawing.Point(12, 245);
       StatusLabel.Name = "StatusLabel";
-      StatusLabel.Size = new System.Drawing.Size(390, 18);
+      StatusLabel.Size = new System.Drawing.Size(490, 18);
       StatusLabel.TabIndex = 1;
       // 
       // RemoveButton
       // 
-      RemoveButton.Location = new System.Drawing.Point(416, 241);
+      RemoveButton.Location = new System.Drawing.Point(516, 241);
       RemoveButton.Name = "RemoveButton";
       RemoveButton.Size = new System.Drawing.Size(75, 23);
       RemoveButton.TabIndex = 2;
@@ -79,7 +79,7 @@ namespace Sollavan
       // 
       // CloseDevicesButton
       // 
-      CloseDevicesButton.Location = new System.Drawing.Point(497, 241);
+      CloseDevicesButton.Location = new System.Drawing.Point(597, 241);
       CloseDevicesButton.Name = "CloseDevicesButton";
       CloseDevicesButton.Size = new System.Drawing.Size(75, 23);
       CloseDevicesButton.TabIndex = 3;
@@ -92,7 +92,7 @@ namespace Sollavan
       AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
       AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
       CancelButton = CloseDevicesButton;
-      ClientSize = new System.Drawing.Size(584, 276);
+      ClientSize = new System.Drawing.Size(684, 276);
       Controls.Add(DevicesListView);
       Controls.Add(StatusLabel);
       Controls.Add(RemoveButton);
