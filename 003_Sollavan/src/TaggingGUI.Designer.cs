@@ -342,6 +342,7 @@ namespace Sollavan
             this.CoverArtAvatar.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
             this.CoverArtAvatar.TabIndex = 0;
             this.CoverArtAvatar.TabStop = false;
+            this.CoverArtAvatar.WaitOnLoad = true;
             // 
             // TaggingGUI
             // 
