@@ -274,6 +274,9 @@ namespace Sollavan.Tests
                     Invoke(gui, "TaggingGUIShown");
                     var cover = (string)typeof(TaggingGUI).GetField("_downloadedCoverArtPath", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gui);
                     using (var image = System.Drawing.Image.FromFile(cover)) Assert.True(image.Width > 0);
+                    // The cover button fetches the address in the Cover Art box again into the preview.
+                    gui.GetType().GetMethod("DownloadCoverArt", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(object), typeof(EventArgs) }, null).Invoke(gui, new object[] { gui, EventArgs.Empty });
+                    Assert.NotNull(((PictureBox)gui.Controls.Find("CoverArtAvatar", true).Single()).Image);
                     gui.Controls.Find("FileToTag", true).Single().Text = wav;
                     typeof(TaggingGUI).GetField("_doConversion", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gui, true);
                     Invoke(gui, "TagButtonClick");
