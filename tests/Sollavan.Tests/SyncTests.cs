@@ -137,7 +137,7 @@ namespace Sollavan.Tests
             Assert.Equal("Beatport", liked.Prices.Single().Source);
         }
 
-        private class TestEnvironment : IEnvironmentSettings
+        internal class TestEnvironment : IEnvironmentSettings
         {
             public TestEnvironment(string dataPath, string tempPath)
             {
@@ -174,7 +174,7 @@ namespace Sollavan.Tests
         }
 
         /// <summary>A player with nothing loaded; the sync jobs never play.</summary>
-        private class IdlePlayer : IMediaPlayer
+        internal class IdlePlayer : IMediaPlayer
         {
             public event PositionChangedEventHandler PositionChangedEvent;
             public event BufferingStartedEventHandler BufferingStartedEvent;
