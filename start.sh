@@ -12,12 +12,14 @@ port=$((20000 + RANDOM % 20000))
 while (echo >"/dev/tcp/127.0.0.1/$port") 2>/dev/null; do port=$((20000 + RANDOM % 20000)); done
 mono "$server" "$port" &
 server_pid=$!
-config="$(dirname "$exe")/StandIn.config"
+config="$PWD/$(dirname "$exe")/StandIn.config"
 trap 'kill "$server_pid" 2>/dev/null; rm -f "$config"' EXIT
 printf '<appSettings>\n  <add key="StandInRoot" value="http://127.0.0.1:%s" />\n</appSettings>\n' "$port" > "$config"
 for _ in $(seq 100); do (echo >"/dev/tcp/127.0.0.1/$port") 2>/dev/null && break; sleep 0.1; done
+# The program runs from its install folder, as on Windows (it finds Resources\Sollavan.ico from there).
+cd "$(dirname "$exe")"
 if [ -z "${DISPLAY:-}" ]; then
-  xvfb-run -a -s "-screen 0 1280x1024x24" mono "$exe" "$@"
+  xvfb-run -a -s "-screen 0 1280x1024x24" mono Sollavan.exe "$@"
 else
-  mono "$exe" "$@"
+  mono Sollavan.exe "$@"
 fi
