@@ -100,6 +100,7 @@ namespace Sollavan
             this.WizardSteps.TabIndex = 0;
             this.WizardSteps.DrawItem += new System.Windows.Forms.DrawItemEventHandler(this.WizardStepsDrawItem);
             this.WizardSteps.Selecting += new System.Windows.Forms.TabControlCancelEventHandler(this.WizardStepsSelecting);
+            this.WizardSteps.SelectedIndexChanged += new System.EventHandler(this.WizardSteps_SelectedIndexChanged);
             // 
             // CreateAccount
             // 

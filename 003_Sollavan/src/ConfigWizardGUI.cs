@@ -24,6 +24,11 @@ namespace Sollavan
         /// rebuilding them.
         /// </summary>
         private bool _movedBack;
+        /// <summary>
+        /// Cleared on every page move and set by the first Enter handler that runs, so a page is
+        /// built at most once a visit however often its Enter is raised.
+        /// </summary>
+        private bool _pageEntered;
 
         public bool OpenDigUIOnClose;
         private SortedDictionary<string, List<string>> _activeDatasourcesAndGenresInApp;
@@ -115,6 +120,7 @@ namespace Sollavan
             // false on NextTo3 and NextTo4 once their page is reached.
             EnableTabPage(WizardSteps.TabPages[WizardSteps.SelectedIndex + 1], true);
             EnableTabPage(currentTabPage, false);
+            _pageEntered = false;
             WizardSteps.SelectedIndex++;
         }
 
@@ -123,6 +129,7 @@ namespace Sollavan
             var currentTabPage = WizardSteps.TabPages[WizardSteps.SelectedIndex];
             EnableTabPage(WizardSteps.TabPages[WizardSteps.SelectedIndex-1], true);
             EnableTabPage(currentTabPage, false);
+            _pageEntered = false;
             WizardSteps.SelectedIndex--;
         }
 
@@ -166,6 +173,8 @@ namespace Sollavan
 
         private void Step1Enter(object sender, EventArgs e)
         {
+            if (_pageEntered) return;
+            _pageEntered = true;
             if (!_movedBack)
             {
                 // A datasource is pre-checked when its key appears in the selection loaded at
@@ -193,6 +202,8 @@ namespace Sollavan
 
         private void Step2Enter(object sender, EventArgs e)
         {
+            if (_pageEntered) return;
+            _pageEntered = true;
             if (!_movedBack)
             {
                 // The list is cleared before Select All is unchecked. The CheckedChanged handler
@@ -233,6 +244,8 @@ namespace Sollavan
 
         private void Step3Enter(object sender, EventArgs e)
         {
+            if (_pageEntered) return;
+            _pageEntered = true;
             if (!_movedBack)
             {
                 QualityList.Controls.Clear();
