@@ -468,7 +468,7 @@ namespace Core
                         var thisConfig = ObjectCopier.Clone(config);
                         thisConfig.ElementPath = possibleValue;
                         var thisValue = GetValueFromConfiguredPath(jsonData, thisConfig, dataTypeName);
-                        concatedValues.AddRange(thisValue.Split(seperateine.ToCharArray()));
+                        concatedValues.AddRange(thisValue.Split(seperateine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries));
                     }
 
                     return concatedValues.ToArray();
