@@ -585,7 +585,7 @@ namespace Core
                     rawActionData = SerializerHelper.SerializeToXml((AddToStoreCartData)actionToSave.Data);
                     break;
                 case ActionCode.InAppMessageRead:
-                    rawActionData = SerializerHelper.SerializeToXml((InAppMessageRead)actionToSave.Data);
+                    rawActionData = SerializerHelper.SerializeToXml(new InAppMessageRead((InAppMessage)actionToSave.Data, ((ActionInAppMessageRead)actionToSave).ActionTaken));
                     break;
                 case ActionCode.CustomEvent:
                     rawActionData = SerializerHelper.SerializeToXml((string)actionToSave.Data);
