@@ -416,6 +416,9 @@ namespace Core
 		/// </summary>
 		internal bool IsDatabaseIntegrityOk()
 		{
+			// Mono.Data.Sqlite reads the file when it opens it, so a file that is no database leaves no connection.
+			if (DatabaseConnection == null)
+				return false;
 
 			DataTable result = GetDataTable("pragma integrity_check", true);
 
@@ -778,13 +781,12 @@ namespace Core
 		/// </summary>
 		public int ExecutePreparedNonQuery(string key, Dictionary<string, object> parameters)
 		{
-			LogWriter.Info(string.Format("ExecutePreparedNonQuery[{0}][{1}][{2}]", Thread.CurrentThread.ManagedThreadId, key, _preparedStatements[key].CommandText));
-
 			if (!DataAccessManager.IsInitialised)
 			{
 				LogWriter.Warn("Terminating, DataAccessManager not initialised");
 				return 0;
 			}
+			LogWriter.Info(string.Format("ExecutePreparedNonQuery[{0}][{1}][{2}]", Thread.CurrentThread.ManagedThreadId, key, _preparedStatements[key].CommandText));
 			try
 			{
 				lock (DatabaseConnection)
@@ -930,13 +932,12 @@ namespace Core
 		/// </summary>
 		public string ExecutePreparedScalar(string key, Dictionary<string, object> parameters)
 		{
-			LogWriter.Info(string.Format("ExecutePreparedScalar[{0}][{1}][{2}]", Thread.CurrentThread.ManagedThreadId, key, _preparedStatements[key].CommandText));
-
 			if (!DataAccessManager.IsInitialised)
 			{
 				LogWriter.Warn("Terminating, DataAccessManager not initialised");
 				return "";
 			}
+			LogWriter.Info(string.Format("ExecutePreparedScalar[{0}][{1}][{2}]", Thread.CurrentThread.ManagedThreadId, key, _preparedStatements[key].CommandText));
 			lock (DatabaseConnection)
 			{
 				LogParameters(parameters);
