@@ -193,8 +193,10 @@ namespace Sollavan.Tests
             _standIn.Server.Services.PostSupportReply(userId, "Hello from support");
 
             var history = new List<ChatMessage>();
-            ChatManager.MessageHistoryRequestFinishedEvent += messages => { lock (history) history.AddRange(messages); };
-            ChatManager.ChatClientConnectionFinishedEvent += (user, other) => ChatManager.BindToMyChannel();
+            ChatManager.MessageHistoryRequestFinishedEventHandler onHistory = messages => { lock (history) history.AddRange(messages); };
+            ChatManager.ChatClientConnectionFinishedEventHandler onConnected = (user, other) => ChatManager.BindToMyChannel();
+            ChatManager.MessageHistoryRequestFinishedEvent += onHistory;
+            ChatManager.ChatClientConnectionFinishedEvent += onConnected;
             ChatManager.Init(userId);
             try
             {
@@ -210,7 +212,11 @@ namespace Sollavan.Tests
             }
             finally
             {
+                ChatManager.MessageHistoryRequestFinishedEvent -= onHistory;
+                ChatManager.ChatClientConnectionFinishedEvent -= onConnected;
                 ChatManager.Cleanup();
+                // The send limits are kept for the process; later chat tests start without these sends.
+                ((List<DateTime>)typeof(ChatManager).GetField("MessageSendTimes", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
             }
         }
 
