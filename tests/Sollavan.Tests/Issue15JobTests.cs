@@ -23,7 +23,7 @@ namespace Sollavan.Tests
     /// Issue 15's jobs (J22 general and J23 network settings, J25 chat, J26 in-app messages, J27 apply fix,
     /// J28 what's new, J30 updates, J31 app report, J32 web dialogs, J33 web pages, J35 debug mode) through
     /// ApplicationLogic as MainGUI creates it: Sollavan.EnvironmentSettings on a fresh data folder
-    /// (XDG_DATA_HOME, and TMPDIR for the update package), the program's media player and audio service, and
+    /// (XDG_DATA_HOME), the program's media player and audio service, and
     /// the stand-in server for the product API, the update site and the chat service.
     /// </summary>
     [Collection("Core")]
@@ -32,17 +32,15 @@ namespace Sollavan.Tests
         private readonly StandInFixture _standIn;
         private readonly string _dataHome = Path.Combine(Path.GetTempPath(), "sollavan-issue15-" + Guid.NewGuid().ToString("N"));
         private readonly string _previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-        private readonly string _previousTemp = Environment.GetEnvironmentVariable("TMPDIR");
         private readonly string _previousFolder = Directory.GetCurrentDirectory();
         private string _database;
 
         public Issue15JobTests(CoreFixture core, StandInFixture standIn)
         {
             _standIn = standIn;
-            Directory.CreateDirectory(Path.Combine(_dataHome, "tmp"));
+            Directory.CreateDirectory(_dataHome);
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iso.s3db"), Path.Combine(_dataHome, "iso.s3db"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", _dataHome);
-            Environment.SetEnvironmentVariable("TMPDIR", Path.Combine(_dataHome, "tmp"));
             Directory.SetCurrentDirectory(_dataHome);
         }
 
@@ -53,7 +51,6 @@ namespace Sollavan.Tests
             if (currencyDatabase.DatabaseConnection != null) currencyDatabase.Cleanup();
             Directory.SetCurrentDirectory(_previousFolder);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", _previousDataHome);
-            Environment.SetEnvironmentVariable("TMPDIR", _previousTemp);
             ApiUtils.SetProxy(null);
             ApiUtils.SetStandInRoot(_standIn.Server.Root);
             ContentFetcher.SetProxy(new WebProxy("http://127.0.0.1:9"));
@@ -291,14 +288,16 @@ namespace Sollavan.Tests
             {
                 var app = Start();
                 var announced = false;
+                byte[] saved = null;
                 var downloaded = new ManualResetEventSlim();
                 app.NotifyUserOfUpdateEvent += () => announced = true;
-                app.DownloadCompleteEvent += downloaded.Set;
+                // Read at once: the temp folder is shared, and a program starting elsewhere deletes an old package.
+                app.DownloadCompleteEvent += () => { saved = File.ReadAllBytes(new EnvironmentSettings().TempAppUpdateFilePath); downloaded.Set(); };
 
                 Assert.True(app.CheckForUpdates());
                 Assert.True(announced);
                 Assert.True(downloaded.Wait(TimeSpan.FromSeconds(30)));
-                Assert.Equal(package, File.ReadAllBytes(new EnvironmentSettings().TempAppUpdateFilePath));
+                Assert.Equal(package, saved);
                 BackgroundJobManager.FinishJob();
             }
             finally
@@ -365,6 +364,19 @@ namespace Sollavan.Tests
             Assert.False(app.DebuggingModeEnabled());
             Assert.All(LogManager.GetAllRepositories(), r => Assert.Equal("INFO", r.Threshold.Name));
             Assert.False(LogManager.GetLogger(typeof(ApplicationLogic)).IsDebugEnabled);
+        }
+
+        [Fact]
+        public void J35_CancelStopsARunningJobBeforeItFetches()
+        {
+            var app = Start();
+
+            app.GetLatestTracks(90);
+            BackgroundJobManager.MarkToStop();
+            WaitForJob();
+
+            Assert.False(BackgroundJobManager.IsProcessing());
+            Assert.Empty(app.GetPlaylistArray());
         }
     }
 }
