@@ -22,6 +22,9 @@ namespace Sollavan
     public static void ShowScreen()
     {
       if (_splashThread != null) return;
+      // Mono's WindowsFormsSynchronizationContext posts through one control made on the thread that first uses
+      // the class: made here, what is posted (player events, BackgroundWorker) runs on the main thread.
+      SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
       _splashThread = new Thread(() => Application.Run(new SplashScreen()));
       _splashThread.IsBackground = true;
       _splashThread.SetApartmentState(ApartmentState.STA);
