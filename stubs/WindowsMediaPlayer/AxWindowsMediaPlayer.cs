@@ -448,7 +448,13 @@ namespace AxWMPLib
 
             lock (_lock)
             {
-                if (_media == null || !_media.IsOpen)
+                if (_media != null && !_media.IsOpen)
+                {
+                    // As Windows Media Player does, a position set while the media opens is where it starts.
+                    _position = Math.Max(0, seconds);
+                    return;
+                }
+                if (_media == null)
                 {
                     return;
                 }
