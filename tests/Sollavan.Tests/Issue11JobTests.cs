@@ -28,6 +28,7 @@ namespace Sollavan.Tests
         private readonly MessageLoop _loop = new MessageLoop();
         private readonly List<string> _messages = new List<string>();
         private readonly SynchronizationContext _previousContext = SynchronizationContext.Current;
+        private readonly string _previousDirectory = Environment.CurrentDirectory;
         private JobEnvironment _environment;
         private WinMediaPlayer _player;
         private ApplicationLogic _logic;
@@ -36,6 +37,11 @@ namespace Sollavan.Tests
         public Issue11JobTests(CoreFixture core, StandInFixture standIn)
         {
             _core = core;
+            // CurrencyManager's copy of iso.s3db, named before any test set a data folder, is taken from and
+            // refreshed into the working folder: a temporary one, so the shipped file stays as shipped.
+            Directory.CreateDirectory(_folder);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iso.s3db"), Path.Combine(_folder, "iso.s3db"));
+            Environment.CurrentDirectory = _folder;
             ContentFetcher.SetProxy(null);
             System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
             SynchronizationContext.SetSynchronizationContext(_loop);
@@ -44,6 +50,7 @@ namespace Sollavan.Tests
         public void Dispose()
         {
             Shut();
+            Environment.CurrentDirectory = _previousDirectory;
             SynchronizationContext.SetSynchronizationContext(_previousContext);
             System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = true;
             CurrencyManager.Setup(new DatabaseManager(Path.Combine(_core.Folder, "iso.s3db"), "CurrencyTests"));
