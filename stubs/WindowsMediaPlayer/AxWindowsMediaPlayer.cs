@@ -6,7 +6,7 @@
 //                                   With settings.autoStart (default true) it then plays, else it waits in wmppsReady.
 //                                   "" unloads, as close() does.
 //   IWMPControls Ctlcontrols        play(), pause(), stop() (back to 0), currentPosition (seconds, get/set; setting raises
-//                                   PositionChange), currentPositionString ("mm:ss").
+//                                   PositionChange; set while opening, it is where the media starts), currentPositionString ("mm:ss").
 //   IWMPSettings settings           volume (0-100), mute, autoStart.
 //   WMPPlayState playState          wmppsUndefined (nothing loaded), wmppsTransitioning (opening), wmppsBuffering, wmppsReady,
 //                                   wmppsPlaying, wmppsPaused, wmppsStopped, wmppsMediaEnded.
