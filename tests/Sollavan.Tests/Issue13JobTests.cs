@@ -62,12 +62,9 @@ namespace Sollavan.Tests
         /// <summary>Get Started with Email: the code the stand-in "e-mails" logs the program in.</summary>
         public bool LogInWithEmail(StandInFixture standIn, string email)
         {
-            var codeSent = new ManualResetEventSlim();
             var loggedIn = false;
-            Logic.GenerateLoginCodeFinishedEvent += r => codeSent.Set();
             Logic.LoginWithEmailFinishedEvent += r => loggedIn = r;
-            Assert.True(Logic.GenerateLoginCodeFromEmailAddress(email));
-            Assert.True(codeSent.Wait(20000));
+            RunJob(() => Assert.True(Logic.GenerateLoginCodeFromEmailAddress(email)));
             RunJob(() => Assert.True(Logic.LoginWithEmailAddress(email, standIn.LastLoginCode(email))));
             return loggedIn;
         }
