@@ -25,6 +25,9 @@ namespace Sollavan.Tests
             var isoCopy = Path.Combine(Folder, "iso.s3db");
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iso.s3db"), isoCopy);
             var currencyDatabase = new DatabaseManager(isoCopy, "CurrencyTests");
+            // A program started by an earlier test may have stored fetched rates in the shipped copy beside the tests.
+            currencyDatabase.PrepareStatement("ClearRates", "delete from ExchangeRates");
+            currencyDatabase.ExecutePreparedNonQuery("ClearRates", new Dictionary<string, object>());
             currencyDatabase.PrepareStatement("AddRate", "insert into ExchangeRates (SourceCode, TargetCode, Rate, LastRefreshed) values (@SourceCode, @TargetCode, @Rate, @LastRefreshed)");
             currencyDatabase.ExecutePreparedNonQuery("AddRate", new Dictionary<string, object>
             {

@@ -1,3 +1,4 @@
+using System.Reflection;
 using Core;
 using Xunit;
 
@@ -8,6 +9,10 @@ namespace Sollavan.Tests
     {
         public CurrencyTests(CoreFixture fixture)
         {
+            // Other tests of the collection start the program, which points CurrencyManager at its own iso.s3db, and
+            // leave the rates they read in Core's memory cache.
+            new CoreFixture();
+            ((System.Collections.IDictionary)typeof(MemoryCache).GetField("MemoryCacheStore", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         }
 
         [Fact]
