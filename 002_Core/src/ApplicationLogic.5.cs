@@ -325,6 +325,7 @@ namespace Core
             if (!BackgroundJobManager.StopIsPending())
             {
                 Analytics.AppClient.SendEvent(Analytics.Event.RecheckPrices, null);
+                ActionManager.SaveRecheckPricesAction();
             }
 
             AutoSyncManager.RecordTracksUpdatedInList(tracksToSync, TrackListType.Shortlist);
@@ -396,8 +397,8 @@ namespace Core
                     {
                         if (spotifyTrackIdsToSync.Count > 0)
                         {
-                            // Only the new ids are passed to ReplaceTracksOnPlaylist.
-                            if (_spotifyManager.ReplaceTracksOnPlaylist(spotifyPlaylistId, spotifyTrackIdsToSync))
+                            // Only the new ids are added, so the tracks already on the playlist stay.
+                            if (_spotifyManager.AddTracksToPlaylist(spotifyPlaylistId, spotifyTrackIdsToSync))
                             {
                                 RaiseShowNotificationMessageEvent(NotificationMessage.General, String.Format("{0} shortlist tracks added to Spotify", spotifyTrackIdsToSync.Count));
                             }

@@ -697,8 +697,9 @@ namespace Core
 
                 switch (process.Type.ToLower())
                 {
-                    // The token replacement above is the whole effect of this step.
+                    // The token replacement above is the whole effect of these steps.
                     case "parse-tokens":
+                    case "resolve-mask":
                         break;
                     case "capitalise":
                         source = StringHelper.Capitalise(source);

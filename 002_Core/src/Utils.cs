@@ -313,7 +313,7 @@ namespace Core
                 report.AppendLine("Date: " + DateTime.Now.ToString("u", CultureInfo.InvariantCulture));
                 report.AppendLine("EmailAddress: " + emailAddress);
                 report.AppendLine("Description: " + description);
-                report.AppendLine("Version: " + (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version);
+                report.AppendLine("Version: " + ApplicationLogic.GetCodeVersion());
                 report.AppendLine("OS: " + Environment.OSVersion);
                 report.AppendLine("CLR: " + Environment.Version);
                 if (exception != null)

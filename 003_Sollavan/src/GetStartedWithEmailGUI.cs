@@ -169,7 +169,7 @@ namespace Sollavan
                 this.UpdateLoginResultMessageBox("");
 
                 // False means the request was not started, for example because a job is already
-                // running. No finished event follows, so _processing stays false.
+                // running. No finished event follows, so _processing is set back to false.
                 this._processing = true;
                 if (this._applicationController.GenerateLoginCodeFromEmailAddress(this.EmailAddress.Text))
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using AxWMPLib;
@@ -10,6 +11,7 @@ using Sollavan.Properties;
 using Microsoft.AppCenter.Crashes;
 using APICommon;
 using APICommon.Common;
+using log4net;
 
 namespace Sollavan
 {
@@ -33,6 +35,8 @@ namespace Sollavan
 		private CheckBox IgnoreArtistWhenSkippingCheckbox;
 		private CheckBox IgnoreLabelWhenSkippingCheckbox;
 
+		private static readonly ILog LogWriter = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
 		[DllImport("user32.dll")]
 		private static extern bool RegisterHotKey(IntPtr hWnd, int id, int fsModifiers, int vk);
 
@@ -45,13 +49,21 @@ namespace Sollavan
 
 			// These hotkeys have no modifier and apply system-wide while this window's handle
 			// exists. The Keys value is passed as the virtual-key code. Ids 0-5 must match the
-			// WndProc cases and the unregister calls in RemoteGUIFormClosing.
-			RegisterHotKey(Handle, 0, 0, Keys.N.GetHashCode());
-			RegisterHotKey(Handle, 1, 0, Keys.Space.GetHashCode());
-			RegisterHotKey(Handle, 2, 0, Keys.P.GetHashCode());
-			RegisterHotKey(Handle, 3, 0, Keys.S.GetHashCode());
-			RegisterHotKey(Handle, 4, 0, Keys.A.GetHashCode());
-			RegisterHotKey(Handle, 5, 0, Keys.F.GetHashCode());
+			// WndProc cases and the unregister calls in RemoteGUIFormClosing. Where user32 is
+			// missing (Mono), the window opens without them.
+			try
+			{
+				RegisterHotKey(Handle, 0, 0, Keys.N.GetHashCode());
+				RegisterHotKey(Handle, 1, 0, Keys.Space.GetHashCode());
+				RegisterHotKey(Handle, 2, 0, Keys.P.GetHashCode());
+				RegisterHotKey(Handle, 3, 0, Keys.S.GetHashCode());
+				RegisterHotKey(Handle, 4, 0, Keys.A.GetHashCode());
+				RegisterHotKey(Handle, 5, 0, Keys.F.GetHashCode());
+			}
+			catch (TypeLoadException exception)
+			{
+				LogWriter.Warn("Remote hotkeys not registered: " + exception.Message);
+			}
 
 			// This must be assigned before FastListen.Checked or the skip checkboxes are set
 			// below, because their CheckedChanged handlers call into the controller.
@@ -213,12 +225,19 @@ namespace Sollavan
 		/// </summary>
 		private void RemoteGUIFormClosing(object sender, FormClosingEventArgs e)
 		{
-			UnregisterHotKey(Handle, 0);
-			UnregisterHotKey(Handle, 1);
-			UnregisterHotKey(Handle, 2);
-			UnregisterHotKey(Handle, 3);
-			UnregisterHotKey(Handle, 4);
-			UnregisterHotKey(Handle, 5);
+			try
+			{
+				UnregisterHotKey(Handle, 0);
+				UnregisterHotKey(Handle, 1);
+				UnregisterHotKey(Handle, 2);
+				UnregisterHotKey(Handle, 3);
+				UnregisterHotKey(Handle, 4);
+				UnregisterHotKey(Handle, 5);
+			}
+			catch (TypeLoadException exception)
+			{
+				LogWriter.Warn("Remote hotkeys not unregistered: " + exception.Message);
+			}
 		}
 
 		private void NextArtistButtonClick(object sender, EventArgs e)

@@ -173,14 +173,15 @@ namespace StubServer
             }
         }
 
-        public void QueueInAppMessage(string installationId, string url)
+        /// <summary>Each button is "text|target". The message goes out unread, with DateDisplayed left at its default.</summary>
+        public void QueueInAppMessage(string installationId, string url, string[] buttons)
         {
             lock (_lock)
             {
                 InstallationOf(installationId).Messages.Add(new InAppMessage
                 {
                     MessageID = "stand-in-" + Guid.NewGuid().ToString("N"), MessageDate = DateTime.Now, MessageURL = url,
-                    DateDisplayed = ApiUtils.MinimumAllowedDateTime, ActionButtons = new List<InAppMessageActionButton>()
+                    ActionButtons = (buttons ?? new string[0]).Select(b => b.Split(new[] { '|' }, 2)).Select(b => new InAppMessageActionButton(b[0], b.Length > 1 ? b[1] : "")).ToList()
                 });
             }
         }
@@ -368,9 +369,11 @@ namespace StubServer
                 }).ToList();
         }
 
+        /// <summary>Letters only, with "&amp;" read as "and": "Drum and Bass" is "Drum &amp; Bass".</summary>
         private static bool SameGenre(string a, string b)
         {
-            return Regex.Replace(a ?? "", "[^A-Za-z]", "").Equals(Regex.Replace(b ?? "", "[^A-Za-z]", ""), StringComparison.OrdinalIgnoreCase);
+            Func<string, string> key = g => Regex.Replace((g ?? "").Replace("&", "and"), "[^A-Za-z]", "");
+            return key(a).Equals(key(b), StringComparison.OrdinalIgnoreCase);
         }
 
         private static GetTracksResponse Page(List<DLL_Track> tracks, int offset)

@@ -124,7 +124,7 @@ namespace StubServer
                     ProductApi.SetAccountFlags(request.Query["email"], request.Query["premium"] == "true", request.Query["extended"] == "true");
                     break;
                 case "/inappmessage":
-                    ProductApi.QueueInAppMessage(request.Query["instance"], request.Query["url"]);
+                    ProductApi.QueueInAppMessage(request.Query["instance"], request.Query["url"], request.Query.GetValues("button"));
                     break;
                 case "/datasourceconfig":
                     ProductApi.AddDatasourceConfig(request.BodyText());

@@ -1,5 +1,5 @@
 // Stand-ins for the other outside services: geo-IP, the exchange-rate feed, the update site, the chat service's
-// REST API (sharing the SendBird stand-in's ChatStore), the Spotify Web API, the Facebook Graph API profile, and the preview MP3s and cover images.
+// REST API (sharing the SendBird stand-in's ChatStore), the Spotify Web API, the Facebook Graph API profile, the analytics collect endpoint, and the preview MP3s and cover images.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -52,6 +52,26 @@ namespace StubServer
             hosts["api.sendbird.com"] = Chat;
             hosts["api.spotify.com"] = Spotify;
             hosts["graph.facebook.com"] = FacebookGraph;
+            hosts["www.google-analytics.com"] = AnalyticsCollect;
+        }
+
+        /// <summary>The analytics hits posted to /collect, as the form bodies came, kept for the run.</summary>
+        public readonly List<string> AnalyticsHits = new List<string>();
+
+        private bool AnalyticsCollect(Request request)
+        {
+            if (request.Method != "POST" || request.Path != "/collect")
+            {
+                return false;
+            }
+
+            lock (AnalyticsHits)
+            {
+                AnalyticsHits.Add(request.BodyText());
+            }
+
+            request.Reply(200, "image/gif", new byte[0]);
+            return true;
         }
 
         #region Media

@@ -25,7 +25,8 @@ namespace Sollavan.Tests
             var isoCopy = Path.Combine(Folder, "iso.s3db");
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iso.s3db"), isoCopy);
             var currencyDatabase = new DatabaseManager(isoCopy, "CurrencyTests");
-            // A program started by an earlier test may have stored fetched rates in the shipped copy beside the tests.
+            // The main window's tests run the program in the tests' own folder, where it keeps the rates it fetches
+            // in the shipped copy.
             currencyDatabase.PrepareStatement("ClearRates", "delete from ExchangeRates");
             currencyDatabase.ExecutePreparedNonQuery("ClearRates", new Dictionary<string, object>());
             currencyDatabase.PrepareStatement("AddRate", "insert into ExchangeRates (SourceCode, TargetCode, Rate, LastRefreshed) values (@SourceCode, @TargetCode, @Rate, @LastRefreshed)");

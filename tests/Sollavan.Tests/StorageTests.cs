@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using APICommon.Common;
 using Core;
-using Core.Authentication;
-using Core.InAppMessaging;
 using Xunit;
 
 namespace Sollavan.Tests
@@ -115,71 +112,6 @@ namespace Sollavan.Tests
             finally
             {
                 copy.GetDatabaseManager().Cleanup();
-            }
-        }
-
-        [Fact]
-        public void CredentialsAreStoredEncryptedAndReadBack()
-        {
-            CredentialsManager.Initialise(OpenDatabase());
-            CredentialsManager.UpdateCredentials("SoundeoWeb", "dj@mail.example", "s3cret-pass");
-
-            var stored = _dataAccessManager.GetDatabaseManager().ExecuteScalar("select SettingsForGroup from ApplicationSettings where SettingsGroupName = 'CredentialsWallett';");
-            Assert.Contains("SoundeoWeb", stored);
-            Assert.DoesNotContain("s3cret-pass", stored);
-            Assert.DoesNotContain("dj@mail.example", stored);
-
-            CredentialsManager.Initialise(OpenDatabase());
-            var credentials = CredentialsManager.GetCredentials("SoundeoWeb");
-            Assert.Equal("dj@mail.example", credentials.Username);
-            Assert.Equal("s3cret-pass", credentials.Password);
-            Assert.Null(CredentialsManager.GetCredentials("Unknown"));
-        }
-
-        [Fact]
-        public void ChatMessageIsSentAndSupportReplyReceived()
-        {
-            var userId = "test-user-" + Guid.NewGuid().ToString("N");
-            SendBird.ChatStore.CreateUser(userId, "");
-            SendBird.ChatStore.CreateUser(ChatManager.ChatAdminUserID, "Support");
-            var channel = SendBird.ChatStore.CreateChannel(new[] { userId, ChatManager.ChatAdminUserID }, true, userId, null, null);
-
-            var channelBound = new ManualResetEventSlim();
-            var sent = new ManualResetEventSlim();
-            var received = new ManualResetEventSlim();
-            ChatMessage sentMessage = null, receivedMessage = null;
-            ChatManager.ChatClientConnectionFinishedEventHandler onConnected = (user, other) => { if (user != null) ChatManager.BindToMyChannel(); };
-            ChatManager.ChatChannelConnectionFinishedEventHandler onChannel = name => { if (name != null) channelBound.Set(); };
-            ChatManager.SendMessageFinishedEventHandler onSent = (message, ok) => { if (ok) { sentMessage = message; sent.Set(); } };
-            ChatManager.MessageReceivedEventHandler onReceived = message => { if (!ChatManager.IsMe(message.FromUser)) { receivedMessage = message; received.Set(); } };
-            ChatManager.ChatClientConnectionFinishedEvent += onConnected;
-            ChatManager.ChatChannelConnectionFinishedEvent += onChannel;
-            ChatManager.SendMessageFinishedEvent += onSent;
-            ChatManager.MessageReceivedEvent += onReceived;
-            try
-            {
-                ChatManager.Init(userId);
-                Assert.True(channelBound.Wait(TimeSpan.FromSeconds(10)));
-                Assert.True(ChatManager.Connected);
-
-                Assert.True(ChatManager.SendMessage("Hello support"));
-                Assert.True(sent.Wait(TimeSpan.FromSeconds(10)));
-                Assert.Equal("Hello support", sentMessage.MessageContent);
-                Assert.True(ChatManager.IsMe(sentMessage.FromUser));
-                Assert.Contains(SendBird.ChatStore.GetMessages(channel.Url), m => m.Message == "Hello support" && m.Sender.UserId == userId);
-
-                SendBird.ChatStore.PostMessage(channel.Url, ChatManager.ChatAdminUserID, "How can we help?");
-                Assert.True(received.Wait(TimeSpan.FromSeconds(10)));
-                Assert.Equal("How can we help?", receivedMessage.MessageContent);
-                Assert.Equal(ChatManager.ChatAdminUserID, receivedMessage.FromUser.UserId);
-            }
-            finally
-            {
-                ChatManager.ChatClientConnectionFinishedEvent -= onConnected;
-                ChatManager.ChatChannelConnectionFinishedEvent -= onChannel;
-                ChatManager.SendMessageFinishedEvent -= onSent;
-                ChatManager.MessageReceivedEvent -= onReceived;
-                ChatManager.Cleanup();
             }
         }
     }

@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Reflection;
-using APICommon.ActionTracking;
 using APICommon.Common;
 using Core;
-using Core.ActionTracking;
-using Core.AutoSync;
 using Core.MediaPlayer;
 using Core.SyncLogic;
 using Xunit;
@@ -117,24 +113,6 @@ namespace Sollavan.Tests
 
             Assert.Equal(new[] { "Local", "Sent", "Shared" }, receiver.GetPlaylistArray().Select(t => t.Title).OrderBy(t => t));
             Assert.Equal(new[] { "Liked" }, receiver.GetShortlistArray().Select(t => t.Title));
-        }
-
-        [Fact]
-        public void AutoSyncActionQueuedOnOneDeviceIsAppliedWhenPulledOnAnother()
-        {
-            var sender = StartDevice("A");
-            sender.GetApplicationSettings().AutoSyncActive = true;
-            AutoSyncManager.RecordTrackAddedToList(Track("Liked", "Artist L"), TrackListType.Shortlist);
-            var queued = ActionManager.GetOldestActionsToConsumeRemotely(new List<ActionCode> { ActionCode.SyncAddToShortlist }, 10);
-            Assert.Single(queued);
-
-            var receiver = StartDevice("B");
-            var processPulledAction = typeof(AutoSyncManager).GetMethod("ProcessPulledAction", BindingFlags.NonPublic | BindingFlags.Static);
-            Assert.True((bool)processPulledAction.Invoke(null, new object[] { queued[0] }));
-
-            var liked = receiver.GetShortlistArray().Single();
-            Assert.Equal("Artist L", liked.Artist);
-            Assert.Equal("Beatport", liked.Prices.Single().Source);
         }
 
         internal class TestEnvironment : IEnvironmentSettings

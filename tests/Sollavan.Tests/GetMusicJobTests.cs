@@ -13,23 +13,23 @@ using CurrencyManager = Core.CurrencyManager;
 namespace Sollavan.Tests
 {
     /// <summary>
-    /// Issue 10's jobs (J20 configuration wizard, J21 sources, J1 Get Music, J5 sorting and views, J6 filters,
+    /// The Get Music jobs (J20 configuration wizard, J21 sources, J1 Get Music, J5 sorting and views, J6 filters,
     /// J7 who I follow) through ApplicationLogic as MainGUI creates it: Sollavan.EnvironmentSettings on a fresh
     /// data folder (XDG_DATA_HOME), the program's media player and audio service, and the stand-in server for
     /// the stores and the product API.
     /// </summary>
     [Collection("Core")]
-    public class Issue10JobTests : IClassFixture<StandInFixture>, IDisposable
+    public class GetMusicJobTests : IClassFixture<StandInFixture>, IDisposable
     {
         private readonly CoreFixture _core;
         private readonly StandInFixture _standIn;
-        private readonly string _dataHome = Path.Combine(Path.GetTempPath(), "sollavan-issue10-" + Guid.NewGuid().ToString("N"));
+        private readonly string _dataHome = Path.Combine(Path.GetTempPath(), "sollavan-getmusic-" + Guid.NewGuid().ToString("N"));
         private readonly string _previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         private readonly string _previousFolder = Directory.GetCurrentDirectory();
         private readonly List<string> _notifications = new List<string>();
         private string _database;
 
-        public Issue10JobTests(CoreFixture core, StandInFixture standIn)
+        public GetMusicJobTests(CoreFixture core, StandInFixture standIn)
         {
             _core = core;
             _standIn = standIn;
@@ -213,17 +213,18 @@ namespace Sollavan.Tests
             var app = Start();
             Choose(app, new[] { "Beatport" }, new[] { "House" });
 
-            app.GetPopularTracks(new List<string> { "House" });
+            // The program's "Drum and Bass" is the catalogue's "Drum & Bass".
+            app.GetPopularTracks(new List<string> { "Drum and Bass" });
             WaitForJob();
             var popular = app.GetPlaylistArray();
-            var charts = app.GetDJChartOptions(new List<string> { "House" }).Cast<KeyValuePair<string, string>>().ToList();
+            var charts = app.GetDJChartOptions(new List<string> { "Drum and Bass" }).Cast<KeyValuePair<string, string>>().ToList();
             var chart = _standIn.Server.Catalogue.Charts.First(c => c.Id == charts[0].Value);
             app.GetTracksFromCharts(new List<string> { chart.Id });
             WaitForJob();
 
             Assert.NotEmpty(popular);
-            Assert.All(popular, t => Assert.Contains("House", t.Genres));
-            Assert.Equal(_standIn.Server.Catalogue.Charts.Where(c => c.Genre == "House").Select(c => c.Name + " - " + c.DJ).OrderBy(n => n), charts.Select(c => c.Key).OrderBy(n => n));
+            Assert.All(popular, t => Assert.Contains("Drum & Bass", t.Genres));
+            Assert.Equal(_standIn.Server.Catalogue.Charts.Where(c => c.Genre == "Drum & Bass").Select(c => c.Name + " - " + c.DJ).OrderBy(n => n), charts.Select(c => c.Key).OrderBy(n => n));
             var chartTracks = chart.TrackIds.Select(id => _standIn.Server.Catalogue.Track(id)).Select(t => t.Artist + " - " + t.FullTitle);
             Assert.Subset(new HashSet<string>(Names(app.GetPlaylistArray())), new HashSet<string>(chartTracks));
         }

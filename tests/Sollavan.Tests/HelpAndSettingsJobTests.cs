@@ -20,22 +20,22 @@ using Action = APICommon.ActionTracking.Action;
 namespace Sollavan.Tests
 {
     /// <summary>
-    /// Issue 15's jobs (J22 general and J23 network settings, J25 chat, J26 in-app messages, J27 apply fix,
+    /// The Help and Settings jobs (J22 general and J23 network settings, J25 chat, J26 in-app messages, J27 apply fix,
     /// J28 what's new, J30 updates, J31 app report, J32 web dialogs, J33 web pages, J35 debug mode) through
     /// ApplicationLogic as MainGUI creates it: Sollavan.EnvironmentSettings on a fresh data folder
     /// (XDG_DATA_HOME), the program's media player and audio service, and
     /// the stand-in server for the product API, the update site and the chat service.
     /// </summary>
     [Collection("Core")]
-    public class Issue15JobTests : IClassFixture<StandInFixture>, IDisposable
+    public class HelpAndSettingsJobTests : IClassFixture<StandInFixture>, IDisposable
     {
         private readonly StandInFixture _standIn;
-        private readonly string _dataHome = Path.Combine(Path.GetTempPath(), "sollavan-issue15-" + Guid.NewGuid().ToString("N"));
+        private readonly string _dataHome = Path.Combine(Path.GetTempPath(), "sollavan-helpsettings-" + Guid.NewGuid().ToString("N"));
         private readonly string _previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         private readonly string _previousFolder = Directory.GetCurrentDirectory();
         private string _database;
 
-        public Issue15JobTests(CoreFixture core, StandInFixture standIn)
+        public HelpAndSettingsJobTests(CoreFixture core, StandInFixture standIn)
         {
             _standIn = standIn;
             Directory.CreateDirectory(_dataHome);
@@ -192,8 +192,11 @@ namespace Sollavan.Tests
             var history = new List<ChatMessage>();
             ChatManager.MessageHistoryRequestFinishedEventHandler onHistory = messages => { lock (history) history.AddRange(messages); };
             ChatManager.ChatClientConnectionFinishedEventHandler onConnected = (user, other) => ChatManager.BindToMyChannel();
+            var received = new List<string>();
+            ChatManager.MessageReceivedEventHandler onReceived = message => { lock (received) received.Add(message.MessageContent); };
             ChatManager.MessageHistoryRequestFinishedEvent += onHistory;
             ChatManager.ChatClientConnectionFinishedEvent += onConnected;
+            ChatManager.MessageReceivedEvent += onReceived;
             ChatManager.Init(userId);
             try
             {
@@ -206,11 +209,17 @@ namespace Sollavan.Tests
                 Assert.False(ChatManager.SendMessage(new string('x', 1001)));
                 Assert.All(Enumerable.Range(1, 4), i => Assert.True(ChatManager.SendMessage("Message " + i)));
                 Assert.False(ChatManager.SendMessage("One too many"));
+
+                // A reply while connected arrives at once.
+                _standIn.Server.Services.PostSupportReply(userId, "How can we help?");
+                WaitFor(() => { lock (received) return received.Contains("How can we help?"); });
+                lock (received) Assert.Contains("How can we help?", received);
             }
             finally
             {
                 ChatManager.MessageHistoryRequestFinishedEvent -= onHistory;
                 ChatManager.ChatClientConnectionFinishedEvent -= onConnected;
+                ChatManager.MessageReceivedEvent -= onReceived;
                 ChatManager.Cleanup();
                 // The send limits are kept for the process; later chat tests start without these sends.
                 ((List<DateTime>)typeof(ChatManager).GetField("MessageSendTimes", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
@@ -222,17 +231,24 @@ namespace Sollavan.Tests
         {
             Start();
             var instance = ApplicationLogic.ApplicationInstanceId;
-            ControlPost("inappmessage?instance=" + instance + "&url=" + Uri.EscapeDataString("http://www.sollavan.example/InAppMessaging/Promo.html"), null);
+            ControlPost("inappmessage?instance=" + instance + "&url=" + Uri.EscapeDataString("http://www.sollavan.example/InAppMessaging/Promo.html")
+                        + "&button=" + Uri.EscapeDataString("See the Podcast|www.sollavan.example/Podcast"), null);
+            ControlPost("inappmessage?instance=" + instance + "&url=" + Uri.EscapeDataString("http://www.sollavan.example/InAppMessaging/News.html"), null);
 
             var app = Start();
             var message = app.GetInAppMessage();
             Assert.Equal("http://www.sollavan.example/InAppMessaging/Promo.html", message.MessageURL);
-            app.MarkInAppMessageActionTaken(message, "See the Podcast");
+            app.MarkInAppMessageActionTaken(message, message.ActionButtons.Single().Text);
 
-            Assert.Null(app.GetInAppMessage());
             var read = (ActionInAppMessageRead)Assert.Single(new DataAccessManager(_database).GetActions(ActionCode.InAppMessageRead, ActionStatus.Fresh));
             Assert.Equal(message.MessageID, ((APICommon.InAppMessaging.InAppMessage)read.Data).MessageID);
             Assert.Equal("See the Podcast", read.ActionTaken);
+
+            // Reading one message leaves the other queued for the next start.
+            var restarted = Start();
+            var next = restarted.GetInAppMessage();
+            Assert.Equal("http://www.sollavan.example/InAppMessaging/News.html", next.MessageURL);
+            restarted.MarkInAppMessageRead(next);
         }
 
         [Fact]
@@ -319,6 +335,9 @@ namespace Sollavan.Tests
 
             Assert.True(result.Successful);
             Assert.Equal(reportsBefore + 1, _standIn.Server.ProductApi.Reports.Count);
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(new MemoryStream(_standIn.Server.ProductApi.Reports.Last())))
+            using (var report = new StreamReader(zip.GetInputStream(zip.GetEntry("Report.txt"))))
+                Assert.Contains("Version: " + ApplicationLogic.GetCodeVersion(), report.ReadToEnd());
             Assert.Empty(Directory.GetFiles(new EnvironmentSettings().ApplicationReportPath, "ThApplicationReport*"));
         }
 

@@ -15,16 +15,16 @@ using Xunit;
 namespace Sollavan.Tests
 {
     /// <summary>
-    /// Issue 11 jobs (J2 playing, J29 remote, J8 offline, J3 shortlist, J4 pruning, J36 exit, J37 migration) through
+    /// The playing jobs (J2 playing, J8 offline, J3 shortlist, J4 pruning, J36 exit, J37 migration) through
     /// ApplicationLogic as MainGUI creates and joins it: Sollavan.EnvironmentSettings with its folders moved under a
     /// temporary one, a WinMediaPlayer whose Windows Media Player stand-in fetches the previews from the stand-in stores,
     /// and the window's message loop played by a queue this test thread runs.
     /// </summary>
     [Collection("Core")]
-    public class Issue11JobTests : IClassFixture<StandInFixture>, IDisposable
+    public class PlayingJobTests : IClassFixture<StandInFixture>, IDisposable
     {
         private readonly CoreFixture _core;
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "sollavan-jobs11-" + Guid.NewGuid().ToString("N"));
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "sollavan-playing-" + Guid.NewGuid().ToString("N"));
         private readonly MessageLoop _loop = new MessageLoop();
         private readonly List<string> _messages = new List<string>();
         private readonly SynchronizationContext _previousContext = SynchronizationContext.Current;
@@ -34,7 +34,7 @@ namespace Sollavan.Tests
         private ApplicationLogic _logic;
         private MessageResult _answer = MessageResult.Yes;
 
-        public Issue11JobTests(CoreFixture core, StandInFixture standIn)
+        public PlayingJobTests(CoreFixture core, StandInFixture standIn)
         {
             _core = core;
             // CurrencyManager's copy of iso.s3db, named before any test set a data folder, is taken from and
@@ -184,46 +184,6 @@ namespace Sollavan.Tests
 
             Assert.False(Listed("Low Tide (Original Mix)").Listened);
             Assert.False(_logic.GetTrackHistoryManager().TrackInHistory(Listed("Low Tide (Original Mix)")));
-        }
-
-        /// <summary>MainGUI's Remote button and ReturnFromRemoteGUI, less RemoteGUI itself (its hot-keys need user32).</summary>
-        [Fact]
-        public void RemotePlayerCarriesOnAtTheSamePositionAndHandsBack()
-        {
-            Start().AddOrUpdateTracksToPlaylist(Tracks(), false);
-            _logic.PlayNextPlaylistTrack();
-            _loop.RunUntil(() => Playing("Low Tide (Original Mix)"));
-            _player.SetCurrentMediaPosition(12);
-
-            var remote = new WinMediaPlayer("RemoteWindowsMediaPlayer", 2);
-            remote.ErrorEvent += _logic.MediaPlayerErrorHandler;
-            _logic.SetActiveTrackList(TrackListType.Playlist);
-            double position = _player.GetCurrentMediaPosition();
-            _logic.StopPlaylistPlaying();
-            _logic.BindPlaylistMediaPlayer(remote);
-            _logic.PlayPlaylistFromCursor();
-            remote.SetCurrentMediaPosition(position);
-            _logic.SetContinuousPlay(_logic.GetPlaylistMediaPlayer(), true);
-
-            _loop.RunUntil(() => remote.GetPlayState() == MediaPlayerPlayState.Playing);
-            Assert.True(remote.GetCurrentMediaPosition() >= position);
-            Assert.NotEqual(MediaPlayerPlayState.Playing, _player.GetPlayState());
-            Assert.Equal("Low Tide (Original Mix)", _logic.GetPlayingTrack().Title);
-
-            remote.SetCurrentMediaPosition(remote.GetDurationOfCurrentMedia() - 0.3);
-            _loop.RunUntil(() => remote.GetPlayState() == MediaPlayerPlayState.Playing && _logic.GetPlayingTrack().Title == "Paper Lantern (Extended Mix)");
-
-            position = remote.GetCurrentMediaPosition();
-            _logic.StopPlaylistPlaying();
-            _logic.SetContinuousPlay(remote, false);
-            _logic.BindPlaylistMediaPlayer(_player);
-            _logic.PlayPlaylistFromCursor();
-            _player.SetCurrentMediaPosition(position);
-            _logic.SetContinuousPlay(_player, true);
-            _loop.RunUntil(() => Playing("Paper Lantern (Extended Mix)"));
-            Assert.True(_player.GetCurrentMediaPosition() >= position);
-            Assert.NotEqual(MediaPlayerPlayState.Playing, remote.GetPlayState());
-            ((IDisposable)remote.GetPlayerObject()).Dispose();
         }
 
         [Fact]

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using APICommon;
 using APICommon.Common;
 using Core;
+using Core.ActionTracking;
 using Core.ShoppingCartLogic;
 using Xunit;
 using CurrencyManager = Core.CurrencyManager;
@@ -15,22 +16,22 @@ using CurrencyManager = Core.CurrencyManager;
 namespace Sollavan.Tests
 {
     /// <summary>
-    /// Issue 12's jobs (J9 recheck prices, J10 geo-location and currency, J11 buy the Shortlist, J12 tag a
+    /// The price and purchase jobs (J9 recheck prices, J10 geo-location and currency, J11 buy the Shortlist, J12 tag a
     /// purchased file, J34 statistics) through ApplicationLogic as MainGUI creates it: Sollavan.EnvironmentSettings
     /// on a fresh data folder (XDG_DATA_HOME), the program's media player and audio service, and the stand-in
     /// server for the stores, the product API, geo-IP and the exchange-rate feed.
     /// </summary>
     [Collection("Core")]
-    public class Issue12JobTests : IClassFixture<StandInFixture>, IDisposable
+    public class PricesJobTests : IClassFixture<StandInFixture>, IDisposable
     {
         private readonly CoreFixture _core;
         private readonly StandInFixture _standIn;
-        private readonly string _dataHome = Path.Combine(Path.GetTempPath(), "sollavan-issue12-" + Guid.NewGuid().ToString("N"));
+        private readonly string _dataHome = Path.Combine(Path.GetTempPath(), "sollavan-prices-" + Guid.NewGuid().ToString("N"));
         private readonly string _previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         private readonly string _previousFolder = Directory.GetCurrentDirectory();
         private string _database;
 
-        public Issue12JobTests(CoreFixture core, StandInFixture standIn)
+        public PricesJobTests(CoreFixture core, StandInFixture standIn)
         {
             _core = core;
             _standIn = standIn;
@@ -191,7 +192,7 @@ namespace Sollavan.Tests
         {
             var iso = Path.Combine(_core.Folder, "rates-" + Guid.NewGuid().ToString("N") + ".s3db");
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iso.s3db"), iso);
-            var database = new DatabaseManager(iso, "Issue12Rates");
+            var database = new DatabaseManager(iso, "PricesRates");
             CurrencyManager.Setup(database);
             database.PrepareStatement("Rate", "insert into ExchangeRates (SourceCode, TargetCode, Rate, LastRefreshed) values (@S, 'EUR', 1, @When)");
             database.ExecutePreparedNonQuery("Rate", new Dictionary<string, object> { { "S", "AUD" }, { "When", DatabaseManager.DateTimeToStringForDB(DateTime.Now.AddDays(-8)) } });
@@ -219,6 +220,8 @@ namespace Sollavan.Tests
             WaitForJob();
 
             Assert.False(ShoppingCartHelper.DoTrackChecks());
+            // The recheck is recorded, so the cart's check does not ask for another one.
+            Assert.True(ActionManager.GetLastRecheckPricesAction() > DateTime.Now.AddMinutes(-5));
             var carts = ShoppingCartHelper.GetStoreCartData();
             Assert.All(carts, c => Assert.True(app.GetDatasourceManager().GetRegisteredDatasourceByName(c.Name).CanPurchase()));
             // Every shortlist track lies in the cart of the store selling it cheapest.

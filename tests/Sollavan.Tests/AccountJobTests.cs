@@ -89,14 +89,14 @@ namespace Sollavan.Tests
         }
     }
 
-    /// <summary>Issue 13: e-mail account, Facebook, Spotify and its preview, devices, store credentials, AutoSync.</summary>
+    /// <summary>The account jobs: J14 e-mail account, J15 Facebook, J16 Spotify, J13 its preview, J19 devices, J24 store credentials, J18 AutoSync.</summary>
     [Collection("Core")]
-    public class Issue13JobTests : IClassFixture<StandInFixture>, IDisposable
+    public class AccountJobTests : IClassFixture<StandInFixture>, IDisposable
     {
         private const string SpotifyPayloadPage = "<html><body><div id=\"payload\">{0}</div></body></html>";
         private readonly StandInFixture _standIn;
 
-        public Issue13JobTests(CoreFixture core, StandInFixture standIn)
+        public AccountJobTests(CoreFixture core, StandInFixture standIn)
         {
             _standIn = standIn;
         }
@@ -273,10 +273,11 @@ namespace Sollavan.Tests
             {
                 Assert.True(ConnectSpotify(app, "token-" + user).Authorised);
                 app.RunJob(() => app.Logic.GetPopularTracks(new List<string> { "Techno" }));
-                var liked = app.Logic.GetPlaylistArray().Take(3).ToList();
-                liked.ForEach(t => Assert.True(app.Logic.LikePlaylistTrack(t, false)));
-
+                var liked = app.Logic.GetPlaylistArray().Take(4).ToList();
+                liked.Take(2).ToList().ForEach(t => Assert.True(app.Logic.LikePlaylistTrack(t, false)));
                 app.RunJob(app.Logic.PreviewShortlistInSpotify);
+                // Tracks shortlisted later are added to the playlist; those already on it stay.
+                liked.Skip(2).ToList().ForEach(t => Assert.True(app.Logic.LikePlaylistTrack(t, false)));
                 app.RunJob(app.Logic.PreviewShortlistInSpotify);
 
                 var playlists = SpotifyGet("/users/" + user + "/playlists", user)["items"];
