@@ -65,6 +65,37 @@ namespace Sollavan.Tests
         }
     }
 
+    /// <summary>
+    /// A fresh data folder (XDG_DATA_HOME) that is also the working folder, with its own copy of iso.s3db:
+    /// CurrencyManager names its copy relative to the working folder (its paths are fixed before ApplicationLogic sets
+    /// them), so the rates a test fetches stay in the test's folder.
+    /// </summary>
+    public class JobFolder : IDisposable
+    {
+        private readonly string _previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        private readonly string _previousFolder = Directory.GetCurrentDirectory();
+        public string Folder { get; }
+
+        public JobFolder(string name)
+        {
+            Folder = Path.Combine(Path.GetTempPath(), "sollavan-" + name + "-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Folder);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iso.s3db"), Path.Combine(Folder, "iso.s3db"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Folder);
+            Directory.SetCurrentDirectory(Folder);
+        }
+
+        public void Dispose()
+        {
+            var currencyDatabase = new DatabaseManager(Path.Combine(Folder, "iso.s3db"), "CurrencyManager");
+            if (currencyDatabase.DatabaseConnection != null) currencyDatabase.Cleanup();
+            Directory.SetCurrentDirectory(_previousFolder);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _previousDataHome);
+            ContentFetcher.SetProxy(new WebProxy("http://127.0.0.1:9"));
+            try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+    }
+
     [CollectionDefinition("Core", DisableParallelization = true)]
     public class CoreCollection : ICollectionFixture<CoreFixture>
     {

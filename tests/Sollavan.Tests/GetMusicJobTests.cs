@@ -23,9 +23,7 @@ namespace Sollavan.Tests
     {
         private readonly CoreFixture _core;
         private readonly StandInFixture _standIn;
-        private readonly string _dataHome = Path.Combine(Path.GetTempPath(), "sollavan-getmusic-" + Guid.NewGuid().ToString("N"));
-        private readonly string _previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-        private readonly string _previousFolder = Directory.GetCurrentDirectory();
+        private readonly JobFolder _folder = new JobFolder("getmusic");
         private readonly List<string> _notifications = new List<string>();
         private string _database;
 
@@ -33,22 +31,13 @@ namespace Sollavan.Tests
         {
             _core = core;
             _standIn = standIn;
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _dataHome);
-            Directory.CreateDirectory(_dataHome);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iso.s3db"), Path.Combine(_dataHome, "iso.s3db"));
-            Directory.SetCurrentDirectory(_dataHome);
         }
 
         public void Dispose()
         {
             Shut();
-            var currencyDatabase = new DatabaseManager(Path.Combine(_dataHome, "iso.s3db"), "CurrencyManager");
-            if (currencyDatabase.DatabaseConnection != null) currencyDatabase.Cleanup();
-            Directory.SetCurrentDirectory(_previousFolder);
-            Directory.Delete(_dataHome, true);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _previousDataHome);
+            _folder.Dispose();
             CurrencyManager.Setup(new DatabaseManager(Path.Combine(_core.Folder, "iso.s3db"), "CurrencyTests"));
-            ContentFetcher.SetProxy(new WebProxy("http://127.0.0.1:9"));
         }
 
         /// <summary>Starts the program's logic on the data folder (a known country stored first, so no geo-IP lookup).</summary>

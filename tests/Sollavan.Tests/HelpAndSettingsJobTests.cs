@@ -30,31 +30,20 @@ namespace Sollavan.Tests
     public class HelpAndSettingsJobTests : IClassFixture<StandInFixture>, IDisposable
     {
         private readonly StandInFixture _standIn;
-        private readonly string _dataHome = Path.Combine(Path.GetTempPath(), "sollavan-helpsettings-" + Guid.NewGuid().ToString("N"));
-        private readonly string _previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-        private readonly string _previousFolder = Directory.GetCurrentDirectory();
+        private readonly JobFolder _folder = new JobFolder("helpsettings");
         private string _database;
 
         public HelpAndSettingsJobTests(CoreFixture core, StandInFixture standIn)
         {
             _standIn = standIn;
-            Directory.CreateDirectory(_dataHome);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iso.s3db"), Path.Combine(_dataHome, "iso.s3db"));
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _dataHome);
-            Directory.SetCurrentDirectory(_dataHome);
         }
 
         public void Dispose()
         {
             Shut();
-            var currencyDatabase = new DatabaseManager(Path.Combine(_dataHome, "iso.s3db"), "CurrencyManager");
-            if (currencyDatabase.DatabaseConnection != null) currencyDatabase.Cleanup();
-            Directory.SetCurrentDirectory(_previousFolder);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _previousDataHome);
+            _folder.Dispose();
             ApiUtils.SetProxy(null);
             ApiUtils.SetStandInRoot(_standIn.Server.Root);
-            ContentFetcher.SetProxy(new WebProxy("http://127.0.0.1:9"));
-            try { Directory.Delete(_dataHome, true); } catch (IOException) { }
         }
 
         /// <summary>Starts the program's logic on the data folder, as MainGUI's constructor does; the settings are saved, as MainGUIShown's what's-new check does.</summary>

@@ -26,33 +26,20 @@ namespace Sollavan.Tests
     {
         private readonly CoreFixture _core;
         private readonly StandInFixture _standIn;
-        private readonly string _dataHome = Path.Combine(Path.GetTempPath(), "sollavan-prices-" + Guid.NewGuid().ToString("N"));
-        private readonly string _previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-        private readonly string _previousFolder = Directory.GetCurrentDirectory();
+        private readonly JobFolder _folder = new JobFolder("prices");
         private string _database;
 
         public PricesJobTests(CoreFixture core, StandInFixture standIn)
         {
             _core = core;
             _standIn = standIn;
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _dataHome);
-            // CurrencyManager's copy of iso.s3db is named relative to the working folder (its paths are fixed
-            // before ApplicationLogic sets them), so each test refreshes rates in its own copy.
-            Directory.CreateDirectory(_dataHome);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iso.s3db"), Path.Combine(_dataHome, "iso.s3db"));
-            Directory.SetCurrentDirectory(_dataHome);
         }
 
         public void Dispose()
         {
             Shut();
-            var currencyDatabase = new DatabaseManager(Path.Combine(_dataHome, "iso.s3db"), "CurrencyManager");
-            if (currencyDatabase.DatabaseConnection != null) currencyDatabase.Cleanup();
-            Directory.SetCurrentDirectory(_previousFolder);
-            Directory.Delete(_dataHome, true);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _previousDataHome);
+            _folder.Dispose();
             CurrencyManager.Setup(new DatabaseManager(Path.Combine(_core.Folder, "iso.s3db"), "CurrencyTests"));
-            ContentFetcher.SetProxy(new WebProxy("http://127.0.0.1:9"));
         }
 
         /// <summary>Starts the program's logic on the data folder; a known country and currency are stored first unless null.</summary>
@@ -264,10 +251,10 @@ namespace Sollavan.Tests
             var app = Start();
             var track = ShortlistPopular(app, 1)[0];
             var settings = app.GetApplicationSettings();
-            settings.MoveFileLocationAfterTagging = Path.Combine(_dataHome, "tagged");
+            settings.MoveFileLocationAfterTagging = Path.Combine(_folder.Folder, "tagged");
             settings.RemoveFileFromShortlistAfterTagging = true;
             app.SaveApplicationSettings();
-            var wav = WriteWav(Path.Combine(Directory.CreateDirectory(Path.Combine(_dataHome, "purchased")).FullName, "purchase.wav"));
+            var wav = WriteWav(Path.Combine(Directory.CreateDirectory(Path.Combine(_folder.Folder, "purchased")).FullName, "purchase.wav"));
             // As MainGUI joins it.
             TaggingGUI.TrackTaggedEvent += app.ProcessTaggedTrack;
             try
