@@ -7,9 +7,7 @@ namespace APICommon.ActionTracking
 {
     /// <summary>
     /// Base type for all synced actions. Each subclass that travels as an Action must be listed
-    /// here for XmlSerializer to handle it. ActionSyncFullResync is not listed, and neither are the
-    /// types named ActionAddToSollavanCart, ActionInAppMessageRead or ActionCustomEvent, whose code
-    /// is not shown.
+    /// here for XmlSerializer to handle it.
     /// </summary>
     [Serializable]
     [XmlInclude(typeof(ActionAddToShortlist))]
@@ -28,6 +26,7 @@ namespace APICommon.ActionTracking
     [XmlInclude(typeof(ActionSyncCustomEvent))]
     [XmlInclude(typeof(ActionSyncMarkListened))]
     [XmlInclude(typeof(ActionSyncMultiMarkListened))]
+    [XmlInclude(typeof(ActionSyncFullResync))]
     [XmlInclude(typeof(ActionSyncMarkNotListened))]
     [XmlInclude(typeof(ActionSyncRemoveFromPlaylist))]
     [XmlInclude(typeof(ActionSyncRemoveMultipleFromPlaylist))]
@@ -444,8 +443,8 @@ namespace APICommon.ActionTracking
     public class ActionSyncFullResync : Action
     {
         /// <summary>
-        /// This subclass is not in the base XmlInclude list, so XML serialization through an Action
-        /// reference does not know it.
+        /// This subclass is in the base XmlInclude list, so XML serialization through an Action
+        /// reference knows it.
         /// </summary>
         public ActionSyncFullResync() { }
 
