@@ -547,7 +547,7 @@ namespace APICommon
         /// <returns></returns>
         private static string RemovePadding(string stringToRemovePadding)
         {
-            while (stringToRemovePadding.Substring(0, 1).Equals(PaddingCharacter.ToString(CultureInfo.InvariantCulture)))
+            while (stringToRemovePadding.Length > 0 && stringToRemovePadding.Substring(0, 1).Equals(PaddingCharacter.ToString(CultureInfo.InvariantCulture)))
             {
                 stringToRemovePadding = stringToRemovePadding.Substring(1, stringToRemovePadding.Length - 1);
             }
