@@ -82,9 +82,9 @@ namespace APICommon.Common
             {
                 foreach(string pair in pairs)
                 {
-                    // A value that itself holds '=' is cut at the first one, so for "k=a=b" only
-                    // "a" is kept. Pieces with no '=' are dropped.
-                    string[] kv = pair.Split('=');
+                    // Only the first '=' separates key from value, so "k=a=b" keeps the value
+                    // "a=b". Pieces with no '=' are dropped.
+                    string[] kv = pair.Split(new[] { '=' }, 2);
                     // The duplicate check uses the key before decoding, but the key is added after
                     // decoding. Two raw keys that decode to the same text would make Add throw.
                     if(kv.Length >= 2 && !parameters.ContainsKey(kv[0]))
@@ -120,10 +120,10 @@ namespace APICommon.Common
             _endpoint = uri.AbsolutePath;
             _port     = uri.Port;
 
-            // The query is decoded as a whole before it is split on '&' and '='. An encoded "%26"
-            // or "%3D" inside a value therefore acts as a separator.
+            // The query is split on '&' and '=' before each key and value is decoded, so an
+            // encoded "%26" or "%3D" stays inside its value. The stored raw query is decoded whole.
             _rawQueryString = URLDecode(uri.Query.Replace("?", ""));
-            _parameters = ExtractParametersFromQueryString(_rawQueryString);
+            _parameters = ExtractParametersFromQueryString(uri.Query.Replace("?", ""));
         }
 
         /// <summary>
