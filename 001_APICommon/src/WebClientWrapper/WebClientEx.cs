@@ -141,6 +141,18 @@ namespace APICommon.WebClientWrapper
             // and the request goes out without them.
             if (httpWebRequest != null)
             {
+                if (!string.IsNullOrEmpty(_userAgent))
+                {
+                    httpWebRequest.UserAgent = _userAgent;
+                    LogWriter.Debug("UserAgent[" + httpWebRequest.UserAgent + "]");
+                }
+
+                if (!string.IsNullOrEmpty(_connection))
+                {
+                    httpWebRequest.KeepAlive = _connection.ToLower().Equals("keep-alive");
+                    LogWriter.Debug("KeepAlive[" + httpWebRequest.KeepAlive + "]");
+                }
+
                 if (!string.IsNullOrEmpty(_contentType))
                 {
                     httpWebRequest.ContentType = _contentType;
