@@ -901,6 +901,7 @@ namespace Core
                 // Turning off drops the local changes that were not sent.
                 _appSettings.AutoSyncActive = false;
                 AutoSyncManager.ClearLocalQueue();
+                SetAutoSyncTimer(false);
             }
 
             // With Cancel the timer is left as it was, so a cancelled turn-on starts no polling.
