@@ -255,10 +255,9 @@ namespace Core
                                 current.Bpm = pricesTrack.Bpm;
                             }
 
-                            // currentPlaylistTrack.PreviewURL is dereferenced without a null
-                            // check, so this assumes the shortlist item always has a non-null
-                            // preview URL.
-                            if (!String.IsNullOrEmpty(pricesTrack.PreviewURL) && !currentPlaylistTrack.PreviewURL.Equals(pricesTrack.PreviewURL))
+                            // The preview URL is replaced whenever the source has a non-empty
+                            // value that differs, including when the shortlist item has none.
+                            if (!String.IsNullOrEmpty(pricesTrack.PreviewURL) && !pricesTrack.PreviewURL.Equals(currentPlaylistTrack.PreviewURL))
                             {
                                 currentPlaylistTrack.PreviewURL = pricesTrack.PreviewURL;
                                 current.PreviewURL = pricesTrack.PreviewURL;
@@ -941,9 +940,9 @@ namespace Core
             List<DLL_Track> currentPlaylist = _playlistManager.GetTrackList();
             foreach (DLL_Track current in currentPlaylist)
             {
-                // Exact, case-sensitive match. A track with a null PublishingLabel would throw
-                // here.
-                if (current.PublishingLabel.Equals(labelKey))
+                // Exact, case-sensitive match. A track with a null PublishingLabel never
+                // matches.
+                if (current.PublishingLabel != null && current.PublishingLabel.Equals(labelKey))
                 {
                     tracksToRemove.Add(current);
                 }
