@@ -156,6 +156,8 @@ namespace Core.Authentication
                     return false;
                 }
             }
+
+            UpdateLastAuthenticatedRequestTime(url);
             
             return true;
         }
