@@ -256,20 +256,26 @@ namespace Core.AutoSync
             _autoSyncBusy = true;
             LogWriter.Info("CollectFullSyncData() ");
 
-            // Now send everything
-            SendEverythingUp(datasourceManager, playlistManager, shortlistManager, trackHistoryManager);
+            try
+            {
+                // Now send everything
+                SendEverythingUp(datasourceManager, playlistManager, shortlistManager, trackHistoryManager);
 
-            // Set only after everything has been queued, so the next pull asks the server for a
-            // full sync. The flag is cleared only after a pull in which at least one action was
-            // processed.
-            _doFullSyncOnNextPull = true;
+                // Set only after everything has been queued, so the next pull asks the server for a
+                // full sync. The flag is cleared only after a pull in which at least one action was
+                // processed.
+                _doFullSyncOnNextPull = true;
 
-            LogWriter.Info("Finished CollectFullSyncData() TimeElapsed[" + CommonHelper.FriendlyElapsedTime(dt) + "]");
+                LogWriter.Info("Finished CollectFullSyncData() TimeElapsed[" + CommonHelper.FriendlyElapsedTime(dt) + "]");
 
-            BackgroundJobManager.ShowJobFinished();
-            BackgroundJobManager.CleanupJob();
+                BackgroundJobManager.ShowJobFinished();
+            }
+            finally
+            {
+                BackgroundJobManager.CleanupJob();
 
-            _autoSyncBusy = false;
+                _autoSyncBusy = false;
+            }
             RaiseCollectFullSyncDataFinishedEvent();
         }
 
