@@ -88,7 +88,7 @@ namespace Core
                 return null;
             }
 
-            return StartJob(oJob, sJobName);
+            return StartJob(oJob, sJobName, jobMessage, bShowCancelButton);
         }
 
         public static Thread StartJob(ThreadStart oJob, string sJobName, bool bShowCancelButton)
