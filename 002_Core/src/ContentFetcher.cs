@@ -228,7 +228,7 @@ namespace Core
 
 			try
 			{
-				webRequest.GetResponse();
+				webRequest.GetResponse().Close();
 
 				return true;
 			}
@@ -500,7 +500,7 @@ namespace Core
 					if (UseCache && _dataCache != null)
 					{
 						LogWriter.Debug("Attempting to get it from cache");
-						sResult = _dataCache.GetCachedData(sContentURL);
+						sResult = _dataCache.GetCachedData(sContentURL + "?" + data);
 					}
                                         
                     if (sResult == null)
@@ -526,7 +526,7 @@ namespace Core
 						{
 							if (_dataCache != null)
 							{
-								_dataCache.PutCachedData(sContentURL, sResult);
+								_dataCache.PutCachedData(sContentURL + "?" + data, sResult);
 							}
 						}
 					}
@@ -561,7 +561,7 @@ namespace Core
                     if (UseCache && _dataCache != null)
                     {
                         LogWriter.Debug("Attempting to get it from cache");
-                        sResult = _dataCache.GetCachedData(sContentURL);
+                        sResult = _dataCache.GetCachedData(sContentURL + "?" + StringHelper.DumpNameValueCollectionToString(oParameters));
                     }
 
                     if (sResult == null)
@@ -589,7 +589,7 @@ namespace Core
                         {
                             if (_dataCache != null)
                             {
-                                _dataCache.PutCachedData(sContentURL, sResult);
+                                _dataCache.PutCachedData(sContentURL + "?" + StringHelper.DumpNameValueCollectionToString(oParameters), sResult);
                             }
                         }
                     }
