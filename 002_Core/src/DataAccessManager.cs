@@ -1431,11 +1431,10 @@ namespace Core
 
             try
             {
-                string title = TrackComparisonManager.TransformStandardTitleToHistoryFormat(trackToRemove.Title);
-                // The row is found by title alone, in history format. If more than one row has the
-                // title, ExecuteScalar yields a single ID. A missing title makes Int32.Parse
-                // throw, and the method returns false from the catch.
-                var trackHistoryId = Int32.Parse(_databaseManager.ExecuteScalar(string.Format("select ID from TrackHistory where Title = '{0}'", DatabaseManager.EscapeStringForDb(title))), CultureInfo.InvariantCulture);
+                // The row is found by title and artist, in history format. If more than one row
+                // matches, a single ID is taken. No match gives -1, which deletes nothing, so the
+                // method returns false.
+                var trackHistoryId = GetTrackHistoryId(trackToRemove);
                 var data = new Dictionary<string, object>
                                {
                                     {"ID", trackHistoryId}
@@ -1999,15 +1998,14 @@ namespace Core
             //add the tracks to the track list.
             foreach (DataRow row in rows.Rows)
             {
-                // This overload uses direct casts, unlike the other one. A NULL Genres, Prices,
-                // Sources or ReleaseDate throws, and there is no catch, so the exception reaches
-                // the caller.
-                var genres = CommonHelper.GenresStringToList((string)row["Genres"]);
-                var prices = CommonHelper.PricesStringToList((string)row["Prices"]);
-                var sources = CommonHelper.SourcesStringToList((string)row["Sources"]);
+                // This overload uses the same safe casts as the other one, so a NULL Genres,
+                // Prices, Sources or ReleaseDate does not throw.
+                var genres = CommonHelper.GenresStringToList(DatabaseManager.SafeCastToString(row["Genres"]));
+                var prices = CommonHelper.PricesStringToList(DatabaseManager.SafeCastToString(row["Prices"]));
+                var sources = CommonHelper.SourcesStringToList(DatabaseManager.SafeCastToString(row["Sources"]));
 
                 var track = new DLL_Track(DatabaseManager.SafeCastToString(row["Title"]), DatabaseManager.SafeCastToString(row["Artist"]), DatabaseManager.SafeCastToString(row["Remixer"]),
-                               DatabaseManager.SafeCastToString(row["PublishingLabel"]), genres, (DateTime?)row["ReleaseDate"], DatabaseManager.SafeCastToString(row["PreviewURL"]), DatabaseManager.SafeCastToString(row["PreloadedPreviewURL"]),
+                               DatabaseManager.SafeCastToString(row["PublishingLabel"]), genres, DatabaseManager.SafeCastToDateTime(row["ReleaseDate"]), DatabaseManager.SafeCastToString(row["PreviewURL"]), DatabaseManager.SafeCastToString(row["PreloadedPreviewURL"]),
                                prices, DatabaseManager.SafeCastToString(row["CoverURL"]), DatabaseManager.SafeCastToBoolean(row["Listened"]), sources)
                 {
                     Bpm = DatabaseManager.SafeCastToInt(row["BPM"])
