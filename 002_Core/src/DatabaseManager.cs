@@ -116,7 +116,7 @@ namespace Core
 
 		public void Disconnect()
 		{
-			if (DatabaseConnections[_managerName] != null && DatabaseConnections[_managerName].State != ConnectionState.Closed)
+			if (DatabaseConnections.ContainsKey(_managerName) && DatabaseConnections[_managerName] != null && DatabaseConnections[_managerName].State != ConnectionState.Closed)
 			{
 				DatabaseConnections[_managerName].Close();
 			}
@@ -181,9 +181,11 @@ namespace Core
 				lock (DatabaseConnection)
 				{
 					LogWriter.Info("Committed Transaction");
+					bool committed = false;
 					try
 					{
 						_activeTransaction.Commit();
+						committed = true;
 					}
 					catch (SqliteException e)
 					{
@@ -197,10 +199,10 @@ namespace Core
 					{
 						LogWriter.Error("Failed committing transaction: " + ErrorHandler.ExtractExceptionInfo(e));
 					}
-					// The transaction reference is cleared and true is returned even when Commit
-					// threw, because both exception paths are caught above.
+					// The transaction reference is cleared even when Commit threw, because both
+					// exception paths are caught above; false is returned in that case.
 					_activeTransaction = null;
-					return true;
+					return committed;
 				}
 			}
 			LogWriter.Error("No active transaction to commit");
@@ -391,8 +393,8 @@ namespace Core
 				catch (Exception e)
 				{
 					// TryFixDatabase calls this method again with "REINDEX", so that inner call
-					// can itself retry once.
-					if (CheckExceptionForCorruptImage(e) && tryCount < 1)
+					// does not try to fix the database again.
+					if (CheckExceptionForCorruptImage(e) && tryCount < 1 && sql != "REINDEX")
 					{
 						LogWriter.Error(string.Format("Corrupt Database File found while performing NonQuery [{0}]", sql));
 						TryFixDatabase();
@@ -730,12 +732,12 @@ namespace Core
 					using (SqliteTransaction transaction = connection.BeginTransaction())
 					{
 
-						try
+						command.CommandText = "insert into " + list.ToString()
+											  + " (Title, Artist, Remixer, PublishingLabel, Genres, ReleaseDate, PreviewURL, PreloadedPreviewURL, CoverURL, Listened, Prices, Sources, DateTimeAdded, BPM) "
+											  + "values (@Title, @Artist, @Remixer, @PublishingLabel, @Genres, @ReleaseDate, @PreviewURL, @PreloadedPreviewURL, @CoverURL, @Listened, @Prices, @Sources, @DateTimeAdded, @BPM)";
+						foreach (DLL_Track track in tracksToAdd)
 						{
-							command.CommandText = "insert into " + list.ToString()
-												  + " (Title, Artist, Remixer, PublishingLabel, Genres, ReleaseDate, PreviewURL, PreloadedPreviewURL, CoverURL, Listened, Prices, Sources, DateTimeAdded, BPM) "
-												  + "values (@Title, @Artist, @Remixer, @PublishingLabel, @Genres, @ReleaseDate, @PreviewURL, @PreloadedPreviewURL, @CoverURL, @Listened, @Prices, @Sources, @DateTimeAdded, @BPM)";
-							foreach (DLL_Track track in tracksToAdd)
+							try
 							{
 								command.Parameters.AddWithValue("@Title", track.Title);
 								command.Parameters.AddWithValue("@Artist", track.Artist);
@@ -761,11 +763,11 @@ namespace Core
 									rowsSaved++;
 								}
 							}
-						}
-						catch (Exception)
-						{
-							LogWriter.Warn("Exists!");
-							command.Parameters.Clear();
+							catch (Exception)
+							{
+								LogWriter.Warn("Exists!");
+								command.Parameters.Clear();
+							}
 						}
 
 						transaction.Commit();
