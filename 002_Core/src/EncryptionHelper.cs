@@ -95,6 +95,7 @@ namespace Core
             StreamWriter sWriter= new StreamWriter(sOutputFilename);
 			StreamReader sReader = new StreamReader(cryptostreamDecr);
 			string sContent =  sReader.ReadToEnd();
+			sReader.Close();
 
 			sWriter.Write(sContent);
 			sWriter.Flush();
