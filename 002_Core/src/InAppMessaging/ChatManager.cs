@@ -1072,10 +1072,11 @@ namespace Core.InAppMessaging
 
                     LogWriter.Debug(string.Format("Bound to channel [{0}]", _connectedToChannel.Name));
                 }
-
-                // Raised even after a successful bind, so subscribers receive the channel name and
-                // then null.
-                RaiseChatChannelConnectionFinishedEvent(null);
+                else
+                {
+                    // Raised only when no channel was returned.
+                    RaiseChatChannelConnectionFinishedEvent(null);
+                }
             }
         }
         
