@@ -17,7 +17,10 @@ namespace Core {
         private int iMaxLogfileSizeKB = 10000; //10MB logfiles
 
         public Logging() {
+            sVirtualLogfileLocation = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logs");
             InitialiseLogging();
+            if (!Directory.Exists(sVirtualLogfileLocation))
+                Directory.CreateDirectory(sVirtualLogfileLocation);
         }
 
         public Logging(string sNewLogfileName, string sAppPath) {
