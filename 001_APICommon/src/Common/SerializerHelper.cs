@@ -190,7 +190,6 @@ namespace APICommon.Common
             entitiesToRemove.Add("&#x6;");
             entitiesToRemove.Add("&#x7;");
             entitiesToRemove.Add("&#x8;");
-            entitiesToRemove.Add("&#xA;");
             entitiesToRemove.Add("&#xB;");
             entitiesToRemove.Add("&#xC;");
             entitiesToRemove.Add("&#xE;");
