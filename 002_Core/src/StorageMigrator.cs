@@ -60,18 +60,6 @@ namespace Core
 			// The column rebuilds run before the legacy list imports. Their checks require the
 			// legacy list to be absent, so a list still held in legacy storage is not rebuilt in
 			// this run.
-			if (BpmMigrationRequired(TrackListType.Playlist))
-			{
-				LogWriter.Debug("Migrating Playlist to record Bpm..");
-				MigratePlaylistForBpm();
-			}
-
-			if (BpmMigrationRequired(TrackListType.Shortlist))
-			{
-				LogWriter.Debug("Migrating Shortlist to record Bpm..");
-				MigrateShortlistForBpm();
-			}
-
 			if (DateTimeAddedMigrationRequired(TrackListType.Playlist))
 			{
 				LogWriter.Debug("Migrating Playlist to record DateTimeAdded..");
@@ -82,6 +70,18 @@ namespace Core
 			{
 				LogWriter.Debug("Migrating Shortlist to record DateTimeAdded..");
 				MigrateShortlistForDateTimeAdded();
+			}
+
+			if (BpmMigrationRequired(TrackListType.Playlist))
+			{
+				LogWriter.Debug("Migrating Playlist to record Bpm..");
+				MigratePlaylistForBpm();
+			}
+
+			if (BpmMigrationRequired(TrackListType.Shortlist))
+			{
+				LogWriter.Debug("Migrating Shortlist to record Bpm..");
+				MigrateShortlistForBpm();
 			}
 
 			// Each legacy import saves to the database before it removes the legacy source. If a
@@ -280,6 +280,10 @@ namespace Core
 			LogWriter.Debug("Rows to update [" + listData.Rows.Count + "]");
 			foreach (DataRow row in listData.Rows)
 			{
+				if (row["Prices"] is DBNull)
+				{
+					continue;
+				}
 				List<DLL_LegacyTrackPrice> oldPriceInfo = StringHelper.LegacyPricesStringToList((string)row["Prices"]);
 				List<DLL_TrackPrice> newPriceInfo = new List<DLL_TrackPrice>();
 				foreach (DLL_LegacyTrackPrice oldPrice in oldPriceInfo)
