@@ -582,13 +582,13 @@ namespace Core.SyncLogic
 
                 try
                 {
-                    // If this throws, _package keeps its earlier value, so the null check below
-                    // can pass on a stale package.
+                    // If this throws, _package is cleared, so the null check below fails.
                     _package = _packageImportExportManager.ExtractPackage(_archive);
                 }
                 catch (Exception e)
                 {
                     _errorMessage = e.Message;
+                    _package = null;
                 }
 
                 if (_package != null)
