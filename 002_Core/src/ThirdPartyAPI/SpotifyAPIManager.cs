@@ -104,7 +104,8 @@ namespace Core.ThirdPartyAPI {
 			} else {
 				if (_authenticationManager.HasRefreshToken) {
 					result.Successful = _authenticationManager.RefreshAccessToken();
-				} else {
+				}
+				if (!result.Successful) {
 					try {
 						var jObject = JObject.Parse(authorisationRequestResult);
 						if (jObject.HasValues) {
@@ -265,9 +266,9 @@ namespace Core.ThirdPartyAPI {
 			
 			
 			AddHeaders(new List<KeyValuePair<string, string>>() {
-				new KeyValuePair<string, string>("Authorization", "Basic " + _authenticationManager.AccessToken)
+				new KeyValuePair<string, string>("Authorization", "Bearer " + _authenticationManager.AccessToken)
 			});
-			var response = _webClient.DownloadString(endpoint);
+			var response = _webClient.DownloadString(endpoint + "?" + queryParams);
 			var results = new List<DLL_Track>();
 			if (!String.IsNullOrEmpty(response)) {
 				var json = JSONHelper.ParseJson(response);
@@ -308,7 +309,7 @@ namespace Core.ThirdPartyAPI {
 			if (DateTime.TryParse((string)item["album"]["release_date"], out var releaseDate)) {
 				// A null preview URL still gives ".mp3", never null.
 				var previewURL = (string)item["preview_url"] + ".mp3";
-				var artwork = (string)item["album"]["images"][0]["url"] ?? "";
+				var artwork = (string)item.SelectToken("album.images[0].url") ?? "";
 				var sourceReference = (string)item["external_urls"]["spotify"];
 				// All artists are joined with commas, for example "A,B" for two artists.
 				var newTrack = new DLL_Track(title, artists, null, source, new string[] { genre }, releaseDate, previewURL, artwork);
@@ -348,13 +349,13 @@ namespace Core.ThirdPartyAPI {
 				if (!String.IsNullOrEmpty(response)) {
 					var json = JObject.Parse(response);
 					if (json is { HasValues: true }) {
-						// The filter matches one fixed playlist name, whatever name is passed in,
-						// and only the page that this single request returns is searched.
-						var items = json.SelectTokens("$..items[?(@.name == 'Sollavan')]");
+						// Playlists are matched by the name passed in, and only the page that this
+						// single request returns is searched.
+						var items = json.SelectTokens("$..items[*]");
 						if (items != null) {
 							foreach (var item in items) {
 								var id = (string)item.SelectToken("id");
-								if (!String.IsNullOrEmpty(id)) {
+								if ((string)item.SelectToken("name") == name && !String.IsNullOrEmpty(id)) {
 									return id;
 								}
 							}
@@ -451,8 +452,9 @@ namespace Core.ThirdPartyAPI {
 						trackList += ",";
 					}
 
-					// Ids are put in as they stand, with no prefix added and no escaping.
-					trackList += "{ \"uri\": \"" + trackId + "\" }";
+					// Bare ids are turned into track URIs, and no escaping is done.
+					var trackUri = trackId.StartsWith("spotify:track:") ? trackId : "spotify:track:" + trackId;
+					trackList += "{ \"uri\": \"" + trackUri + "\" }";
 				}
 				var settingsData = "{ \"tracks\": [" + trackList + "] }";
 				var response = _webClient.DeleteString(endpoint, settingsData);
