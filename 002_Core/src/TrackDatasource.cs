@@ -240,7 +240,10 @@ namespace Core
                 {
                     var sparseUrl = ParseGenreValuesIntoUrlString(genre.Key, genre.Value, genre.Value, chartUrl);
                     // Keys are genre keys, so each unsuppressed genre maps to one chart URL.
-                    returnChartUrls.Add(genre.Key, sparseUrl);
+                    if (!returnChartUrls.ContainsKey(genre.Key))
+                    {
+                        returnChartUrls.Add(genre.Key, sparseUrl);
+                    }
                 }
             }
 
