@@ -44,7 +44,7 @@ namespace Core
             string jsonIds = "{\"items\":[";
 
             // A track with no matching stem price is skipped. The comma is still added based on
-            // the track's position, so a skipped final track leaves a trailing comma.
+            // the track's position; any trailing comma is removed before the array is closed.
             for (int cnt = 0; cnt < tracks.Count; cnt++)
             {
                 string catno = "";
@@ -74,6 +74,7 @@ namespace Core
 
             }
 
+            jsonIds = jsonIds.TrimEnd(',');
             jsonIds += "]}";
 
             // The JSON is appended raw after "?" with no URL encoding, for example
