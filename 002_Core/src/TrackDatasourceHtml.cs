@@ -163,7 +163,7 @@ namespace Core
 					// work out whether this track is part of a compilation
 					if (scrapeConfig.VariousArtistsIdentifier != null)
 					{
-						string artistsTextFromNode = GetValueFromConfiguredPath(node, scrapeConfig.VariousArtistsIdentifier, "VariousArtistsIdentifier");
+						string artistsTextFromNode = GetValueFromConfiguredPath(node, scrapeConfig.VariousArtistsIdentifier, "VariousArtistsIdentifier") ?? "";
 						// Matching is case-insensitive after trimming, and only these three exact
 						// spellings mark a compilation.
 						if (artistsTextFromNode.Trim().ToLower().Equals("various artists") || 
