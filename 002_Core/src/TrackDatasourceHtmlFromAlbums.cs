@@ -74,9 +74,12 @@ namespace Core
             {
                 LogWriter.Debug("Loading JsonValue");
 
-                // Starts as an empty array so the paging lookup below always gets a JsonValue,
+                // Starts as an empty array so it always holds a JsonValue,
                 // even when the response is HTML and never parsed as JSON.
                 JsonValue oJsonData = new JsonArray(new JsonValue[0]);
+
+                // Holds the parsed page when the album array path is configured as HTML.
+                HtmlAgilityPack.HtmlDocument oHTMLDocument = new HtmlAgilityPack.HtmlDocument();
 
                 CurrentUrl = sourceUrl;
 
@@ -172,7 +175,7 @@ namespace Core
                     else
                     {
                         // Load HTML Document
-                        HtmlAgilityPack.HtmlDocument oHTMLDocument =
+                        oHTMLDocument =
                             new HtmlAgilityPack.HtmlDocument();
 
                         oHTMLDocument.LoadHtml(oResponseData);
@@ -252,13 +255,13 @@ namespace Core
                     // Scrape out paging
                     if (lCfgAlbumsArrayPath.DataType.Equals("json"))
                     {
-                        // Both branches read the next page from oJsonData. For HTML sources it is
-                        // still the empty array, so the lookup finds nothing there.
+                        // JSON sources read the next page from oJsonData, HTML sources from the
+                        // loaded HTML document.
                         nextPageUrl = GetValueFromConfiguredPath((JsonValue)oJsonData, lCfgAlbumsNextPageUrl, "NextPage");
                     }
                     else
                     {
-                        nextPageUrl = GetValueFromConfiguredPath((JsonValue)oJsonData, lCfgAlbumsNextPageUrl, "NextPage");
+                        nextPageUrl = GetValueFromConfiguredPath(oHTMLDocument.DocumentNode, lCfgAlbumsNextPageUrl, "NextPage");
                     }
 
 
