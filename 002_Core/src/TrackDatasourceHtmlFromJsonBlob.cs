@@ -123,8 +123,7 @@ namespace Core
                     LogWriter.Debug("No Relevant Blob Data Extracted from HTML");
                 }
 
-                // Non-album sources are handed to the base class with empty response data, not the
-                // page itself.
+                // Non-album sources are handed to the base class with the page itself.
                 if (Configuration.IsAlbumBased)
                 {
 
@@ -153,9 +152,9 @@ namespace Core
 
                     if (lCfgAlbumsArrayPath.DataType.Equals("json"))
                     {
-                        // This always uses RootAlbumsArrayPath, even for searches, while the data
-                        // type check and the fragment config follow the search setting.
-                        string sJsonResult = GetValueFromConfiguredPath(jsonValue, AlbumScrapeConfig.RootAlbumsArrayPath, "RootAlbums");
+                        // This uses the same array path as the data type check and the fragment
+                        // config, following the search setting.
+                        string sJsonResult = GetValueFromConfiguredPath(jsonValue, lCfgAlbumsArrayPath, "RootAlbums");
 
                         // A null or empty result becomes an empty stream, which Load rejects, so
                         // the exception goes to the outer catch.
@@ -338,7 +337,7 @@ namespace Core
                 }
                 else
                 {
-                    return base.ExtractTrackDataFromResponse(sourceUrl, "", ignoreGenre, isSearch);
+                    return base.ExtractTrackDataFromResponse(sourceUrl, oResponseData, ignoreGenre, isSearch);
                 }
 
 
