@@ -207,7 +207,7 @@ namespace Core
                         {
                             // Only the first marker that matches matters. A matching entry is
                             // skipped, not the rest of the page.
-                            if (GetValueFromConfiguredPath(trackData, stopMarker, "StopMarker").Equals(stopMarker.StopMatch))
+                            if (GetValueFromConfiguredPath(trackData, stopMarker, "StopMarker")?.Equals(stopMarker.StopMatch) == true)
                             {
                                 foundToStop = true;
                                 break;
@@ -230,7 +230,7 @@ namespace Core
                     IsCompilation = false;
                     if (HTMLScrapeConfig.VariousArtistsIdentifier != null)
                     {
-                        var variousArtistsCheck = GetValueFromConfiguredPath(trackData, HTMLScrapeConfig.VariousArtistsIdentifier, "VariousArtistsIdentifier");
+                        var variousArtistsCheck = GetValueFromConfiguredPath(trackData, HTMLScrapeConfig.VariousArtistsIdentifier, "VariousArtistsIdentifier") ?? "";
                         // Compilation check ignores case and surrounding spaces. For example, "
                         // V/A " matches, but "Various Artists Ltd" does not.
                         if ((variousArtistsCheck.Trim().ToLower().Equals("various artists")) || (variousArtistsCheck.Trim().ToLower().Equals("various")) || (variousArtistsCheck.Trim().ToLower().Equals("v/a")))
