@@ -127,9 +127,9 @@ namespace Core
                     if (sDateValue != null)
                     {
                         // Only the first 10 characters, such as "25-12-2015", are parsed. A
-                        // shorter date string throws here, and this is not caught by the parse
-                        // handler below.
-                        sDateValue = sDateValue.Substring(0, 10);
+                        // shorter date string is parsed as it is.
+                        if (sDateValue.Length > 10)
+                            sDateValue = sDateValue.Substring(0, 10);
                         var sDateFormat = Utils.GetFormatFromDateString(sDateValue, "-") ?? "dd-MM-yyyy";
                         try
                         {
@@ -181,9 +181,10 @@ namespace Core
 
                     var sCatNumber = GetAttributeValue(node, "./div[@class='foot']/div[@class='playaddalltoplayer']/a[1]", htmlPlayAttr);
                     // GetAttributeValue returns null when the anchor or attribute is missing, so
-                    // this line throws in that case.
-                    sCatNumber = sCatNumber.Replace(formatString, "").Replace(formatStringEnd, "").Replace("'", "");
-                    if (!StringHelper.StringIsNumber(sCatNumber))
+                    // the item is skipped in that case.
+                    if (sCatNumber != null)
+                        sCatNumber = sCatNumber.Replace(formatString, "").Replace(formatStringEnd, "").Replace("'", "");
+                    if (sCatNumber == null || !StringHelper.StringIsNumber(sCatNumber))
                     {
                         LogWriter.Warn("Failed to extract catalogue number");
                         continue;
