@@ -150,8 +150,9 @@ namespace Core
                     if (releaseDateString != null)
                     {
                         // Takes the first 10 characters, such as "21-03-2014". Shorter text
-                        // throws, and that exception is not caught inside this method.
-                        releaseDateString = releaseDateString.Substring(0, 10);
+                        // is kept whole and left to the parse below.
+                        if (releaseDateString.Length > 10)
+                            releaseDateString = releaseDateString.Substring(0, 10);
 
                         // If the format cannot be worked out from the text, day-month-year is
                         // assumed.
