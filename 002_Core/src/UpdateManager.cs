@@ -38,13 +38,13 @@ namespace Core
         {
             try
             {
-                LogWriter.Debug("Starting update process from file [" + _envSettings.TempAppUpdateFilePath + "]");
-                System.Diagnostics.Process.Start(_envSettings.TempAppUpdateFilePath);
+                LogWriter.Debug("Starting update process from file [" + UpdateTargetFileSystemPath + "]");
+                System.Diagnostics.Process.Start(UpdateTargetFileSystemPath);
             }
             catch (Exception ex)
             {
-				LogWriter.Error(ErrorHandler.ExtractExceptionInfo(ex, String.Format("Failed executing the installer [{0}]", _envSettings.TempAppUpdateFilePath), false));
-                return String.Format("Failed executing the update installer, you can try running it manually from:\n{0}", _envSettings.TempAppUpdateFilePath);
+				LogWriter.Error(ErrorHandler.ExtractExceptionInfo(ex, String.Format("Failed executing the installer [{0}]", UpdateTargetFileSystemPath), false));
+                return String.Format("Failed executing the update installer, you can try running it manually from:\n{0}", UpdateTargetFileSystemPath);
             }
             return null;
         }
