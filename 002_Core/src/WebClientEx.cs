@@ -74,7 +74,11 @@ namespace Core
                         var cookie = httpResponse.Cookies[i];
                         LogWriter.Debug(String.Format("Cookie Name[{0}] Value[{1}]", cookie.Name, "***"));
                     }
-                    LogWriter.Debug(String.Format("Headers[{0}]", httpResponse.Headers));
+                    foreach (string key in httpResponse.Headers.AllKeys)
+                    {
+                        if (!String.Equals(key, "Set-Cookie", StringComparison.OrdinalIgnoreCase))
+                            LogWriter.Debug(String.Format("Header Key[{0}] Value[{1}]", key, httpResponse.Headers[key]));
+                    }
                     LogWriter.Debug(String.Format("StatusDescription[{0}]", httpResponse.StatusDescription));
                 }
             }
