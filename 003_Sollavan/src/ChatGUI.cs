@@ -476,6 +476,16 @@ namespace Sollavan
 
     protected override void Dispose( bool disposing )
     {
+      if (disposing)
+      {
+        ChatManager.ChatClientConnectionFinishedEvent -= HandleChatClientConnectionFinishedEvent;
+        ChatManager.ChatChannelConnectionFinishedEvent -= HandleChatChannelConnectionFinishedEvent;
+        ChatManager.MessageHistoryRequestFinishedEvent -= HandleMessageHistoryRequestFinishedEvent;
+        ChatManager.SendMessageFinishedEvent -= HandleSendMessageFinishedEvent;
+        ChatManager.MessageReceivedEvent -= HandleMessageReceivedEvent;
+        ChatManager.StatusReceivedEvent -= HandleStatusReceivedEvent;
+        ChatManager.TypingStatusChangedEvent -= HandleTypingStatusChangedEvent;
+      }
       if (disposing && (components != null))
       {
         components.Dispose();
