@@ -260,6 +260,12 @@ namespace Sollavan
                 this.components.Dispose();
             }
 
+            if (disposing)
+            {
+                this._applicationController.GenerateLoginCodeFinishedEvent -= this.HandleGenerateLoginCodeFinishedEvent;
+                this._applicationController.LoginWithEmailFinishedEvent -= this.HandleLoginWithEmailFinishedEvent;
+            }
+
             base.Dispose(disposing);
         }
 
