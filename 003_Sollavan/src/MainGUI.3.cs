@@ -38,7 +38,10 @@ namespace Sollavan
                 if (!string.IsNullOrEmpty(avatarPath) && File.Exists(avatarPath))
                 {
                     FileStream fsAvatar = new FileStream(avatarPath, FileMode.Open, FileAccess.Read);
-                    AccountConnectionAvatar.Image = Image.FromStream(fsAvatar);
+                    using (Image avatarImage = Image.FromStream(fsAvatar))
+                    {
+                        AccountConnectionAvatar.Image = new Bitmap(avatarImage);
+                    }
                     fsAvatar.Close();
                 }
                 else
