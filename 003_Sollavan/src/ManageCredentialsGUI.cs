@@ -63,7 +63,7 @@ namespace Sollavan
             }
             else
             {
-                this.Close();
+                this.Load += (sender, e) => this.Close();
             }
         }
 
@@ -102,7 +102,7 @@ namespace Sollavan
 
         private void RemoveButtonClick(Object sender, EventArgs e)
         {
-            MessageResult response = GUIHelper.ShowMessageAndGetResponse("Remove credentials", "Are you sure you want to completely remove your " + this._credentialsToManage.WalletInfo.Label + " credentials?", MessageType.Question, MessageButtons.YesNo);
+            MessageResult response = GUIHelper.ShowMessageAndGetResponse("Remove credentials", "Are you sure you want to completely remove your " + (this._credentialsToManage.WalletInfo != null ? this._credentialsToManage.WalletInfo.Label : string.Empty) + " credentials?", MessageType.Question, MessageButtons.YesNo);
 
             // Any answer other than Yes keeps the credentials and leaves the dialog open.
             if (response == MessageResult.Yes)
