@@ -686,10 +686,15 @@ namespace Sollavan.ShoppingCart
             }
         }
 
+        private static string EscapeRtf(string text)
+        {
+            return text == null ? "" : text.Replace("\\", "\\\\").Replace("{", "\\{").Replace("}", "\\}");
+        }
+
         public static string BuildCartItemRichTextTeaser(DLL_Track track, string datasourceName)
         {
             var teaserData = ShoppingCartHelper.GetCartItemTeaserData(track, datasourceName);
-            var trackTitle = teaserData.Track.Artist + " - " + teaserData.Track.Title;
+            var trackTitle = EscapeRtf(teaserData.Track.Artist + " - " + teaserData.Track.Title);
             var format = "[" + StringHelper.Capitalise(StringHelper.BuildTrackFormatFlagString(track), false) + "]";
             // ToShortDateString follows the current culture.
             var trackRelease = teaserData.Track.ReleaseDate.ToShortDateString() + " " + format;
@@ -706,7 +711,7 @@ namespace Sollavan.ShoppingCart
                 {
                     storePriceList += ", ";
                 }
-                storePriceList += storePrice.Key.Source + " " + teaserData.CurrencySymbol + storePrice.Value.ToString("F2");
+                storePriceList += EscapeRtf(storePrice.Key.Source) + " " + teaserData.CurrencySymbol + storePrice.Value.ToString("F2");
             }
             stringContent += storePriceList + "}";
 
