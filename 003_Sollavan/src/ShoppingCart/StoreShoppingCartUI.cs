@@ -50,6 +50,12 @@ namespace Sollavan.ShoppingCart
             ShoppingCartHelper.NavigateBrowser += new ShoppingCartHelper.NavigateBrowserEventHandler(HandleNavigateBrowserEvent);
             ShoppingCartHelper.ShowMessage += new ShoppingCartHelper.ShowMessageEventHandler(HandleShowMessageEvent);
             ShoppingCartHelper.ModifyBrowser += new ShoppingCartHelper.ModifyBrowserEventHandler(HandleModifyBrowserEvent);
+            Disposed += delegate
+            {
+                ShoppingCartHelper.NavigateBrowser -= new ShoppingCartHelper.NavigateBrowserEventHandler(HandleNavigateBrowserEvent);
+                ShoppingCartHelper.ShowMessage -= new ShoppingCartHelper.ShowMessageEventHandler(HandleShowMessageEvent);
+                ShoppingCartHelper.ModifyBrowser -= new ShoppingCartHelper.ModifyBrowserEventHandler(HandleModifyBrowserEvent);
+            };
         }
 
         private void StoreBrowserNavigated(object sender, WebBrowserNavigatedEventArgs e) {
