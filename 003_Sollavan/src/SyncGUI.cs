@@ -842,6 +842,16 @@ namespace Sollavan
                 _syncInProgress = false;
                 TransferMethod.Enabled = true; // Update control state like normal
 
+                // Restore the data-type boxes that DisableAllControls turned off
+                if (SyncHelper.Direction.Equals(SyncDirection.Receive) && SyncHelper.PackageCreated)
+                {
+                    DisplayDataTypeOptions(SyncHelper.GetDataTypesFromSelectedPackage(), false);
+                }
+                else if (SyncHelper.IsTransferMethodSet && Direction.SelectedItem != null)
+                {
+                    DisplayDataTypeOptions(SyncHelper.GetDataTypeCapabilitiesOfTransferMethod(), false);
+                }
+
                 UpdateSyncButtonState();
 
                 CancelSyncButton.Enabled = true;
@@ -880,6 +890,20 @@ namespace Sollavan
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                SyncHelper.SyncProgressUpdate -= DisplaySyncProgressUpdate;
+                SyncHelper.SyncMessageUpdate -= DisplaySyncMessageUpdate;
+                SyncHelper.ArchiveReceiveFailed -= SyncJobFailed;
+                SyncHelper.ArchiveSendFailed -= SyncJobFailed;
+                SyncHelper.ArchiveSentSuccessfully -= SyncJobSuccess;
+                SyncHelper.PackageArchivingFailed -= SyncJobFailed;
+                SyncHelper.PackageExtractedSuccessfully -= PackageExtractedGetActions;
+                SyncHelper.PackageCreationFailed -= SyncJobFailed;
+                SyncHelper.PackageExtractionFailed -= SyncJobFailed;
+                SyncHelper.PackageImportFailed -= SyncJobFailed;
+                SyncHelper.PackageImportedSuccessfully -= SyncImportSuccess;
+            }
             if (disposing && components != null)
             {
                 components.Dispose();
