@@ -42,9 +42,9 @@ namespace Sollavan
             Year.Text = trackToTag.ReleaseDate.ToString("yyyy-MM-dd");
 
             Genre.Items.AddRange(trackToTag.Genres.ToArray());
-            // Setting index 0 requires at least one genre; an empty Genres list throws
-            // ArgumentOutOfRangeException here.
-            Genre.SelectedIndex = 0;
+            // Setting index 0 requires at least one genre, so it is only set when genres exist.
+            if (Genre.Items.Count > 0)
+                Genre.SelectedIndex = 0;
 
             TagButton.Enabled = false;
             Text = "Tagging " + trackToTag.Title;
