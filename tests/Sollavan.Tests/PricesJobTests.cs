@@ -98,7 +98,10 @@ namespace Sollavan.Tests
         public void J9_RecheckPricesStoresTheCheapestStorePriceInTheUsersCurrency()
         {
             var app = Start();
-            ShortlistPopular(app, 2);
+            // One track is shortlisted without a preview; the stores' one is taken.
+            var tracks = ApiUtils.GetPopularTracks(new List<string>(), 0, ApplicationLogic.ApplicationInstanceId).Tracks.Take(2).ToList();
+            tracks[0].PreviewURL = null;
+            Assert.All(tracks, t => Assert.True(app.LikePlaylistTrack(t, true)));
             var progress = new List<int>();
             app.RecheckPricesProgressEvent += (percent, result) => progress.Add(percent);
 
@@ -112,6 +115,7 @@ namespace Sollavan.Tests
             var rechecked = app.GetShortlistArray();
             foreach (var track in rechecked)
             {
+                Assert.False(string.IsNullOrEmpty(track.PreviewURL));
                 Assert.True(track.Prices.Select(p => p.Source).Distinct().Count(recheckStores.Contains) > 2);
                 var cheapest = app.GetDatasourceManager().GetCheapestAccuratePrice(track, settings.bPreferredFormatIsLossless, "GBP", false);
                 Assert.All(track.Prices.Where(p => Utils.TrackFormatMatches(p.Format, settings.bPreferredFormatIsLossless)), p => Assert.True(Accurate(app, cheapest) <= Accurate(app, p)));
