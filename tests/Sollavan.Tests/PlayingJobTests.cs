@@ -335,7 +335,13 @@ namespace Sollavan.Tests
             string data = _environment.ApplicationDataPath;
             var tracks = Tracks();
             SerializerHelper.Serialize(Path.Combine(data, "TrackQueue.dat"), tracks.Take(3).ToDictionary(t => t.Artist + t.Title));
-            SerializerHelper.Serialize(Path.Combine(data, "TrackShortlist.dat"), tracks.Skip(3).ToDictionary(t => t.Artist + t.Title));
+            // The Shortlist is in a database older than its DateTimeAdded and BPM columns.
+            var old = new DataAccessManager(DatabasePath);
+            old.AddTracksToList(tracks.Skip(3).ToList(), TrackListType.Shortlist);
+            old.GetDatabaseManager().ExecuteNonQuery("create table OldShortlist as select ID, Title, Artist, Remixer, PublishingLabel, Genres, ReleaseDate, PreviewURL, PreloadedPreviewURL, CoverURL, Listened, Prices, Sources from Shortlist", true);
+            old.GetDatabaseManager().ExecuteNonQuery("drop table Shortlist", true);
+            old.GetDatabaseManager().ExecuteNonQuery("alter table OldShortlist rename to Shortlist", true);
+            new DatabaseManager(DatabasePath, "DataAccessManager" + DatabasePath).Cleanup();
             SerializerHelper.Serialize(Path.Combine(data, "Filters.dat"), new List<TrackFilter> { new TrackFilter(FilterKey.Artist, "exclude", "Never Again", FilterType.Equals) });
             SerializerHelper.Serialize(Path.Combine(data, "Settings.dat"), new DLL_Settings { bApplicationHasRunBefore = true, iPlayerSkipPercent = 45, GeoLocationCountryCode = "GB", CurrencyCode = "GBP" });
 
