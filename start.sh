@@ -4,7 +4,7 @@
 # there is no display). The stand-in prints on this console what it is asked, and the login codes it "e-mails".
 set -e
 cd "$(dirname "$0")"
-exe=003_Sollavan/bin/Debug/net48/Sollavan.exe
+exe=Sollavan/bin/Debug/net48/Sollavan.exe
 server=stubs/Server/bin/Debug/net48/StubServer.exe
 { [ -f "$exe" ] && [ -f "$server" ]; } || dotnet build Sollavan.sln -c Debug >/dev/null
 export MONO_IOMAP=all
