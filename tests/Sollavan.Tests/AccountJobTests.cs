@@ -89,7 +89,7 @@ namespace Sollavan.Tests
         }
     }
 
-    /// <summary>The account jobs: J14 e-mail account, J15 Facebook, J16 Spotify, J13 its preview, J19 devices, J24 store credentials, J18 AutoSync.</summary>
+    /// <summary>The account jobs: e-mail account, Facebook, Spotify and its Shortlist preview, devices, store credentials, AutoSync.</summary>
     [Collection("Core")]
     public class AccountJobTests : IClassFixture<StandInFixture>, IDisposable
     {
@@ -125,7 +125,6 @@ namespace Sollavan.Tests
             return app.Logic.ProcessSpotifyAuthorisationResult(payload[0], payload[1]);
         }
 
-        // J14
         [Fact]
         public void EmailLoginCodeLogsInAndTheAccountShows()
         {
@@ -171,7 +170,6 @@ namespace Sollavan.Tests
             }
         }
 
-        // J15
         [Fact]
         public void FacebookLoginResultConnectsSharesAndDisconnects()
         {
@@ -224,7 +222,6 @@ namespace Sollavan.Tests
             }
         }
 
-        // J16
         [Fact]
         public void SpotifyAuthorisationConnectsThroughMeAndDisconnectClearsIt()
         {
@@ -263,7 +260,6 @@ namespace Sollavan.Tests
             }
         }
 
-        // J13
         [Fact]
         public void ShortlistIsPutOnTheSollavanPlaylistInSpotify()
         {
@@ -299,7 +295,6 @@ namespace Sollavan.Tests
             }
         }
 
-        // J19
         [Fact]
         public void ProfileDevicesAreListedAndOneIsRemoved()
         {
@@ -352,7 +347,6 @@ namespace Sollavan.Tests
             }
         }
 
-        // J24
         [Fact]
         public void SoundeoCredentialsAreStoredEncryptedUsedForItsLoginAndRemoved()
         {
@@ -373,7 +367,6 @@ namespace Sollavan.Tests
             }
         }
 
-        // J18
         [Fact]
         public void ShortlistFollowAndIgnoreArriveOnTheOtherInstallation()
         {

@@ -13,8 +13,8 @@ using CurrencyManager = Core.CurrencyManager;
 namespace Sollavan.Tests
 {
     /// <summary>
-    /// The Get Music jobs (J20 configuration wizard, J21 sources, J1 Get Music, J5 sorting and views, J6 filters,
-    /// J7 who I follow) through ApplicationLogic as MainGUI creates it: Sollavan.EnvironmentSettings on a fresh
+    /// The Get Music jobs (configuration wizard, sources, Get Music, sorting and views, filters,
+    /// who I follow) through ApplicationLogic as MainGUI creates it: Sollavan.EnvironmentSettings on a fresh
     /// data folder (XDG_DATA_HOME), the program's media player and audio service, and the stand-in server for
     /// the stores and the product API.
     /// </summary>
@@ -93,7 +93,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J20_WizardChoicesAreSavedAndShapeWhatGetLatestFetches()
+        public void WizardChoicesAreSavedAndShapeWhatGetLatestFetches()
         {
             var app = Start();
             Assert.False(app.HasApplicationRunBefore());
@@ -113,7 +113,7 @@ namespace Sollavan.Tests
 
         /// <summary>Mono raises a wizard page's Enter on every click inside it; the page keeps what was ticked.</summary>
         [Fact]
-        public void J20_WizardPageKeepsTheUsersTicksWhenEnteredAgain()
+        public void WizardPageKeepsTheUsersTicksWhenEnteredAgain()
         {
             var app = Start();
             Choose(app, new[] { "Beatport", "Bandcamp" }, new[] { "Deep House" });
@@ -136,7 +136,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J21_SourcesTurnStoresAndGenresOnAndOffForGettingAndSearching()
+        public void SourcesTurnStoresAndGenresOnAndOffForGettingAndSearching()
         {
             var app = Start();
             Choose(app, new[] { "Beatport" }, new[] { "Deep House" });
@@ -157,7 +157,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J1_GetLatestCountsDuplicatesAndFetchesSinceTheLastFetch()
+        public void GetLatestCountsDuplicatesAndFetchesSinceTheLastFetch()
         {
             var app = Start();
             Choose(app, new[] { "Beatport" }, new[] { "Deep House" });
@@ -175,7 +175,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J1_AlreadyHeardAndFilteredOutTracksAreCountedAndLeftOff()
+        public void AlreadyHeardAndFilteredOutTracksAreCountedAndLeftOff()
         {
             var app = Start();
             Choose(app, new[] { "Beatport" }, new[] { "Deep House" });
@@ -197,7 +197,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J1_PopularNowAndDjChartsComeFromTheProductApi()
+        public void PopularNowAndDjChartsComeFromTheProductApi()
         {
             var app = Start();
             Choose(app, new[] { "Beatport" }, new[] { "House" });
@@ -219,7 +219,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J1_StoreChartsOfTheChosenStoresAndGenres()
+        public void StoreChartsOfTheChosenStoresAndGenres()
         {
             var app = Start();
             Choose(app, new[] { "Beatport", "Bleep" }, new[] { "Techno" });
@@ -232,7 +232,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J1_SearchFindsAnArtistInEverySearchStoreAsOneTrackEach()
+        public void SearchFindsAnArtistInEverySearchStoreAsOneTrackEach()
         {
             var app = Start();
             Choose(app, new[] { "Beatport", "Bandcamp" }, new[] { "House" });
@@ -247,7 +247,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J5_SortOrdersThePlaylistByEachKeyBothWaysAndViewsPickTracksOrStems()
+        public void SortOrdersThePlaylistByEachKeyBothWaysAndViewsPickTracksOrStems()
         {
             var app = Start();
             Choose(app, new[] { "Beatport", "Bandcamp" }, new[] { "Deep House", "Techno" });
@@ -283,7 +283,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J6_IgnoringTakesTracksOffThePlaylistAndTheFiltersDialogRebuildsWhatIsSaved()
+        public void IgnoringTakesTracksOffThePlaylistAndTheFiltersDialogRebuildsWhatIsSaved()
         {
             var app = Start();
             Choose(app, new[] { "Beatport" }, new[] { "Deep House" });
@@ -307,7 +307,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J7_FollowedArtistsAndLabelsAreSavedIncludeFiltersThatLatestFromWhoIFollowUses()
+        public void FollowedArtistsAndLabelsAreSavedIncludeFiltersThatLatestFromWhoIFollowUses()
         {
             var app = Start();
             Choose(app, new[] { "Beatport" }, new[] { "Deep House" });

@@ -20,8 +20,8 @@ using Action = APICommon.ActionTracking.Action;
 namespace Sollavan.Tests
 {
     /// <summary>
-    /// The Help and Settings jobs (J22 general and J23 network settings, J25 chat, J26 in-app messages, J27 apply fix,
-    /// J28 what's new, J30 updates, J31 app report, J32 web dialogs, J33 web pages, J35 debug mode) through
+    /// The Help and Settings jobs (general and network settings, chat, in-app messages, apply fix,
+    /// what's new, updates, app report, web dialogs, web pages, debug mode) through
     /// ApplicationLogic as MainGUI creates it: Sollavan.EnvironmentSettings on a fresh data folder
     /// (XDG_DATA_HOME), the program's media player and audio service, and
     /// the stand-in server for the product API, the update site and the chat service.
@@ -86,7 +86,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J22_GeneralSettingsAreSavedAndAppliedAfterARestart()
+        public void GeneralSettingsAreSavedAndAppliedAfterARestart()
         {
             var app = Start();
             var settings = app.GetApplicationSettings();
@@ -110,7 +110,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J23_TheProxySettingSendsTheProgramsRequestsThroughTheProxy()
+        public void TheProxySettingSendsTheProgramsRequestsThroughTheProxy()
         {
             var proxy = new TcpListener(IPAddress.Loopback, 0);
             proxy.Start();
@@ -169,7 +169,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J25_ChatShowsForAnExistingChatUserSendsWithinTheLimitsAndLoadsTheSupportReply()
+        public void ChatShowsForAnExistingChatUserSendsWithinTheLimitsAndLoadsTheSupportReply()
         {
             var app = Start();
             Assert.True(string.IsNullOrEmpty(app.GetChatUserID()));
@@ -216,7 +216,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J26_AQueuedInAppMessageArrivesAtStartAndReadingItIsRecorded()
+        public void AQueuedInAppMessageArrivesAtStartAndReadingItIsRecorded()
         {
             Start();
             var instance = ApplicationLogic.ApplicationInstanceId;
@@ -241,7 +241,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J27_AFixCodeReplacesADatabaseThatFailedToInitialise()
+        public void AFixCodeReplacesADatabaseThatFailedToInitialise()
         {
             Start();
             Shut();
@@ -269,7 +269,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J28_WhatsNewShowsOnceAfterAVersionChangeAndAlwaysAsReleaseNotes()
+        public void WhatsNewShowsOnceAfterAVersionChangeAndAlwaysAsReleaseNotes()
         {
             var app = Start();
             Assert.Equal("", app.GetWhatsNewText(false, true));
@@ -285,7 +285,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J30_ANewerVersionIsAnnouncedAndItsPackageDownloadedToTheTempFolder()
+        public void ANewerVersionIsAnnouncedAndItsPackageDownloadedToTheTempFolder()
         {
             var package = Encoding.ASCII.GetBytes("MZ stand-in installer");
             ControlPost("update?version=99.0.0.0", package);
@@ -312,7 +312,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J31_AnAppReportIsSentToTheProductApiAndItsFileRemoved()
+        public void AnAppReportIsSentToTheProductApiAndItsFileRemoved()
         {
             var app = Start();
             var reportsBefore = _standIn.Server.ProductApi.Reports.Count;
@@ -331,7 +331,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J32_FeedbackAndNewsletterOpenTheirWebDialogsForThisInstallation()
+        public void FeedbackAndNewsletterOpenTheirWebDialogsForThisInstallation()
         {
             var app = Start();
             var specs = new List<WebDialogSpec>();
@@ -348,7 +348,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J33_WebPagesAndSeeItOnAndFindItOnLinksAreBuiltForTheTrack()
+        public void WebPagesAndSeeItOnAndFindItOnLinksAreBuiltForTheTrack()
         {
             var app = Start();
             var track = new DLL_Track("Low Tide (Original Mix)", "Nadia Kerr", "", "Harbour Sound", new[] { "House" }, DateTime.Today, "http://previews.example/1.mp3", "");
@@ -361,7 +361,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J35_DebugModeFromTheStartArgumentAndTheMenuSwitchesTheLogLevel()
+        public void DebugModeFromTheStartArgumentAndTheMenuSwitchesTheLogLevel()
         {
             var app = Start(debug: true);
             Assert.True(app.DebuggingModeEnabled());
@@ -375,7 +375,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J35_CancelStopsARunningJobBeforeItFetches()
+        public void CancelStopsARunningJobBeforeItFetches()
         {
             var app = Start();
 

@@ -17,7 +17,7 @@ namespace Sollavan.Tests
 {
     /// <summary>
     /// The main window as Program.Main builds it, on a fresh data folder (under Mono the application data folder
-    /// follows XDG_DATA_HOME), so ApplicationLogic's setup runs inside; J29 with the stand-in server behind it.
+    /// follows XDG_DATA_HOME), so ApplicationLogic's setup runs inside, with the stand-in server behind it.
     /// </summary>
     [Collection("Core")]
     public class MainWindowTests : IClassFixture<StandInFixture>, IDisposable
@@ -78,11 +78,11 @@ namespace Sollavan.Tests
         }
 
         /// <summary>
-        /// J29: the Remote button hands the playing preview to the remote window at the same position, its Next moves
+        /// The Remote button hands the playing preview to the remote window at the same position, its Next moves
         /// on, and closing it hands back to the main window (ReturnFromRemoteGUI), as a returning user sees it.
         /// </summary>
         [Fact]
-        public void J29_RemoteWindowPlaysOnFromTheSamePositionAndHandsBack()
+        public void RemoteWindowPlaysOnFromTheSamePositionAndHandsBack()
         {
             var database = Path.Combine(new EnvironmentSettings().ApplicationDataPath, "sollavan.s3db");
             Directory.CreateDirectory(Path.GetDirectoryName(database));

@@ -15,7 +15,7 @@ using Xunit;
 namespace Sollavan.Tests
 {
     /// <summary>
-    /// The playing jobs (J2 playing, J8 offline, J3 shortlist, J4 pruning, J36 exit, J37 migration) through
+    /// The playing jobs (playing, offline, shortlist, pruning, exit, migration) through
     /// ApplicationLogic as MainGUI creates and joins it: Sollavan.EnvironmentSettings with its folders moved under a
     /// temporary one, a WinMediaPlayer whose Windows Media Player stand-in fetches the previews from the stand-in stores,
     /// and the window's message loop played by a queue this test thread runs.

@@ -16,8 +16,8 @@ using CurrencyManager = Core.CurrencyManager;
 namespace Sollavan.Tests
 {
     /// <summary>
-    /// The price and purchase jobs (J9 recheck prices, J10 geo-location and currency, J11 buy the Shortlist, J12 tag a
-    /// purchased file, J34 statistics) through ApplicationLogic as MainGUI creates it: Sollavan.EnvironmentSettings
+    /// The price and purchase jobs (recheck prices, geo-location and currency, buy the Shortlist, tag a
+    /// purchased file, statistics) through ApplicationLogic as MainGUI creates it: Sollavan.EnvironmentSettings
     /// on a fresh data folder (XDG_DATA_HOME), the program's media player and audio service, and the stand-in
     /// server for the stores, the product API, geo-IP and the exchange-rate feed.
     /// </summary>
@@ -95,7 +95,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J9_RecheckPricesStoresTheCheapestStorePriceInTheUsersCurrency()
+        public void RecheckPricesStoresTheCheapestStorePriceInTheUsersCurrency()
         {
             var app = Start();
             // One track is shortlisted without a preview; the stores' one is taken.
@@ -129,7 +129,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J9_ATrackNoStoreSellsKeepsItsPricesAndReportsWarnings()
+        public void ATrackNoStoreSellsKeepsItsPricesAndReportsWarnings()
         {
             var app = Start();
             var unknown = UnknownTrack();
@@ -146,7 +146,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J10_FirstStartResolvesCountryAndCurrencyAndSettingsConvertThePrices()
+        public void FirstStartResolvesCountryAndCurrencyAndSettingsConvertThePrices()
         {
             _standIn.Server.Catalogue.AddCountry("127.0.0.1", "DE", "Germany");
             var app = Start(country: null);
@@ -179,7 +179,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J10_ExchangeRatesAreRefetchedOnlyWhenOlderThanAWeekOrAMinuteWhenForced()
+        public void ExchangeRatesAreRefetchedOnlyWhenOlderThanAWeekOrAMinuteWhenForced()
         {
             var iso = Path.Combine(_core.Folder, "rates-" + Guid.NewGuid().ToString("N") + ".s3db");
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iso.s3db"), iso);
@@ -203,7 +203,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J11_TheShortlistIsSplitIntoStoreCartsAndAStoreCartIsSentToTheProductApi()
+        public void TheShortlistIsSplitIntoStoreCartsAndAStoreCartIsSentToTheProductApi()
         {
             var app = Start();
             ShortlistPopular(app, 3);
@@ -238,7 +238,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J11_AShortlistNoStoreCanSellStopsTheCartWithAMessage()
+        public void AShortlistNoStoreCanSellStopsTheCartWithAMessage()
         {
             var app = Start();
             app.LikePlaylistTrack(UnknownTrack(), true);
@@ -250,7 +250,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J12_APurchasedWavIsConvertedTaggedWithCoverArtMovedAndLeavesTheShortlist()
+        public void APurchasedWavIsConvertedTaggedWithCoverArtMovedAndLeavesTheShortlist()
         {
             var app = Start();
             var track = ShortlistPopular(app, 1)[0];
@@ -300,7 +300,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J12_AFileThatIsNotAWavIsNeitherConvertedNorTagged()
+        public void AFileThatIsNotAWavIsNeitherConvertedNorTagged()
         {
             var app = Start();
             var notAudio = _core.WriteFile("notes-" + Guid.NewGuid().ToString("N") + ".wav", "not a sound");
@@ -310,7 +310,7 @@ namespace Sollavan.Tests
         }
 
         [Fact]
-        public void J34_StatisticsShowTheListeningHistoryAndRecentFetchesOnly()
+        public void StatisticsShowTheListeningHistoryAndRecentFetchesOnly()
         {
             var app = Start();
             var history = app.GetTrackHistoryManager();

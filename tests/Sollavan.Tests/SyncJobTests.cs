@@ -16,7 +16,7 @@ using Xunit;
 namespace Sollavan.Tests
 {
     /// <summary>
-    /// J17 over the network (SyncTests covers the folder path): two devices in turn, each an
+    /// Sending and receiving a sync package over the network (SyncTests covers the folder path): two devices in turn, each an
     /// ApplicationLogic on its own data folder as in SyncTests. Only one device is up at a time, so
     /// the other end of each TCP leg is a bare TransferMethodNetwork on the receiving side's
     /// address (LocalIpAddress: the host name's first IPv4 address, this machine's own), port 13000.
