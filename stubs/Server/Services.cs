@@ -55,19 +55,12 @@ namespace StubServer
             hosts["www.google-analytics.com"] = AnalyticsCollect;
         }
 
-        /// <summary>The analytics hits posted to /collect, as the form bodies came, kept for the run.</summary>
-        public readonly List<string> AnalyticsHits = new List<string>();
-
+        /// <summary>Takes the analytics hits posted to /collect and answers as the collect endpoint does.</summary>
         private bool AnalyticsCollect(Request request)
         {
             if (request.Method != "POST" || request.Path != "/collect")
             {
                 return false;
-            }
-
-            lock (AnalyticsHits)
-            {
-                AnalyticsHits.Add(request.BodyText());
             }
 
             request.Reply(200, "image/gif", new byte[0]);
