@@ -18,15 +18,15 @@ namespace Plugin.GoogleAnalytics
         private GoogleAnalytics()
         {
             Config = new TrackerConfig();
-            Tracker = new Tracker();
         }
 
         /// <summary>
-        /// Takes the config's values into the tracker and records the start message as the
-        /// session's first hit.
+        /// Builds the tracker from the config's values and records the start message as the
+        /// session's first hit; there is no tracker before this.
         /// </summary>
         public void InitTracker()
         {
+            Tracker = new Tracker();
             Tracker.TrackingId = Config.TrackingId;
             Tracker.AppId = Config.AppId;
             Tracker.AppName = Config.AppName;

@@ -28,9 +28,9 @@ namespace Core.Analytics
             GoogleAnalytics.Current.Config.AppInstallerId = appInstanceId;
             GoogleAnalytics.Current.Config.StartMessage = "Startup";
 
-            GoogleAnalytics.Current.Tracker.DataSource = "app";
-
             GoogleAnalytics.Current.InitTracker();
+
+            GoogleAnalytics.Current.Tracker.DataSource = "app";
 
             // A negative profileId means no user, so UserId is left unset.
             if (profileId > -1)
