@@ -169,6 +169,26 @@ namespace Sollavan.Tests
         }
 
         [Fact]
+        public void CancellingAReceiveWhileTheArchiveArrivesClosesTheArchiveFile()
+        {
+            StartDevice("B");
+            var connected = new ManualResetEventSlim();
+            SyncHelper.SyncProgressUpdate += (message, percent) => { if (message == "Connected to a client") connected.Set(); };
+            var received = ListenThroughSyncHelper();
+            using (var sender = new TcpClient(Address, 13000))
+            {
+                Assert.True(connected.Wait(TimeSpan.FromSeconds(20)));
+                BackgroundJobManager.MarkToStop();
+                sender.GetStream().Write(new byte[100], 0, 100);
+                Assert.False(received.Result);
+            }
+            BackgroundJobManager.CleanupJobNoMessage();
+
+            var archive = Directory.GetFiles(_folder, "SollavanExport.ths", SearchOption.AllDirectories).Single();
+            new FileStream(archive, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+        }
+
+        [Fact]
         public void TheDestinationDialogTakesOnlyAFourPartAddress()
         {
             using (var dialog = new SyncNetworkDestinationDialog(""))

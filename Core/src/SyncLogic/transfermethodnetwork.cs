@@ -111,12 +111,13 @@ namespace Core.SyncLogic
         {
             _jobProgressHelper.SetupFlags(0, 100);
             NetworkStream networkStream = null;
+            FileStream sourceFile = null;
             try
             {
                 _tcpClient = new TcpClient(targetHost, Port);
                 UpdateProgress("Connected to the Server...", 20);
                 networkStream = _tcpClient.GetStream();
-                var sourceFile = new FileStream(sourcePath, FileMode.Open, FileAccess.Read);
+                sourceFile = new FileStream(sourcePath, FileMode.Open, FileAccess.Read);
                 long chunks = Convert.ToInt64(Math.Ceiling(Convert.ToDouble(sourceFile.Length) / Convert.ToDouble(BufferSize)));
                 long bytesRemaining = sourceFile.Length;
                 int chunkCounter = 0;
@@ -153,6 +154,11 @@ namespace Core.SyncLogic
             }
             finally
             {
+                if (sourceFile != null)
+                {
+                    sourceFile.Close();
+                }
+
                 if (networkStream != null)
                 {
                     networkStream.Close();
@@ -186,6 +192,7 @@ namespace Core.SyncLogic
 
             var buffer = new byte[BufferSize];
             NetworkStream networkStream = null;
+            FileStream receivedBytes = null;
             try
             {
                 UpdateProgress("Waiting for connection on [" + ipAddress + "]..", 10);
@@ -197,7 +204,7 @@ namespace Core.SyncLogic
                 networkStream = _tcpClient.GetStream();
                 UpdateProgress("Connected to a client", 20);
                 long totalBytesWritten = 0;
-                var receivedBytes = new FileStream(targetPath, FileMode.Create, FileAccess.Write);
+                receivedBytes = new FileStream(targetPath, FileMode.Create, FileAccess.Write);
                 int read;
                 while ((read = networkStream.Read(buffer, 0, buffer.Length)) > 0)
                 {
@@ -219,6 +226,10 @@ namespace Core.SyncLogic
                 _listener.Stop();
 
                 // Close things
+                if (receivedBytes != null)
+                {
+                    receivedBytes.Close();
+                }
                 if (networkStream != null)
                 {
                     networkStream.Close();
