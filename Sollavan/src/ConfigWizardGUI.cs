@@ -19,7 +19,8 @@ namespace Sollavan
         /// </summary>
         private readonly ApplicationLogic _applicationController;
         /// <summary>
-        /// Set by every back button and cleared by the next Enter handler that runs. The Enter
+        /// Set by every back button from Step1 on and cleared by the next Enter handler that runs
+        /// (the account and welcome pages have none, so it waits for Step1). The Enter
         /// handler then keeps the page's existing controls and the user's ticks instead of
         /// rebuilding them.
         /// </summary>
@@ -399,7 +400,6 @@ namespace Sollavan
 
         private void BackButton5Click(object sender, EventArgs e)
         {
-            this._movedBack = true;
             this.MoveToPreviousTabPage();
         }
 

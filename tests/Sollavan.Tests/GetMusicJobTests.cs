@@ -135,6 +135,38 @@ namespace Sollavan.Tests
             }
         }
 
+        /// <summary>
+        /// The first-run wizard: skipping the account page, going back to it from the welcome page and on again still
+        /// shows the sources to choose from.
+        /// </summary>
+        [Fact]
+        public void WizardSourcesPageIsBuiltAfterGoingBackToTheAccountPage()
+        {
+            var app = Start();
+            using (var wizard = new ConfigWizardGUI(app, true))
+            {
+                wizard.Show();
+                var skip = (LinkLabel)wizard.Controls.Find("DontWantToSeeEverythingLinkLabel", true).Single();
+                var clickLink = typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                var answer = new Timer { Interval = 50 };
+                answer.Tick += (sender, e) =>
+                {
+                    foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f != wizard).ToList()) box.DialogResult = DialogResult.OK;
+                };
+                answer.Start();
+                clickLink.Invoke(skip, new object[] { new LinkLabelLinkClickedEventArgs(skip.Links[0]) });
+                ((Button)wizard.Controls.Find("backToCreateAccountButton", true).Single()).PerformClick();
+                clickLink.Invoke(skip, new object[] { new LinkLabelLinkClickedEventArgs(skip.Links[0]) });
+                answer.Stop();
+                ((Button)wizard.Controls.Find("NextTo1", true).Single()).PerformClick();
+                var step1 = (TabPage)wizard.Controls.Find("Step1", true).Single();
+                typeof(Control).GetMethod("OnEnter", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(step1, new object[] { EventArgs.Empty });
+
+                Assert.Equal("Step1", ((TabControl)wizard.Controls.Find("WizardSteps", true).Single()).SelectedTab.Name);
+                Assert.NotEmpty(wizard.Controls.Find("DatasourcesList", true).Single().Controls.OfType<CheckBox>());
+            }
+        }
+
         [Fact]
         public void SourcesTurnStoresAndGenresOnAndOffForGettingAndSearching()
         {
