@@ -237,6 +237,43 @@ namespace Sollavan.Tests
             Assert.Equal(cart.CheapestTracks.Select(t => t.Title), received.Tracks.Select(t => t.Title));
         }
 
+        /// <summary>A store whose cart takes its adds by GET outside the browser is sent the add request.</summary>
+        [Fact]
+        public void AStoreCartThatAddsByGetOutsideTheBrowserIsSentTheAdd()
+        {
+            var app = Start();
+            var store = app.GetDatasourceManager().GetRegisteredDatasourceByName("Beatport");
+            store.AddToCartIsPost = false;
+            store.AddToCartInBrowser = false;
+            var storeSide = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            storeSide.Start();
+            ApiUtils.SetStandInRoot("http://127.0.0.1:" + ((IPEndPoint)storeSide.LocalEndpoint).Port);
+            string request;
+            try
+            {
+                ShoppingCartHelper.SetStore("Beatport", new List<DLL_Track> { UnknownTrack() });
+                ShoppingCartHelper.AddTracksToStoreCart();
+                var accepted = storeSide.AcceptTcpClientAsync();
+                Assert.True(accepted.Wait(TimeSpan.FromSeconds(20)), "no add request");
+                using (var client = accepted.Result)
+                {
+                    var stream = client.GetStream();
+                    request = new StreamReader(stream).ReadLine();
+                    var reply = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+                    stream.Write(reply, 0, reply.Length);
+                }
+                WaitForJob();
+            }
+            finally
+            {
+                storeSide.Stop();
+                ApiUtils.SetStandInRoot(_standIn.Server.Root);
+            }
+
+            Assert.StartsWith("GET /www.beatport.com/api/cart?", request);
+            Assert.Equal(BuyStage.TracksAdded, ShoppingCartHelper.BuyStage);
+        }
+
         [Fact]
         public void AShortlistNoStoreCanSellStopsTheCartWithAMessage()
         {

@@ -896,6 +896,7 @@ namespace Core.ShoppingCartLogic
                 else
                 {
                     LogWriter.Debug("Adding to cart [GET] URL[" + url + "]");
+                    ContentFetcher.GetContent(url);
                     LogWriter.Debug("Got Response Cookies[" + ContentFetcher.GetCookiesString() + "]");
                 }
             }
